@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace ELVAZO.NetworkClient.Debug {
+    class AntiFlickerListView : ListView {
+        private const int TVM_SETEXTENDEDSTYLE = 0x1100 + 44;
+        private const int TVS_EX_DOUBLEBUFFER = 0x0004;
+
+        [DllImport("user32.dll")]
+        static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wp, IntPtr lp);
+
+        internal AntiFlickerListView() {
+            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
+        }
+
+        /// <summary>
+        /// Runs on every handle creation, so the native style is applied again if the handle is
+        /// recreated.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e) {
+            base.OnHandleCreated(e);
+
+            int flat = 0;
+            //Vista and later, more fancy
+            if (DoubleBuffered)
+                flat |= TVS_EX_DOUBLEBUFFER;
+
+            if (flat != 0)
+                SendMessage(Handle, TVM_SETEXTENDEDSTYLE, (IntPtr)TVS_EX_DOUBLEBUFFER, (IntPtr)flat);
+        }
+    }
+}

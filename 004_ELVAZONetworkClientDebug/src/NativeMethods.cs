@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace ELVAZO.NetworkClient.Debug
+{
+    internal class NativeMethods
+    {
+        internal const int HWND_BROADCAST = 0xffff;
+        /// <summary>
+        /// Registered message id shared by every process that registers the same name, used with
+        /// HWND_BROADCAST.
+        /// </summary>
+        internal static readonly int WM_SHOWME = NativeMethods.RegisterWindowMessage("WM_SHOWME");
+        [DllImport("user32")]
+        internal static extern bool PostMessage(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam);
+        [DllImport("user32")]
+        internal static extern int RegisterWindowMessage(string message);
+    }
+}

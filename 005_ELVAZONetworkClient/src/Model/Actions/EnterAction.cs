@@ -1,0 +1,9 @@
+namespace ELVAZO.NetworkClient.Model.Actions
+{
+	/// <summary>
+	/// Aktion ausführen leere Infozeile
+	/// </summary>
+	public class EnterAction : ScreenAction
+	{
+	}
+}

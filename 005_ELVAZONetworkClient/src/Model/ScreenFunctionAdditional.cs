@@ -1,0 +1,10 @@
+namespace ELVAZO.NetworkClient.Model
+{
+    /// <summary>
+    /// Adds no members to ScreenFunction.
+    /// </summary>
+    public class ScreenFunctionAdditional : ScreenFunction
+    {
+
+    }
+}
