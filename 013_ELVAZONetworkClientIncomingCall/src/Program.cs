@@ -16,10 +16,9 @@ namespace ELVAZO.NetworkClient.IncomingCall
             var start = cmdLine.IndexOf(AppDomain.CurrentDomain.FriendlyName);
             if (start > 0)
             {
-                // Skips the program name plus the closing quote and the following space. With no
-                // arguments, skip can pass the end, so the line becomes empty.
-                var skip = start + AppDomain.CurrentDomain.FriendlyName.Length + 2 /*2 sind " und />*/;
-                cmdLine = skip <= cmdLine.Length ? cmdLine.Substring(skip) : "";
+                // Skips the program name and the closing quote, where the line has one.
+                var skip = start + AppDomain.CurrentDomain.FriendlyName.Length;
+                cmdLine = skip <= cmdLine.Length ? cmdLine.Substring(skip).TrimStart('"') : "";
             }
 
             var tel = "";
@@ -43,8 +42,10 @@ namespace ELVAZO.NetworkClient.IncomingCall
                 // The number is always 7 characters here, so it is padded with 21 spaces to a
                 // fixed 28-character field before the closing "-".
                 File.WriteAllText(filename, string.Format("{0}{1}{2}", "PGAAGCTELQ-300-", (tel).PadRight(28, ' '), "-"));
-                // Opens the file through its Windows file association.
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filename));
+                // Opens the file through its file association (Mono's shell execute cannot hand a file to xdg-open).
+                System.Diagnostics.Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
+                    ? new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + filename + "\"")
+                    : new System.Diagnostics.ProcessStartInfo(filename));
             }
             else
             {
