@@ -109,8 +109,9 @@ namespace ELVAZO.NetworkClient.Debug
                 if (listView.SelectedItems.Count > 0)
                 {
                     ElvazoSession session = listView.SelectedItems[0].Tag as ElvazoSession;
-                    // The path is quoted so that folders with spaces still work with /select.
-                    System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + session.File + "\"");
+                    // The path is quoted so that folders with spaces still work with /select; without
+                    // explorer.exe (Mono) the folder is handed to the desktop.
+                    ShowInFolder(session.File);
                 }
             }
             else
@@ -118,8 +119,15 @@ namespace ELVAZO.NetworkClient.Debug
                 // Every tab after the overview carries its ucElvazoSession in Tag.
                 ucElvazoSession ucSession = tabControl.SelectedTab.Tag as ucElvazoSession;
                 ElvazoSession session = ucSession.ElvazoSession;
-                System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + session.File + "\"");
+                ShowInFolder(session.File);
             }
+        }
+        private static void ShowInFolder(string file)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start("xdg-open", "\"" + Path.GetDirectoryName(file) + "\"");
+            else
+                System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + file + "\"");
         }
         private void schliessenToolStripMenuItem_Click(object sender, EventArgs e)
         {
@@ -160,7 +168,10 @@ namespace ELVAZO.NetworkClient.Debug
                         // share a read position with the instance the list and tabs use.
                         ElvazoSession j = new ElvazoSession(session.File);
                         PerformanceSession asession = CalculatePerformanceData(j);
-                        psessions.Add(asession);
+                        if (asession != null)
+                        {
+                            psessions.Add(asession);
+                        }
                     }
                 }
                 var entries = psessions.SelectMany(x => x.Screens.SelectMany(y => y.Entries));
@@ -180,6 +191,10 @@ namespace ELVAZO.NetworkClient.Debug
                 ucElvazoSession ucSession = tabControl.SelectedTab.Tag as ucElvazoSession;
                 ElvazoSession session = new ElvazoSession(ucSession.ElvazoSession.File);
                 PerformanceSession asession =CalculatePerformanceData(session);
+                if (asession == null)
+                {
+                    return;
+                }
                 // Uncalculated time is duration minus startup minus all measured entries. For
                 // example, 60 s − 5 s − 40 s = 15 s.
                 Console.WriteLine("All Uncalculated Time {0}", asession.Duration - asession.StartupTime-TimeSpan.FromMilliseconds( asession.Screens.Sum(y => y.Entries.Sum(x => x.Time.TotalMilliseconds))));
@@ -240,11 +255,11 @@ namespace ELVAZO.NetworkClient.Debug
                         // The server is asked first, and the file is uploaded only when the answer
                         // is not exactly "YES". Running this again therefore skips logs already
                         // sent.
-                        string result = client.DownloadString(string.Format("https://www.logservice.example/newsadmin/ws/is_log_uploaded/?data={0}&user={1}&filename={2}", info.Data, info.User, session.Filename));
+                        string result = client.DownloadString(string.Format(Properties.Settings.Default.LogServiceUrl + "is_log_uploaded/?data={0}&user={1}&filename={2}", info.Data, info.User, session.Filename));
 
                         if (result != "YES")
                         {
-                            client.UploadFile(string.Format("https://www.logservice.example/newsadmin/ws/log_upload/?data={0}&user={1}", info.Data, info.User), session.File);
+                            client.UploadFile(string.Format(Properties.Settings.Default.LogServiceUrl + "log_upload/?data={0}&user={1}", info.Data, info.User), session.File);
                             // This counts uploaded files, which the completion message reports as
                             // transmitted errors.
                             errorupload++;
@@ -405,7 +420,7 @@ namespace ELVAZO.NetworkClient.Debug
         {
             if (tabControl.SelectedIndex == 0)
             {
-                if (sessionList.Count > 1000)
+                if (sessionList.Count >= 1000)
                 {
                     status.Text = "Es werden nur die letzten 1000 Logeinträge angezeigt";
                 }
@@ -474,9 +489,9 @@ namespace ELVAZO.NetworkClient.Debug
                 
                 
 
-                if (line.Text == "START")
+                if (line.Text.StartsWith("START"))
                 {
-                    if (line.Text.Substring(6) != "SESSION")
+                    if (line.Text != "START SESSION")
                     {
                         return null;
                     }

@@ -29,6 +29,11 @@ namespace ELVAZO.NetworkClient.Debug
                 stream = new FileStream(file, FileMode.Open, FileAccess.Read);
                 streamReader = new StreamReader(stream, Encoding.UTF7);
                 UpdateNormallyEnded();
+                // Mono does not enforce share modes across processes, so the open above succeeds
+                // while the client writes too: a log without END that grew within the last 20 polls
+                // of the viewer's timer (2 s) counts as running; ReadInfo then ends it after 20
+                // quiet polls.
+                StillActive = !normallyEnded && DateTime.Now - System.IO.File.GetLastWriteTime(file) < TimeSpan.FromSeconds(2);
             }
             catch (Exception)
             {
@@ -114,11 +119,11 @@ namespace ELVAZO.NetworkClient.Debug
             {
                 // Text after the last newline is an unfinished line; it is held back and the
                 // position stays at the start of that line for the next call.
-                if (lastLines.Substring(lastLines.Length - 2) != System.Environment.NewLine)
+                if (lastLines.Substring(lastLines.Length - 2) != "\r\n")
                 {
-                    retValue = lastLines.LastIndexOf(Environment.NewLine);
+                    retValue = lastLines.LastIndexOf("\r\n");
 
-                    if (retValue > 1)
+                    if (retValue >= 0)
                     {
                         // The offset counts characters read with UTF-7, so it matches the byte
                         // position only while the text is ASCII; +2 skips CRLF.
@@ -137,11 +142,11 @@ namespace ELVAZO.NetworkClient.Debug
                     lastPos = stream.Position;
                     retValue = lastLines.Length - 2;
                 }
-                var retArray = lastLines.Substring(0, retValue).Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+                var retArray = lastLines.Substring(0, retValue).Split(new string[] { "\r\n" }, StringSplitOptions.None);
                 return retArray;
             }
             else
-                return new string[] { lastLines };
+                return lastLines.Length == 0 ? new string[0] : new string[] { lastLines };
         }
 
         internal void ResetReadPos()
@@ -151,8 +156,8 @@ namespace ELVAZO.NetworkClient.Debug
 
         internal void UpdateNormallyEnded()
         {
-            // A normal end is a file whose last bytes are exactly "END" followed by a newline.
-            var endString = "END" + Environment.NewLine;
+            // A normal end is a file whose last bytes are exactly "END" followed by CRLF.
+            var endString = "END\r\n";
             if (stream.Length > endString.Length)
             {
                 stream.Seek(stream.Length - endString.Length, SeekOrigin.Begin);

@@ -43,7 +43,7 @@ namespace ELVAZO.NetworkClient.Debug {
                               "Gesamte Antwortzeit:" + Environment.NewLine +
                               "Benutzer Eingabezeit:" + Environment.NewLine;
             // The s\.fff format shows only the seconds component, so 75.5 s prints as 15.500.
-            // Total response time is the elapsed time minus the TotalTimeToFirstResponse entries,
+            // Total response time is the elapsed time minus the UserInputTime entries,
             // which are shown separately as user input time.
             labelZahlen.Text = Environment.NewLine + Environment.NewLine +
                                TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.SendingTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
@@ -52,8 +52,8 @@ namespace ELVAZO.NetworkClient.Debug {
                                (TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.InternalCalculationTime ? y.Time.TotalMilliseconds : 0)) + realBuildingTime).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
                                TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ScreenBuildingTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
                                Environment.NewLine +
-                               (screen.TimestampEnd - screen.TimestampStart - TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.TotalTimeToFirstResponse ? y.Time.TotalMilliseconds : 0))).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
-                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.TotalTimeToFirstResponse ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine;;
+                               (screen.TimestampEnd - screen.TimestampStart - TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0))).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
+                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine;;
         }
 
         protected override void Dispose(bool disposing)
