@@ -40,14 +40,12 @@ namespace ELVAZO.NetworkClient.Fax
                         throw new FileNotFoundException(string.Format("Die zu versendende Coverpage-Datei '{0}' ist nicht vorhanden.", coverpageFile));
                     }
                 }
-                // The document object is created from its CLSID. Any failure here is reported as
+                // The document object is created from its ProgID. Any failure here is reported as
                 // the fax service component not being installed.
                 FaxDocument doc = null;
                 try
                 {
-                    string GUID = "0F3F9F91-C838-415E-A4F3-3E828CA445E0";
-                    Type typeToCreate = System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid(GUID));
-                    doc = (FAXCOMEXLib.FaxDocument)(Activator.CreateInstance(typeToCreate));
+                    doc = (FAXCOMEXLib.FaxDocument)(Microsoft.VisualBasic.Interaction.CreateObject("FaxComEx.FaxDocument"));
                 }
                 catch (Exception ex)
                 {
@@ -68,11 +66,9 @@ namespace ELVAZO.NetworkClient.Fax
                 doc.Sender.LoadDefaultSender();
                 doc.DocumentName = documentName;
 
-                string GUID2 = "CDA8ACB0-8CF5-4F6C-9BA2-5931D40C8CAE";
-                Type typeToCreate2 = System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid(GUID2));
                 // Errors creating the server object are not mapped to the fax-service message;
                 // only the outer handler wraps them.
-                FaxServer server = (FAXCOMEXLib.FaxServer)(Activator.CreateInstance(typeToCreate2));
+                FaxServer server = (FAXCOMEXLib.FaxServer)(Microsoft.VisualBasic.Interaction.CreateObject("FaxComEx.FaxServer"));
 
                 try
                 {
@@ -87,8 +83,11 @@ namespace ELVAZO.NetworkClient.Fax
                 // objects are released before the result is read.
                 object result = doc.ConnectedSubmit(server);
                 server.Disconnect();
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(doc))
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                }
                 // ConnectedSubmit returns one job ID per recipient, and with the single recipient
                 // it is element 0.
                 jobID = ((string[])(result))[0];

@@ -22,7 +22,7 @@ namespace ELVAZO.NetworkClient.Fax
             {
                 // If this fails the path stays empty, and the helper is then started by its bare
                 // file name.
-                ExecutionPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                ExecutionPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             }
             catch
             {

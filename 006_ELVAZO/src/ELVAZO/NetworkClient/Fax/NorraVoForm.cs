@@ -191,7 +191,6 @@ namespace ELVAZO.NetworkClient.Fax
                 norraVo.RecipientName += ", ";
             }
             norraVo.RecipientName += elvazoSettings.RecipientName;
-            norraVo.RecipientNumber = elvazoSettings.RecipientNumber;
 
             // Set fax cover page
             if (elvazoSettings.SendCover == true)

@@ -16,14 +16,14 @@ namespace ELVAZO.NetworkClient.Fax
         public bool ELVAZOConfiguration;
 
         /// <summary>
-        /// Expects at least eight lines separated by Environment.NewLine; fewer throw
+        /// Expects at least eight lines separated by CRLF or LF; fewer throw
         /// IndexOutOfRangeException.
         /// </summary>
         public NorraVoSettings(string settingString)
         {
             FaxServer = "";
             Notes = "";
-            string[] s = settingString.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            string[] s = settingString.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
             RecipientNumber   = s[0];
             BodyFile          = s[1];
             DocumentType      = s[2];

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using ELVAZO.NetworkClient.Fax;
+using ELVAZO.Tests.Programs;
+using Xunit;
+
+namespace ELVAZO.Tests.Fax
+{
+    public class FaxTests
+    {
+        // Two G4 pages, 400x200.
+        static readonly byte[] TwoPageTiff = Convert.FromBase64String("SUkqADAAAAD//////yagaAv/////////5N6g3/////////////////////4AIAIACwAAAQMAAQAAAJABAAABAQMAAQAAAMgAAAACAQMAAQAAAAEAAAADAQMAAQAAAAQAAAAGAQMAAQAAAAAAAAARAQQAAQAAAAgAAAASAQMAAQAAAAEAAAAVAQMAAQAAAAEAAAAWAQMAAQAAAMgAAAAXAQQAAQAAACcAAAAcAQMAAQAAAAEAAADiAAAA/////////////yagaAv/////////5N6g3//////////////+ACACAAsAAAEDAAEAAACQAQAAAQEDAAEAAADIAAAAAgEDAAEAAAABAAAAAwEDAAEAAAAEAAAABgEDAAEAAAAAAAAAEQEEAAEAAAC6AAAAEgEDAAEAAAABAAAAFQEDAAEAAAABAAAAFgEDAAEAAADIAAAAFwEEAAEAAAAnAAAAHAEDAAEAAAABAAAAAAAAAA==");
+
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        [Theory]
+        [InlineData("\n", "*FAXSERVER")]
+        [InlineData("\r\n", "1")]
+        public void ParsesTheSettingsLines(string newLine, string line4)
+        {
+            var text = string.Join(newLine, "0441234567", "/fax/body.tif", "TIF", line4, "Muster AG", "Hans Muster", "Offerte", "localhost");
+            var type = typeof(NorraVoForm).Assembly.GetType("ELVAZO.NetworkClient.Fax.NorraVoSettings");
+            var settings = Activator.CreateInstance(type, text);
+
+            Assert.Equal("0441234567", Field(settings, "RecipientNumber"));
+            Assert.Equal("Offerte", Field(settings, "Subject"));
+            Assert.Equal(line4 == "1", Field(settings, "SendCover"));
+            Assert.Equal(line4 == "*FAXSERVER", Field(settings, "ELVAZOConfiguration"));
+            Assert.Equal(line4 == "1" ? "" : "localhost", Field(settings, "FaxServer"));
+            Assert.Equal(line4 == "1" ? "localhost" : "", Field(settings, "Notes"));
+        }
+
+        [Fact]
+        public void SendsTheFaxAndShowsTheJobUntilCompleted()
+        {
+            var files = new Dictionary<string, byte[]>
+            {
+                { "/fax/settings.txt", Encoding.ASCII.GetBytes("0441234567\r\n/fax/body.tif\r\nTIF\r\n*FAXSERVER\r\nMuster AG\r\nHans Muster\r\nOfferte\r\nlocalhost") },
+                { "/fax/body.tif", TwoPageTiff },
+            };
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var web = new HttpListener();
+            web.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            web.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var context = web.GetContext();
+                        var data = files[context.Request.Url.AbsolutePath];
+                        context.Response.OutputStream.Write(data, 0, data.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    // The listener was stopped.
+                }
+            }) { IsBackground = true }.Start();
+
+            using (var form = new NorraVoForm(new[] { "127.0.0.1:" + port, "/fax/settings.txt" }))
+            {
+                var status = (Label)Field(form, "lblStatus");
+                var seen = "";
+                var until = DateTime.Now.AddSeconds(60);
+                while (!status.Text.StartsWith("Gesendet") && DateTime.Now < until)
+                {
+                    if (!seen.EndsWith(status.Text.Split('\n')[0] + ";"))
+                        seen += status.Text.Split('\n')[0] + ";";
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                web.Stop();
+                Assert.Contains("In Warteschlange;In Verarbeitung;", seen);
+                Assert.StartsWith("Gesendet", status.Text);
+            }
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(3)]
+        public void PrintsEachPageThroughThePipeAndNotesThePrinter(int lpExitCode)
+        {
+            var temp = ProgramRunner.NewFolder();
+            File.WriteAllBytes(Path.Combine(temp, "page.tif"), TwoPageTiff);
+            File.WriteAllText(Path.Combine(temp, "lp"), "#!/bin/sh\necho \"$@\" >> \"" + Path.Combine(temp, "lp.txt") + "\"\nexit " + lpExitCode + "\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(temp, "lp") + "\"").WaitForExit();
+
+            string output;
+            var exitCode = ProgramRunner.Run("Fax.exe", "/PRINT \"" + Path.Combine(temp, "page.tif") + "\" \"Fax 1\"", temp, out output);
+
+            var printed = File.ReadAllLines(Path.Combine(temp, "lp.txt"));
+            var printerFile = Path.Combine(temp, "NorraVoPrinter.txt");
+            if (lpExitCode == 0)
+            {
+                Assert.Equal(0, exitCode);
+                Assert.Equal(2, printed.Length);
+                Assert.All(printed, line => Assert.StartsWith("-d Fax 1 " + temp, line));
+                Assert.Equal("Fax 1", File.ReadAllText(printerFile));
+            }
+            else
+            {
+                Assert.Equal(1, exitCode);
+                Assert.Single(printed);
+                Assert.False(File.Exists(printerFile));
+            }
+        }
+    }
+}
