@@ -28,7 +28,7 @@ namespace ELVAZO.NetworkClient.Resources
 
         private static readonly IElvazoClientLog logger = ElvazoClientLogger.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        private static readonly string PATH_DIASTEMPDIR = Path.Combine(Environment.ExpandEnvironmentVariables("%TEMP%"), C_PATH_DIASTEMPDIR);
+        private static readonly string PATH_DIASTEMPDIR = Path.Combine(Path.GetTempPath(), C_PATH_DIASTEMPDIR);
         private static readonly string PATH_DIASAPPDIR = Path.Combine(Environment.ExpandEnvironmentVariables("%APPDATA%"), C_PATH_DIASAPPDIR);
         private static readonly string PATH_DIASINSTDIR = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
 
@@ -64,24 +64,25 @@ namespace ELVAZO.NetworkClient.Resources
 
                 // in Zukunft wird eine besondere Command Line benutzt
                 SessionData auData = new SessionData();
+                string pgmExtension = commandLine.ToLowerInvariant().IndexOf(".elvazopgm") > 0 ? ".elvazopgm" : ".diaspgm";
 
                 if (commandLine.IndexOf(".elvazo400") > 0)
                 {
-                    int pos = commandLine.IndexOf(".elvazo400") + 8;
+                    int pos = commandLine.IndexOf(".elvazo400") + 10;
                     string x = commandLine.Substring(0, pos).Trim().Replace("\"", "");
                     logger.DebugFormat(".elvazo400 Datei gefunden: {0}", x);
                     string[] erfmit_elvazo400 = File.ReadAllLines(x);
                     logger.DebugFormat(".elvazo400 Program: {0}", erfmit_elvazo400[0]);
                     commandLine = erfmit_elvazo400[0] + commandLine.Substring(pos);
                 }
-                else if (commandLine.ToLowerInvariant().IndexOf(".diaspgm") > 0)
+                else if (commandLine.ToLowerInvariant().IndexOf(pgmExtension) > 0)
                 {
-                    int pos = commandLine.ToLowerInvariant().IndexOf(".diaspgm") + 8;
+                    int pos = commandLine.ToLowerInvariant().IndexOf(pgmExtension) + pgmExtension.Length;
                     if (commandLine.Length > pos && commandLine.Substring(pos, 1) == "\"")
                     {
                         pos = pos + 1;
                     }
-                    string x = commandLine.Substring(0, commandLine.ToLowerInvariant().IndexOf(".diaspgm") + 8).Trim().Replace("\"", "");
+                    string x = commandLine.Substring(0, commandLine.ToLowerInvariant().IndexOf(pgmExtension) + pgmExtension.Length).Trim().Replace("\"", "");
                     logger.DebugFormat(".elvazoPgm Datei gefunden: {0}", x);
                     string[] erfmit_elvazo400 = File.ReadAllLines(x);
                     logger.DebugFormat(".elvazoPgm Program: {0}", erfmit_elvazo400[0]);
@@ -564,7 +565,7 @@ namespace ELVAZO.NetworkClient.Resources
         {
             return sourceString
                 .Replace("%HOSTNAME%", sessionData.ConfigClient.ServerAddress)
-                .Replace("%DIASTEMP%", GetSessionTempDir(sessionData) + "\\")
+                .Replace("%DIASTEMP%", GetSessionTempDir(sessionData) + Path.DirectorySeparatorChar)
                 .Replace("%TEMP%", Path.GetTempPath())
                 .ToString();
         }
@@ -677,6 +678,12 @@ namespace ELVAZO.NetworkClient.Resources
                 {
                     try
                     {
+                        if (Environment.OSVersion.Platform == PlatformID.Unix && psi.Verb == "open" && string.IsNullOrEmpty(psi.Arguments))
+                        {
+                            // on Linux xdg-open is the association (Mono's shell execute does not hand a file to it)
+                            psi.Arguments = "\"" + psi.FileName + "\"";
+                            psi.FileName = "xdg-open";
+                        }
                         Process.Start(psi);
                     }
                     catch (Win32Exception exc)
@@ -1104,7 +1111,7 @@ namespace ELVAZO.NetworkClient.Resources
                             resource.Origin = GetWebUrl(sessionData, resource);
                         }
                         resource.LoadInfo();
-                        resource.Status = AsyncResourceStatus.Waiting;
+                        resource.Status = AsyncResourceStatus.Scheduled;
                         lock (lLoadingResources)
                         {
                             lLoadingResources.Enqueue(resource);
@@ -1216,7 +1223,7 @@ namespace ELVAZO.NetworkClient.Resources
                     if (exc is WebException && (exc as WebException).Response is HttpWebResponse &&
                         ((exc as WebException).Response as HttpWebResponse).StatusCode == HttpStatusCode.NotModified)
                     {
-                        resource.Status = AsyncResourceStatus.CachedUpToDate;
+                        resource.Status = AsyncResourceStatus.NotModified;
                     }
                     else
                     {

@@ -119,20 +119,28 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
         {
             using (var regKeyConfig = Registry.CurrentUser.OpenSubKey(REG_BASEKEY, false))
             {
-                // Any failure, including a missing *TEMP key, returns null. ReadConfigurationList
-                // then skips that configuration.
+                // Any failure, including a missing configuration key, returns null.
+                // ReadConfigurationList then skips that configuration.
                 try
                 {
                     var configClient = new ConfigClient();
+                    // The values WriteOSPConfig writes under the configuration's own key.
+                    using (var regKeyConfigInstance = regKeyConfig.OpenSubKey(name, false))
+                    {
+                        configClient.Name = name;
+                        configClient.ServerAddress = Convert.ToString(regKeyConfigInstance.GetValue("IP"));
+                        configClient.Library = Convert.ToString(regKeyConfigInstance.GetValue("Library"));
+                        configClient.UseSsl = Convert.ToBoolean(regKeyConfigInstance.GetValue("UseSSL", false));
+                    }
                     using (var regKeyStruct = regKeyConfig.OpenSubKey(REG_CLIENT_TEMP, false))
                     {
                         // A user remembered for this configuration takes precedence over the
-                        // global last user.
-                        configClient.LastUserId = Convert.ToString(regKeyStruct.GetValue("LastUserID_" + name, null));
+                        // global last user. Without a *TEMP key no user is remembered.
+                        configClient.LastUserId = Convert.ToString(regKeyStruct?.GetValue("LastUserID_" + name, null));
                         if (string.IsNullOrEmpty(configClient.LastUserId))
                         {
                             // Fallback to last used user.
-                            configClient.LastUserId = Convert.ToString(regKeyStruct.GetValue("LastUserID", null));
+                            configClient.LastUserId = Convert.ToString(regKeyStruct?.GetValue("LastUserID", null));
                         }
                     }
 
@@ -329,10 +337,10 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                         if (string.IsNullOrEmpty(presentationConfig.FullscreenDevice))
                         {
                             // Not full screen device
-                            regKeyWinMod.SetValue("PosX", -1, RegistryValueKind.String);
-                            regKeyWinMod.SetValue("PosY", -1, RegistryValueKind.String);
-                            regKeyWinMod.SetValue("SizX", -1, RegistryValueKind.String);
-                            regKeyWinMod.SetValue("SizY", -1, RegistryValueKind.String);
+                            regKeyWinMod.SetValue("PosX", "-1", RegistryValueKind.String);
+                            regKeyWinMod.SetValue("PosY", "-1", RegistryValueKind.String);
+                            regKeyWinMod.SetValue("SizX", "-1", RegistryValueKind.String);
+                            regKeyWinMod.SetValue("SizY", "-1", RegistryValueKind.String);
                         }
                         else
                         {
@@ -341,10 +349,10 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                             var windowScreen = Screen.AllScreens.FirstOrDefault(x => x.DeviceName == presentationConfig.FullscreenDevice);
                             if (windowScreen != null)
                             {
-                                regKeyWinMod.SetValue("PosX", PixelsToTwipsY(windowScreen.WorkingArea.X), RegistryValueKind.String);
-                                regKeyWinMod.SetValue("PosY", PixelsToTwipsY(windowScreen.WorkingArea.Y), RegistryValueKind.String);
-                                regKeyWinMod.SetValue("SizX", PixelsToTwipsY(windowScreen.WorkingArea.Width), RegistryValueKind.String);
-                                regKeyWinMod.SetValue("SizY", PixelsToTwipsY(windowScreen.WorkingArea.Height), RegistryValueKind.String);
+                                regKeyWinMod.SetValue("PosX", PixelsToTwipsY(windowScreen.WorkingArea.X).ToString(), RegistryValueKind.String);
+                                regKeyWinMod.SetValue("PosY", PixelsToTwipsY(windowScreen.WorkingArea.Y).ToString(), RegistryValueKind.String);
+                                regKeyWinMod.SetValue("SizX", PixelsToTwipsY(windowScreen.WorkingArea.Width).ToString(), RegistryValueKind.String);
+                                regKeyWinMod.SetValue("SizY", PixelsToTwipsY(windowScreen.WorkingArea.Height).ToString(), RegistryValueKind.String);
                             }
                         }
                     }
@@ -442,7 +450,7 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
 
                                             // Every value below uses the same program/mask name,
                                             // so reading looks them up by that name.
-                                            regKeyCTS.SetValue(name, maskPresentationConfig.ContainerSize, RegistryValueKind.String);
+                                            regKeyCTS.SetValue(name, maskPresentationConfig.ContainerSize.ToString(), RegistryValueKind.String);
 
                                             if (maskPresentationConfig.ColumnOrders != null && maskPresentationConfig.ColumnOrders.Length > 0)
                                             {
@@ -478,7 +486,7 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                                             regKeyGROUPOPEN.SetValue(name, maskPresentationConfig.ExpandRecords ? "1" : "0", RegistryValueKind.String);
 
                                             // The refresh interval is stored as text.
-                                            regKeyInternvalRefresh.SetValue(name, maskPresentationConfig.RefreshTimer, RegistryValueKind.String);
+                                            regKeyInternvalRefresh.SetValue(name, maskPresentationConfig.RefreshTimer.ToString(), RegistryValueKind.String);
 
 
                                             // The field positions 0 to 8 must match the indices
@@ -676,8 +684,8 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                             // and "Falsch". Anything other than "Wahr" reads as false.
                             presentationConfig.AutoHide = (string)regKeyMenuTree.GetValue("AutoHide", "Falsch") == "Wahr";
                             // IconSize is stored as text. Convert.ToInt16 parses it before it is
-                            // cast to the enum. When the value is missing, IconBig is used.
-                            presentationConfig.DisplayMode = (MenuDisplayMode)Convert.ToInt16(regKeyMenuTree.GetValue("IconSize", (short)MenuDisplayMode.IconBig), System.Globalization.NumberFormatInfo.InvariantInfo);
+                            // cast to the enum. When the value is missing, Big is used.
+                            presentationConfig.DisplayMode = (MenuDisplayMode)Convert.ToInt16(regKeyMenuTree.GetValue("IconSize", (short)MenuDisplayMode.Big), System.Globalization.NumberFormatInfo.InvariantInfo);
                             presentationConfig.OpenGroups = (string)regKeyMenuTree.GetValue("OpenGroups", "0") == "1";
                             // The .NET client has its own value name for this option, separate
                             // from the older client's values.
@@ -706,13 +714,13 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                     // against.
                     regKeyMenuTree.SetValue("AutoHide", menuMaskPresentationConfig.AutoHide ? "Wahr" : "Falsch", RegistryValueKind.String);
                     // Written as text, the same way the older client stores it.
-                    regKeyMenuTree.SetValue("IconSize", (short)menuMaskPresentationConfig.DisplayMode, RegistryValueKind.String);
+                    regKeyMenuTree.SetValue("IconSize", ((short)menuMaskPresentationConfig.DisplayMode).ToString(), RegistryValueKind.String);
                     regKeyMenuTree.SetValue("OpenGroups", menuMaskPresentationConfig.OpenGroups ? "1" : "0", RegistryValueKind.String);
                     regKeyMenuTree.SetValue("MinimizeToSystrayNET", menuMaskPresentationConfig.MinimizeToSystray ? "1" : "0", RegistryValueKind.String);
-                    regKeyMenuTree.SetValue("PosX", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowPosition.X), System.Globalization.NumberFormatInfo.InvariantInfo), RegistryValueKind.String);
-                    regKeyMenuTree.SetValue("PosY", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowPosition.Y), System.Globalization.NumberFormatInfo.InvariantInfo), RegistryValueKind.String);
-                    regKeyMenuTree.SetValue("SizeX", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowSize.Width), System.Globalization.NumberFormatInfo.InvariantInfo), RegistryValueKind.String);
-                    regKeyMenuTree.SetValue("SizeY", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowSize.Height), System.Globalization.NumberFormatInfo.InvariantInfo), RegistryValueKind.String);
+                    regKeyMenuTree.SetValue("PosX", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowPosition.X), System.Globalization.NumberFormatInfo.InvariantInfo).ToString(), RegistryValueKind.String);
+                    regKeyMenuTree.SetValue("PosY", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowPosition.Y), System.Globalization.NumberFormatInfo.InvariantInfo).ToString(), RegistryValueKind.String);
+                    regKeyMenuTree.SetValue("SizeX", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowSize.Width), System.Globalization.NumberFormatInfo.InvariantInfo).ToString(), RegistryValueKind.String);
+                    regKeyMenuTree.SetValue("SizeY", Convert.ToInt32(PixelsToTwipsX(menuMaskPresentationConfig.WindowSize.Height), System.Globalization.NumberFormatInfo.InvariantInfo).ToString(), RegistryValueKind.String);
                 }
             }
         }

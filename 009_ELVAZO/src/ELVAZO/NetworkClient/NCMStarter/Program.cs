@@ -78,15 +78,18 @@ namespace ELVAZO.NetworkClient.NCMStarter
                 ncm.FieldData.Add(programPath, dateiname);
 
                 // The name is fixed, so each run overwrites the previous temporary file.
-                var tempFile = Path.GetTempPath() + "\\TempNCM.ncm";
+                var tempFile = Path.Combine(Path.GetTempPath(), "TempNCM.ncm");
                 MaskFileProvider.WriteNcm(ncm, tempFile);
 
-                // UseShellExecute opens the .ncm file through its file association. The launcher
-                // does not wait for that application.
+                // UseShellExecute opens the .ncm file through its file association; on Linux
+                // xdg-open is that association (Mono's shell execute does not hand a file to it).
+                // The launcher does not wait for that application.
                 var process = new Process();
+                var onUnix = Environment.OSVersion.Platform == PlatformID.Unix;
                 process.StartInfo = new ProcessStartInfo
                 {
-                    FileName = tempFile,
+                    FileName = onUnix ? "xdg-open" : tempFile,
+                    Arguments = onUnix ? "\"" + tempFile + "\"" : "",
                     UseShellExecute = true,
                     RedirectStandardOutput = false,
                     CreateNoWindow = true
@@ -109,8 +112,7 @@ namespace ELVAZO.NetworkClient.NCMStarter
         private static string GetFileMetaData(string @file, MetaDataType metaType)
         {
             // Collecting File Metadata
-            var shell = (Shell32.Shell) Activator.CreateInstance(Marshal.GetTypeFromCLSID(
-                new Guid("13709620-C279-11CE-A49E-444553540000")));
+            var shell = (Shell32.Shell) Microsoft.VisualBasic.Interaction.CreateObject("Shell.Application");
 
             // Needed Metedata 
             Shell32.Folder Folr = shell.NameSpace(Path.GetDirectoryName(@file));
