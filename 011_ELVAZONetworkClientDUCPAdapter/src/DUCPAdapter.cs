@@ -13,7 +13,6 @@ using ELVAZO.NetworkClient.Exceptions;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Reflection;
-using ELVAZO.Resources;
 
 namespace ELVAZO.NetworkClient.DUCPAdapter
 {
@@ -123,7 +122,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         sessionData.SessSSLProtocol = sslNetworkStream.SslProtocol.ToString();
                     }
                     networkStream = tcpSocket.GetStream();
-                    streamWriter = new StreamWriter(networkStream, Encoding.Default);
+                    streamWriter = new StreamWriter(networkStream, Encoding.GetEncoding(1252));
                     streamWriter.NewLine = "\r";
 
                     //WatchDog-Thread starten
@@ -154,7 +153,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 //ERST senden (bei der Verschlüsselungsart vom 2004), danach lesen
                 if (sessionData.ConfigClient.UseSsl)
                 {
-                    Byte[] sendBytes = Encoding.Default.GetBytes(ProtocolParser.ComposeLogin(sessionData) + "\r");
+                    Byte[] sendBytes = Encoding.GetEncoding(1252).GetBytes(ProtocolParser.ComposeLogin(sessionData) + "\r");
                     sslNetworkStream.Write(sendBytes, 0, sendBytes.Length);
                     sslNetworkStream.Flush();
 
@@ -197,7 +196,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 } while (!eoLine);
                 logger.Key("TIME RECEIVED_LOGIN");
 
-                String loginAnswer = Encoding.Default.GetString(ms.GetBuffer(), 0, (int)ms.Length);
+                String loginAnswer = Encoding.GetEncoding(1252).GetString(ms.GetBuffer(), 0, (int)ms.Length);
                 ms = new MemoryStream(2048);
 
                 logger.DebugFormat("{0} Eine Rückmeldung wurde empfangen, die Antwortdaten werden geparst...", sessionData.LoginProgram);
@@ -250,7 +249,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         if (estimatedSize == -1 && bRead == 13)
                         {
                             //Die Länge des Streams wurde ermittelt.
-                            estimatedSize = Convert.ToInt64(Encoding.Default.GetString(ms.GetBuffer(), 0, (int)ms.Length));
+                            estimatedSize = Convert.ToInt64(Encoding.GetEncoding(1252).GetString(ms.GetBuffer(), 0, (int)ms.Length));
                             ms = new MemoryStream(2048);
 
                             logger.DebugFormat("{0} Die Länge des Streams wurde ermittelt {1} Bytes.", sessionData.LoginProgram, estimatedSize);
@@ -328,7 +327,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         }
                         if (bRead == 13)
                         {
-                            String simpleLine = Encoding.Default.GetString(ms.GetBuffer(), 0, (int)ms.Length);
+                            String simpleLine = Encoding.GetEncoding(1252).GetString(ms.GetBuffer(), 0, (int)ms.Length);
                             if (answerMode == AnswerMode.SimpleLine)
                             {
                                 logger.Key("TIME RECEIVED");
@@ -377,14 +376,14 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             if (sessionData.SessSSLUsed)
                             {
                                 //Encryption
-                                srcSrcArray = Encoding.Default.GetBytes(answerLine);
+                                srcSrcArray = Encoding.GetEncoding(1252).GetBytes(answerLine);
 
                                 lastLine = new byte[srcSrcArray.Length];
                                 for (int i = 0; i < srcSrcArray.Length; i++)
                                 {
                                     lastLine[i] = (byte)SymmetricEncrypt(sessionData, srcSrcArray[i]);
                                 }
-                                encryptedAnswer = Encoding.Default.GetString(lastLine);
+                                encryptedAnswer = Encoding.GetEncoding(1252).GetString(lastLine);
                             }
                             else
                             {
@@ -439,8 +438,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 //Dem Anwender ein Messagebox anzeigen.
                 sessionData.Message = new ScreenMessage();
                 sessionData.Message.Text = "Die Verbindung zum Server wurde unterbrochen. Der Client wird beendet.";
-                sessionData.Message.MessageType = Model.Enums.MessageType.INFO;
-                sessionData.Message.Buttons = Model.Enums.MessageButtons.NONE;
+                sessionData.Message.MessageType = Model.Enums.MessageType.Information;
+                sessionData.Message.Buttons = Model.Enums.MessageButtons.None;
                 RequestScreenEvent(this, new RequestScreenEventArgs(sessionData));
                 return;
             }
@@ -454,8 +453,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     //Dem Anwender ein Messagebox anzeigen.
                     sessionData.Message = new ScreenMessage();
                     sessionData.Message.Text = "Der Überwachungsjob hat festgestellt, dass die Verbindung zum Server unterbrochen wurde. Der Client wird beendet.";
-                    sessionData.Message.MessageType = Model.Enums.MessageType.INFO;
-                    sessionData.Message.Buttons = Model.Enums.MessageButtons.NONE;
+                    sessionData.Message.MessageType = Model.Enums.MessageType.Information;
+                    sessionData.Message.Buttons = Model.Enums.MessageButtons.None;
                     RequestScreenEvent(this, new RequestScreenEventArgs(sessionData));
                     return;
                 }
@@ -552,7 +551,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         }
                     }
                     var mesg = new Model.Actions.MessageAction();
-                    mesg.Answer = Model.Enums.MessageAnswer.NO;
+                    mesg.Answer = Model.Enums.MessageAnswer.No;
                     serverAnswers.AddRange(ComposeScreenAnswer(sessionData, mesg));
                 }
                 if ((serverAction is RequestScreenServerAction) || (serverAction is ConfigLoadedServerAction))
@@ -652,7 +651,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
             {
                 var msg = serverAction as CharSetReceivedServerAction;
                 Boolean[] validChars = new Boolean[256];
-                Byte[] srcArray = Encoding.Default.GetBytes(msg.ServerCharSet);
+                Byte[] srcArray = Encoding.GetEncoding(1252).GetBytes(msg.ServerCharSet);
                 for (short i = 0; i < 256; i++)
                 {
                     if ((i > 31) && (srcArray[i - 32] == i))
@@ -790,7 +789,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
             logger.Debug("Die letzte Server-Aktion wurde angerufen.");
             return lastServerAction;
         }
-        private List<ServerAnswer> ComposeScreenAnswer(SessionData sessionData, ScreenAction screenAction)
+        private List<ServerAnswer> ComposeScreenAnswer(SessionData sessionData, Model.Actions.ScreenAction screenAction)
         {
             logger.DebugFormat("Die Antwortdaten werden für folgende Aktion zusammengestellt: {0}", screenAction);
             List<ServerAnswer> serverAnswers = new List<ServerAnswer>();
@@ -810,8 +809,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         logger.DebugFormat("Dieses Fenster darf nicht geschlossen werden. Das CanClose-Flag wurde entfernt.");
                         sessionData.Message = new ScreenMessage();
                         sessionData.Message.Text = "Dieses Fenster kann nicht geschlossen werden. Bitte setzen Sie die Verarbeitung mit EINGABE oder einer anderen Funktion fort.";
-                        sessionData.Message.MessageType = Model.Enums.MessageType.ERROR;
-                        sessionData.Message.Buttons = Model.Enums.MessageButtons.NONE;
+                        sessionData.Message.MessageType = Model.Enums.MessageType.Error;
+                        sessionData.Message.Buttons = Model.Enums.MessageButtons.None;
                         RequestScreenEventArgs screenRequest = new RequestScreenEventArgs(sessionData);
                         RequestScreenEvent(this, screenRequest);
                         sessionData.Message = null;
@@ -835,10 +834,10 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 serverAnswers.AddRange(ProtocolParser.ComposeFields(sessionData));
                 switch (((Model.Actions.ContainerAction)screenAction).ActionType)
                 {
-                    case Model.Enums.ContainerActionType.ZURUECK:
+                    case Model.Enums.ContainerActionType.Previous:
                         serverAnswers.Add(new ServerAnswer(new String[] { "FKT", "PREV" }));
                         break;
-                    case Model.Enums.ContainerActionType.WEITER:
+                    case Model.Enums.ContainerActionType.Next:
                         serverAnswers.Add(new ServerAnswer(new String[] { "FKT", "NEXT" }));
                         break;
                 }
@@ -903,13 +902,13 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 Model.Actions.MessageAction messageAction = screenAction as Model.Actions.MessageAction;
                 switch (messageAction.Answer)
                 {
-                    case Model.Enums.MessageAnswer.NO:
+                    case Model.Enums.MessageAnswer.No:
                         serverAnswers.Add(new ServerAnswer(new String[] { "NO" }));
                         break;
-                    case Model.Enums.MessageAnswer.YES:
+                    case Model.Enums.MessageAnswer.Yes:
                         serverAnswers.Add(new ServerAnswer(new String[] { "YES" }));
                         break;
-                    case Model.Enums.MessageAnswer.OK:
+                    case Model.Enums.MessageAnswer.Ok:
                         serverAnswers.Add(new ServerAnswer(new String[] { "OK" }));
                         break;
                     default:
@@ -947,8 +946,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                                            "Bildgrösse: " + originalSize + Environment.NewLine + 
                                            "Anzeigegrösse: " + displaySize + Environment.NewLine +  
                                            "Skalierung: "+ skalierung;
-                sessionData.Message.Buttons = Model.Enums.MessageButtons.NONE;
-                sessionData.Message.MessageType = Model.Enums.MessageType.NONE;
+                sessionData.Message.Buttons = Model.Enums.MessageButtons.None;
+                sessionData.Message.MessageType = Model.Enums.MessageType.None;
                 String hostHttpProg = sessionData.HttpProtokoll + sessionData.ConfigClient.ServerAddress + "/welcome.html?PgmHelp?" + ss.ProgramName;
                 String hostHttpMask = hostHttpProg + "%23" + ss.MaskName;
                 sessionData.Message.Link = "<a href=\"" + hostHttpMask + "\">Hilfe zu dieser Eingabemaske</a>" + Environment.NewLine +
@@ -979,8 +978,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 sessionData.Message.Text = "Maximale Anzahl Zeilen: " + canvasHelpAction.ScreenCanvas.Rows + Environment.NewLine +
                                            "Maximale Anzahl Spalten: " + canvasHelpAction.ScreenCanvas.Columns + Environment.NewLine +
                                            "Anzahl Elemente: " + canvasHelpAction.ScreenCanvas.Fields.Where(x => !x.Deleted).Count();
-                sessionData.Message.Buttons = Model.Enums.MessageButtons.NONE;
-                sessionData.Message.MessageType = Model.Enums.MessageType.NONE;
+                sessionData.Message.Buttons = Model.Enums.MessageButtons.None;
+                sessionData.Message.MessageType = Model.Enums.MessageType.None;
                 String hostHttpProg = sessionData.HttpProtokoll + sessionData.ConfigClient.ServerAddress + "/welcome.html?PgmHelp?" + ss.ProgramName;
                 String hostHttpMask = hostHttpProg + "%23" + ss.MaskName;
                 sessionData.Message.Link = "<a href=\"" + hostHttpMask + "\">Hilfe zu dieser Eingabemaske</a>" + Environment.NewLine +
@@ -1022,8 +1021,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
             sessionData.Message.Title = "Hilfe für Feld " + screenField.Name.ToString();
             sessionData.Message.HeadingLine = screenField.Description;
             sessionData.Message.Text = toDisplay;
-            sessionData.Message.Buttons = Model.Enums.MessageButtons.NONE;
-            sessionData.Message.MessageType = Model.Enums.MessageType.NONE;
+            sessionData.Message.Buttons = Model.Enums.MessageButtons.None;
+            sessionData.Message.MessageType = Model.Enums.MessageType.None;
             String hostHttpProg = sessionData.HttpProtokoll + sessionData.ConfigClient.ServerAddress + "/welcome.html?PgmHelp?" + ss.ProgramName;
             String hostHttpMask = hostHttpProg + "%23" + ss.MaskName;
             sessionData.Message.Link = "<a href=\"" + hostHttpMask + "\">Hilfe zu dieser Eingabemaske</a>"+Environment.NewLine+
@@ -1115,7 +1114,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 sessionData.SymetricSendKeyPos = 1;
                 sessionData.SymetricSendLastChar = 32;
             }
-            Byte[] z = System.Text.Encoding.Default.GetBytes(sessionData.SymetricKey);
+            Byte[] z = System.Text.Encoding.GetEncoding(1252).GetBytes(sessionData.SymetricKey);
             osprz = data ^ z[sessionData.SymetricSendKeyPos - 1] ^ sessionData.SymetricSendLastChar ^ sessionData.SymetricSendKeyPos;
             sessionData.SymetricSendLastChar = (Byte)data;
             sessionData.SymetricSendKeyPos++;
@@ -1133,7 +1132,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 sessionData.SymetricReceiveKeyPos = 1;
                 sessionData.SymetricReceiveLastChar = 32;
             }
-            Byte[] z = System.Text.Encoding.Default.GetBytes(sessionData.SymetricKey);
+            Byte[] z = System.Text.Encoding.GetEncoding(1252).GetBytes(sessionData.SymetricKey);
             klarz = data ^ z[sessionData.SymetricReceiveKeyPos - 1] ^ sessionData.SymetricReceiveLastChar ^ sessionData.SymetricReceiveKeyPos;
             sessionData.SymetricReceiveLastChar = (Byte)klarz;
             sessionData.SymetricReceiveKeyPos++;

@@ -93,13 +93,13 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 // the choice affects every later resource lookup.
                 if (sessionData.SessionVersionElvazo >= 5)
                 {
-                    EmbeddedResourceLoader.Style = VisualStyle.Modern;
-                    sessionData.DefaultStyle = VisualStyle.Modern;
+                    EmbeddedResourceLoader.Style = VisualStyle.V400;
+                    sessionData.DefaultStyle = VisualStyle.V400;
                 }
                 else
                 {
-                    EmbeddedResourceLoader.Style = VisualStyle.File;
-                    sessionData.DefaultStyle = VisualStyle.File;
+                    EmbeddedResourceLoader.Style = VisualStyle.Default;
+                    sessionData.DefaultStyle = VisualStyle.Default;
                 }
 
                 // A non-empty token replaces the password. The password is set to a fixed marker,
@@ -485,10 +485,10 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     switch (wkarray[9])
                     {
                         case "A":
-                            protocolParserData.CurrentMatrix.DataType = DataType.Alphabetical;
+                            protocolParserData.CurrentMatrix.DataType = DataType.Alpha;
                             break;
                         case "N":
-                            protocolParserData.CurrentMatrix.DataType = DataType.Numerical;
+                            protocolParserData.CurrentMatrix.DataType = DataType.Numeric;
                             break;
                         default:
                             throw new RemoteProcessException(string.Format("Nicht unterstützter Datentyp '{0}'", wkarray[9]));
@@ -606,7 +606,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         // column 20 with width 5 becomes 16. ComposeCanvasFields adds width - 1
                         // back, so 16 becomes 20 again. Column 3 with width 5 is clamped to 1 and
                         // is sent back as 5.
-                        if (scf.Alignment == ScreenCanvasFieldAlignment.Right || scf.Alignment == ScreenCanvasFieldAlignment.Center)
+                        if (scf.Alignment == ScreenCanvasFieldAlignment.Rechts || scf.Alignment == ScreenCanvasFieldAlignment.Center)
                         {
                             scf.Column = Math.Max(scf.Column - (scf.Width - 1), 1);
                         }
@@ -769,10 +769,10 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     switch (wkarray[4])
                     {
                         case "A":
-                            sf1.DataType = DataType.Alphabetical;
+                            sf1.DataType = DataType.Alpha;
                             break;
                         case "N":
-                            sf1.DataType = DataType.Numerical;
+                            sf1.DataType = DataType.Numeric;
                             break;
                         // Date fields always get a calendar search function.
                         case "D":
@@ -847,24 +847,24 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     switch (wkarray[12])
                     {
                         case "B":
-                            sf1.DisplayMode = FieldDisplayMode.Active;
+                            sf1.DisplayMode = FieldDisplayMode.Editable;
                             sf1.UploadFieldIfChanged = true;
                             break;
                         case "P":
-                            sf1.DisplayMode = FieldDisplayMode.Passive;
+                            sf1.DisplayMode = FieldDisplayMode.Protected;
                             break;
                         // "R" fields are passive and hidden, "N" fields are passive and invisible.
                         // Both flags are set here and read elsewhere.
                         case "R":
-                            sf1.DisplayMode = FieldDisplayMode.Passive;
+                            sf1.DisplayMode = FieldDisplayMode.Protected;
                             sf1.Hidden = true;
                             break;
                         case "N":
-                            sf1.DisplayMode = FieldDisplayMode.Passive;
+                            sf1.DisplayMode = FieldDisplayMode.Protected;
                             sf1.Invisible = true;
                             break;
                         case "O":
-                            sf1.DisplayMode = FieldDisplayMode.Output;
+                            sf1.DisplayMode = FieldDisplayMode.DisplayOnly;
                             break;
                         default:
                             throw new RemoteProcessException($"Unbekannter Feldtyp '{wkarray[12]}'");
@@ -893,7 +893,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             break;
                         case 1:
                             sf1.FontType = FieldFontType.Normal;
-                            sf1.FontSize = FieldFontSize.Large;
+                            sf1.FontSize = FieldFontSize.Big;
                             break;
                         case 2:
                             sf1.FontType = FieldFontType.Normal;
@@ -901,7 +901,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             break;
                         case 3:
                             sf1.FontType = FieldFontType.Fixed;
-                            sf1.FontSize = FieldFontSize.Large;
+                            sf1.FontSize = FieldFontSize.Big;
                             break;
                     }
 
@@ -944,12 +944,12 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // Fields placed absolutely beside their title always show it. Relative and
                     // absolute-under placements may show a title, but only when the description is
                     // not empty.
-                    if (sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.AbsoluteBeside)
+                    if (sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.Normal)
                     {
                         sf1.CouldDisplayTitle = true;
                         sf1.DisplayTitle = true;
                     }
-                    else if (sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.RelativeInitiallyBeside || sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.RelativeBeside || sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.AbsoluteUnder)
+                    else if (sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.RechtsMitAbstand || sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.RechtsOhneAbstand || sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.WindowSized)
                     {
                         sf1.CouldDisplayTitle = true;
                         if (sf1.Description.Length > 0)
@@ -1003,7 +1003,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // Absolutely positioned fields are placed by the element stack. Relatively
                     // positioned fields go under the parent of their reference field, which must
                     // already have been parsed.
-                    if (sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.AbsoluteBeside || sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.AbsoluteUnder)
+                    if (sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.Normal || sf1.Position.FieldAttachmentBehaviour == FieldAttachmentBehaviour.WindowSized)
                     {
                         AddTreeElement(protocolParserData, sf1, true);
                     }
@@ -1057,10 +1057,10 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     switch (wkarray[2].TrimEnd())
                     {
                         case "B":
-                            smc.DisplayMode = FieldDisplayMode.Active;
+                            smc.DisplayMode = FieldDisplayMode.Editable;
                             break;
                         case "P":
-                            smc.DisplayMode = FieldDisplayMode.Passive;
+                            smc.DisplayMode = FieldDisplayMode.Protected;
                             break;
                         default:
                             throw new RemoteProcessException($"Nicht unterstützter Feldtyp '{wkarray[2]}'");
@@ -1165,10 +1165,10 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     switch (wkarray[3])
                     {
                         case "1":
-                            sch.ChartType = ChartType.Horizontal;
+                            sch.ChartType = ChartType.Pie;
                             break;
                         case "2":
-                            sch.ChartType = ChartType.Vertical;
+                            sch.ChartType = ChartType.Bars;
                             break;
                     }
 
@@ -1344,11 +1344,11 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         {
                             case "R":
                                 sc2.Alignment = ScreenColumnAlignment.Right;
-                                sc2.DataType = DataType.Numerical;
+                                sc2.DataType = DataType.Numeric;
                                 break;
                             case "L":
                                 sc2.Alignment = ScreenColumnAlignment.Left;
-                                sc2.DataType = DataType.Alphabetical;
+                                sc2.DataType = DataType.Alpha;
                                 break;
                             case "D":
                                 sc2.Alignment = ScreenColumnAlignment.Left;
@@ -1356,11 +1356,11 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                                 break;
                             case "P":
                                 sc2.Alignment = ScreenColumnAlignment.Left;
-                                sc2.DataType = DataType.Photo;
+                                sc2.DataType = DataType.Picture;
                                 break;
                             default:
                                 sc2.Alignment = ScreenColumnAlignment.Center;
-                                sc2.DataType = DataType.Alphabetical;
+                                sc2.DataType = DataType.Alpha;
                                 break;
                         }
 
@@ -1539,7 +1539,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // flag is set, and the message box is not shown.
                     if (sessionData.LoginProgram == "PGZAGNMENU" && wkarray[2] == "E" && wkarray[1].Contains("PGZAGNMENU"))
                     {
-                        sessionData.ServerFeatures = sessionData.ServerFeatures | ServerFeature.MenuProgrammFallback;
+                        sessionData.ServerFeatures = sessionData.ServerFeatures | ServerFeature.NoMenuProgram;
                         return new MenuProgramNotSupportedServerAction();
                     }
 
@@ -1549,7 +1549,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     switch (wkarray[2])
                     {
                         case "I":
-                            sessionData.Message.MessageType = MessageType.Info;
+                            sessionData.Message.MessageType = MessageType.Information;
                             break;
                         case "E":
                             sessionData.Message.MessageType = MessageType.Error;
@@ -1558,7 +1558,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             sessionData.Message.MessageType = MessageType.Warning;
                             break;
                         case "Q":
-                            sessionData.Message.MessageType = MessageType.YesNoQuestion;
+                            sessionData.Message.MessageType = MessageType.Question;
                             break;
                     }
 
@@ -1566,19 +1566,19 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     switch (wkarray[3])
                     {
                         case "OK":
-                            sessionData.Message.Buttons = MessageButtons.OK;
+                            sessionData.Message.Buttons = MessageButtons.Ok;
                             break;
                         case "YN":
                             sessionData.Message.Buttons = MessageButtons.YesNo;
                             break;
                         case "OC":
-                            sessionData.Message.Buttons = MessageButtons.OKCancel;
+                            sessionData.Message.Buttons = MessageButtons.OkCancel;
                             break;
                         case "NY":
                             sessionData.Message.Buttons = MessageButtons.NoYes;
                             break;
                         case "CO":
-                            sessionData.Message.Buttons = MessageButtons.CancelOK;
+                            sessionData.Message.Buttons = MessageButtons.CancelOk;
                             break;
                         case "YC":
                             sessionData.Message.Buttons = MessageButtons.YesCancel;
@@ -1774,12 +1774,12 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // is 8 characters and "&MSEXCELTOXML" 13.
                     if (wkarray[1].EndsWith("&CONVERT"))
                     {
-                        binaryFileRequestAction.Convert = ImportConvertMode.MSWord;
+                        binaryFileRequestAction.Convert = ImportConvertMode.PlusLayout;
                         binaryFileRequestAction.FileName = wkarray[1].Substring(0, wkarray[1].Length - 8);
                     }
                     else if (wkarray[1].EndsWith("&MSEXCELTOXML"))
                     {
-                        binaryFileRequestAction.Convert = ImportConvertMode.MSExcel;
+                        binaryFileRequestAction.Convert = ImportConvertMode.MsExcelToXml;
                         binaryFileRequestAction.FileName = wkarray[1].Substring(0, wkarray[1].Length - 13);
                     }
                     else
@@ -2147,7 +2147,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
             {
                 foreach (var smc in sm.Cells)
                 {
-                    if (smc.DisplayMode == FieldDisplayMode.Active)
+                    if (smc.DisplayMode == FieldDisplayMode.Editable)
                     {
                         wkresult.Add(new ServerAnswer("DTA", smc.Name, smc.Data));
                         smc.Modified = false;
@@ -2178,7 +2178,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
             int col = scf.Column;
             // Right and centre alignment send the right-hand column again. For example, a stored
             // column of 16 with width 5 is sent as 20.
-            if (scf.Alignment == ScreenCanvasFieldAlignment.Right || scf.Alignment == ScreenCanvasFieldAlignment.Center)
+            if (scf.Alignment == ScreenCanvasFieldAlignment.Rechts || scf.Alignment == ScreenCanvasFieldAlignment.Center)
             {
                 col += scf.Width - 1;
             }
@@ -2279,7 +2279,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
             {
                 case "B": return ScreenCellEffect.Bold;
                 case "I": return ScreenCellEffect.Italic;
-                case "S": return ScreenCellEffect.Strikethrough;
+                case "S": return ScreenCellEffect.StrikeThru;
                 default: return ScreenCellEffect.None;
             }
         }
@@ -2546,18 +2546,18 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
         {
             Position position = new Position(pos);
 
-            if (position.FieldAttachmentBehaviour != FieldAttachmentBehaviour.AbsoluteBeside && position.FieldAttachmentBehaviour != FieldAttachmentBehaviour.AbsoluteUnder)
+            if (position.FieldAttachmentBehaviour != FieldAttachmentBehaviour.Normal && position.FieldAttachmentBehaviour != FieldAttachmentBehaviour.WindowSized)
             {
                 var screenField = screenStructure.Elements.FindScreenField(x => x.Name == position.ReferenzFeld);
                 var result = new Position(ResolvePosition(screenField.Position.PositionEnd, screenStructure));
                 switch (position.FieldAttachmentBehaviour)
                 {
-                    case FieldAttachmentBehaviour.RelativeInitiallyBeside:
-                    case FieldAttachmentBehaviour.RelativeBeside:
+                    case FieldAttachmentBehaviour.RechtsMitAbstand:
+                    case FieldAttachmentBehaviour.RechtsOhneAbstand:
                         result.Width = 2;
                         break;
-                    case FieldAttachmentBehaviour.RelativeAfter:
-                    case FieldAttachmentBehaviour.RelativeUnder:
+                    case FieldAttachmentBehaviour.UntenMitTextwechselUeberschrift:
+                    case FieldAttachmentBehaviour.UntenOhneTextwechselUeberschrift:
                         result.Height = 2;
                         break;
                 }
@@ -2586,7 +2586,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 }
             }
 
-            return Encoding.Default.GetString(wkarr);
+            return Encoding.GetEncoding(1252).GetString(wkarr);
         }
     }
 }
