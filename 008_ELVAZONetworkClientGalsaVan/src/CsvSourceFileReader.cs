@@ -31,7 +31,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
 
       try
       {
-        using (var streamReader = new StreamReader(sourceFileName, Encoding.Default))
+        using (var streamReader = new StreamReader(sourceFileName, Encoding.GetEncoding(1252)))
         {
           string currentLine;
           while ((currentLine = streamReader.ReadLine()) != null)

@@ -53,7 +53,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
       foreach (var content in fileContent.Values)
       {
         string targetFilePath = Path.Combine(targetFileDirectory, content.Name);
-        using (var streamWriter = new StreamWriter(targetFilePath, false, Encoding.Default))
+        using (var streamWriter = new StreamWriter(targetFilePath, false, Encoding.GetEncoding(1252)))
         {
           ElvazoPlusLayoutSection layoutSection = null;
           var lastSectionName = string.Empty;
@@ -68,7 +68,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
                   layoutSection.Name.PadExactRight(10) +
                   @"ELVAZO-iS Datenimport".PadExactRight(20) +
                   system.PadExactRight(20) +
-                  creationDate.ToString("yyyyMMddhhmmss", DateTimeFormatInfo.InvariantInfo));
+                  creationDate.ToString("yyyyMMddHHmmss", DateTimeFormatInfo.InvariantInfo));
                 lastSectionName = layoutSection.Name;
               }
             }

@@ -31,9 +31,6 @@ namespace ELVAZO.NetworkClient.GalsaVan
         }
         else if (line.StartsWith("Dfilerec", StringComparison.OrdinalIgnoreCase) && currentSection != null)
         {
-          // Zeilenlänge erfassen
-          currentSection.RecordLength = Convert.ToInt32(line.Substring(30, 4).Trim(), CultureInfo.InvariantCulture);
-
           // Falls noch nicht geschehen Satzart erfassen
           if (line.StartsWith("Dfilerec_", StringComparison.OrdinalIgnoreCase) && currentSection != null)
           {
@@ -58,6 +55,9 @@ namespace ELVAZO.NetworkClient.GalsaVan
               currentSection.RecordType = ElvazoPlusLayoutRecordType.Position;
             }
           }
+
+          // Zeilenlänge erfassen
+          currentSection.RecordLength = Convert.ToInt32(line.Substring(30, 4).Trim(), CultureInfo.InvariantCulture);
         }
         else if (line.StartsWith("D ", StringComparison.OrdinalIgnoreCase) && currentSection != null)
         {

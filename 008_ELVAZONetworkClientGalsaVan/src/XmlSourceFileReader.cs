@@ -41,6 +41,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
         if (layoutSection != null)
         {
           var record = new SourceRecord(node.Name);
+          record.Type = layoutSection.RecordType;
           if (!sourceContentCollection.ContainsKey(record.Name))
           {
             sourceContentCollection.Add(record.Name, new SourceContent(record.Name));
@@ -53,8 +54,6 @@ namespace ELVAZO.NetworkClient.GalsaVan
             {
               var positionSection = configuration.LoadSection(node.Name, ElvazoPlusLayoutRecordType.Position);
               var childRecord = new SourceRecord(record.Name);
-              // A record becomes a header only once a POS child is found; without one it keeps the
-              // default type and is looked up that way when written.
               record.Type = ElvazoPlusLayoutRecordType.Header;
               childRecord.Type = ElvazoPlusLayoutRecordType.Position;
               record.AddSubrecord(childRecord);
