@@ -110,8 +110,8 @@ namespace ELVAZO.NetworkClient.NotesMail
             {
                 // Late-bound COM. Every object is driven through InvokeMember by member name, so
                 // SessionType also serves for databases, views, documents and items.
-                SessionType = Type.GetTypeFromProgID("lotus.Notessession");
-                session = Activator.CreateInstance(SessionType);
+                session = Microsoft.VisualBasic.Interaction.CreateObject("lotus.Notessession");
+                SessionType = session.GetType();
                 result = SessionType.InvokeMember("Initialize", BindingFlags.InvokeMethod |
                           BindingFlags.Public | BindingFlags.Instance, null, session, null);
 
