@@ -10,8 +10,6 @@ namespace ELVAZO.NetworkClient.Model
     using System.Xml.Serialization;
 
     using ELVAZO.NetworkClient.Model.Enums;
-    using ELVAZO.NetworkClient.Model.EventArgs;
-    using ELVAZO.NetworkClient.Model.Helpers;
 
     /// <summary>
     /// Typed view over one screen's text settings. Each property stores its value as a string

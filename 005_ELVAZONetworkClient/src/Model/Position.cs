@@ -126,8 +126,8 @@ namespace ELVAZO.NetworkClient.Model
                     // Inclusive span measured from this start, so the start must be set first.
                     // Example: start B2 (column 1, row 1) and end D5 (column 3, row 4) give width
                     // 3 and height 4.
-                    this.Width = p.Column - this.Column + 1;
-                    this.Height = p.Row - this.Row + 1;
+                    this.Width = p.Column + Math.Max(p.Width, 1) - this.Column;
+                    this.Height = p.Row + Math.Max(p.Height, 1) - this.Row;
                 }
             }
         }
@@ -258,6 +258,9 @@ namespace ELVAZO.NetworkClient.Model
                     break;
                 case FieldAttachmentBehaviour.UntenOhneTextwechselUeberschrift:
                     c = '#';
+                    break;
+                case FieldAttachmentBehaviour.WindowSized:
+                    c = position.ScreenAnchor == ScreenAnchor.Bottom ? '#' : '%';
                     break;
                 default:
                     // Column 0 maps to 'A' (code 65). Columns above 25 go past 'Z' into other

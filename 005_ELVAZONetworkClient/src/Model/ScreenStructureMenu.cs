@@ -5,14 +5,13 @@ namespace ELVAZO.NetworkClient.Model
     public bool IsRegistered { get; set; }
 
     /// <summary>
-    /// A custom icon that exists takes priority; otherwise the base icon is used. CustomIcon must
-    /// not be null here.
+    /// A custom icon that exists takes priority; otherwise the base icon is used.
     /// </summary>
     public override ResourceIcon Icon
     {
       get
       {
-        if (CustomIcon.Exists)
+        if (CustomIcon != null && CustomIcon.Exists)
         {
           return CustomIcon;
         }

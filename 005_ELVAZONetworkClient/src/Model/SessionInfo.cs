@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using ELVAZO.NetworkClient.Model.Enums;
 
 namespace ELVAZO.NetworkClient.Model
 {

@@ -339,7 +339,27 @@ namespace ELVAZO.NetworkClient.Model.Enums
         /// CancelYesNo is the highest value, 7. Any new member needs a number above it to keep the
         /// existing values unchanged.
         /// </summary>
-        CancelYesNo = 7
+        CancelYesNo = 7,
+
+        /// <summary>
+        /// Yes and Cancel.
+        /// </summary>
+        YesCancel = 8,
+
+        /// <summary>
+        /// No and Cancel.
+        /// </summary>
+        NoCancel = 9,
+
+        /// <summary>
+        /// Cancel and Yes.
+        /// </summary>
+        CancelYes = 10,
+
+        /// <summary>
+        /// No buttons of the message box (information in the screen's help).
+        /// </summary>
+        None = 11
     }
 
     /// <summary>
@@ -355,6 +375,11 @@ namespace ELVAZO.NetworkClient.Model.Enums
         Warning,
         Error,
         Question,
+
+        /// <summary>
+        /// No message symbol.
+        /// </summary>
+        None,
     }
 
     /// <summary>
@@ -451,7 +476,12 @@ namespace ELVAZO.NetworkClient.Model.Enums
         /// <summary>
         /// Merged horizontally.
         /// </summary>
-        Zusammen = 90
+        Zusammen = 90,
+
+        /// <summary>
+        /// Centred; like Rechts, the server gives the right-hand column.
+        /// </summary>
+        Center = 67
     }
 
     /// <summary>
@@ -516,6 +546,17 @@ namespace ELVAZO.NetworkClient.Model.Enums
         /// Server application works without menu programs (self contained, scriptable applications).
         /// </summary>
         NoMenuProgram = 2L << 32,
+
+        /// <summary>
+        /// Presentation settings are kept on the server (CCG/CCS).
+        /// </summary>
+        PR = 1L << 2,
+
+        /// <summary>
+        /// Server of ELVAZO 4.1 or later: menu favourites, recent entries and settings are not
+        /// read from the VB6 registry.
+        /// </summary>
+        ElvazoVersion41 = 1L << 3,
     }
 
     /// <summary>
