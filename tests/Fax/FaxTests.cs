@@ -74,6 +74,32 @@ namespace ELVAZO.Tests.Fax
                 }
             }) { IsBackground = true }.Start();
 
+            // The form runs on a thread of its own, where Windows Forms installs its synchronisation context.
+            Exception failure = null;
+            var ui = new Thread(() => { try { ShowUntilSent(port, web); } catch (Exception e) { failure = e; } });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            ui.Join();
+            if (failure != null)
+                throw failure;
+        }
+
+        // Mono's Windows Forms context posts to the thread that first made a control, which another test may own:
+        // the form's worker posts into this queue instead, which the loop below runs on the form's thread.
+        private class QueueContext : SynchronizationContext
+        {
+            public readonly System.Collections.Concurrent.ConcurrentQueue<Action> Posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Posted.Enqueue(() => d(state));
+            }
+        }
+
+        private static void ShowUntilSent(int port, HttpListener web)
+        {
+            var context = new QueueContext();
+            SynchronizationContext.SetSynchronizationContext(context);
             using (var form = new NorraVoForm(new[] { "127.0.0.1:" + port, "/fax/settings.txt" }))
             {
                 var status = (Label)Field(form, "lblStatus");
@@ -83,6 +109,9 @@ namespace ELVAZO.Tests.Fax
                 {
                     if (!seen.EndsWith(status.Text.Split('\n')[0] + ";"))
                         seen += status.Text.Split('\n')[0] + ";";
+                    Action posted;
+                    while (context.Posted.TryDequeue(out posted))
+                        posted();
                     Application.DoEvents();
                     Thread.Sleep(20);
                 }
