@@ -1,4 +1,3 @@
-using ElvazoDatenmodell;
 using ELVAZO.NetworkClient.Resources;
 using System;
 using System.Diagnostics;
@@ -17,7 +16,7 @@ namespace ELVAZO.NetworkClient
 		[DllImport("User32")]
 		private static extern int GetGuiResources(IntPtr hProcess, int uiFlags);
 
-		private static readonly ITelnoNoLog logger = TelnoNoLogger.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		private static readonly IElvazoClientLog logger = ElvazoClientLogger.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private static void Main(string[] args)
 		{
@@ -73,7 +72,7 @@ namespace ELVAZO.NetworkClient
 
 					if (args.Length == 1 && args[0].StartsWith("elvazo:"))
 					{
-						parameters = args[0].Substring(5).Replace("%20", " ");
+						parameters = args[0].Substring(7).Replace("%20", " ");
 					}
 					else
 					{
@@ -81,7 +80,7 @@ namespace ELVAZO.NetworkClient
 						int exeIndex = parameters.IndexOf(AppDomain.CurrentDomain.FriendlyName, StringComparison.InvariantCultureIgnoreCase);
 						if (exeIndex > -1)
 						{
-							parameters = parameters.Substring(exeIndex + AppDomain.CurrentDomain.FriendlyName.Length + 1).TrimStart();
+							parameters = parameters.Substring(Math.Min(parameters.Length, exeIndex + AppDomain.CurrentDomain.FriendlyName.Length + 1)).TrimStart();
 						}
 					}
 
@@ -99,6 +98,7 @@ namespace ELVAZO.NetworkClient
 				{
 					Cursor.Current = Cursors.Default;
 					logger.Error("ELVAZO Network Client", exc);
+					if (Environment.OSVersion.Platform == PlatformID.Win32NT)
 					using (var proc = Process.GetCurrentProcess())
 					{
 						const int GR_GDIOBJECTS = 0;
@@ -197,11 +197,11 @@ namespace ELVAZO.NetworkClient
 				using (WebClient wc = new WebClient())
 				{
 					wc.DownloadFile(
-						"http://www.client-updates.example/telnonodotnet/versions/v" + updateVersion + "/ElvazoNetworkClientNET.msi",
+						"http://" + (System.Configuration.ConfigurationManager.AppSettings["UpdateServer"] ?? "www.client-updates.example") + "/telnonodotnet/versions/v" + updateVersion + "/ElvazoNetworkClientNET.msi",
 						setupFileName);
 				}
 
-				Process.Start(new ProcessStartInfo(setupFileName));
+				Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + setupFileName + "\"") : new ProcessStartInfo(setupFileName));
 				Environment.Exit(0);
 			}
 			catch (Exception exc)

@@ -16,10 +16,8 @@ namespace ELVAZO.NetworkClient.FileMaker
 		{
 			try
 			{
-				// Passing true makes an unregistered ProgID throw, so that failure also reaches
-				// the catch below.
-				Type objClassType = Type.GetTypeFromProgID("Access.Application", true);
-				_app = Activator.CreateInstance(objClassType, true);
+				// An unregistered ProgID throws, so that failure also reaches the catch below.
+				_app = Microsoft.VisualBasic.Interaction.CreateObject("Access.Application");
 			}
 			catch (Exception)
 			{
@@ -102,7 +100,7 @@ namespace ELVAZO.NetworkClient.FileMaker
 				{
 					// Only the COM reference is released here. Setting _app to null makes a second
 					// Dispose do nothing.
-					Marshal.ReleaseComObject(_app);
+					if (Marshal.IsComObject(_app)) Marshal.ReleaseComObject(_app);
 					_app = null;
 				}
 			}

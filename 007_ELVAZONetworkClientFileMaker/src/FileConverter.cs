@@ -83,11 +83,13 @@ namespace ELVAZO.NetworkClient.FileMaker {
 					while((line = reader.ReadLine()) != null) {
 						var sourceData = line.Substring(4);
 						// Tab-split columns map to headers by order; missing trailing columns are
-						// padded with empty strings, extra columns are passed through.
+						// padded with empty strings, extra columns (the line's trailing tab) are cut.
 						var cols = sourceData.Split(tab).ToList();
 						var diff = headerInfos.Count - cols.Count;
 						if(diff > 0) {
 							cols.AddRange(Enumerable.Range(0, diff).Select(i => "").ToArray());
+						} else if(diff < 0) {
+							cols.RemoveRange(headerInfos.Count, -diff);
 						}
 						lineCounter++;
 						targetFile.WriteRecord(lineCounter, cols.ToList());

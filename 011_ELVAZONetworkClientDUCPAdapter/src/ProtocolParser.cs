@@ -2203,7 +2203,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 }
 
                 var lastScreen = sessionData.Screens.LastOrDefault();
-                if (lastScreen != null)
+                // A mask without settings of its own (no CCG for it, none stored) has none to send.
+                if (lastScreen != null && lastScreen.MaskPresentationConfig != null)
                 {
                     wkresult.AddRange(ComposeSettings(lastScreen.ProgramName, lastScreen.MaskName, string.Empty, lastScreen.MaskPresentationConfig));
                     foreach (var wsConfig in lastScreen.MaskPresentationConfig.WorkstationPresentationConfigurations)

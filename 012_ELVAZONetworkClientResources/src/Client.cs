@@ -36,7 +36,7 @@ namespace ELVAZO.NetworkClient.Resources
                 channelFactory.Close();
                 return result;
             }
-            catch (Exception exc) when (exc is CommunicationException || exc is TimeoutException)
+            catch (Exception exc) when (exc is CommunicationException || exc is TimeoutException || exc is System.Net.Sockets.SocketException)
             {
                 logger.DebugException(exc, "Der Sessionmanager ist nicht erreichbar.");
                 channelFactory.Abort();

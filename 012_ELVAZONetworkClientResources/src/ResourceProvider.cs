@@ -30,7 +30,7 @@ namespace ELVAZO.NetworkClient.Resources
 
         private static readonly string PATH_DIASTEMPDIR = Path.Combine(Path.GetTempPath(), C_PATH_DIASTEMPDIR);
         private static readonly string PATH_DIASAPPDIR = Path.Combine(Environment.ExpandEnvironmentVariables("%APPDATA%"), C_PATH_DIASAPPDIR);
-        private static readonly string PATH_DIASINSTDIR = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
+        private static readonly string PATH_DIASINSTDIR = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
 
         private static readonly string[] ELVAZO_TOOLS = new string[] { "GalsaVan.exe" };
 
@@ -49,7 +49,7 @@ namespace ELVAZO.NetworkClient.Resources
         public static void RegisterInstance(SessionData sessionData)
         {
             //; diese Info ist nur die Basis
-            bool isMenu = !sessionData.Screens.Any(x => x is ScreenStructureMenu);
+            bool isMenu = sessionData.Screens.Any(x => x is ScreenStructureMenu);
             SessionInfo sessionInfo = sessionData.GenerateSessionInfo();
             sessionInfo.Hidden = isMenu;
             Process currentProcess = Process.GetCurrentProcess();
@@ -146,7 +146,7 @@ namespace ELVAZO.NetworkClient.Resources
                         auData.LoginPassword = sessionInfo.LoginPassword;
                         auData.SessionToken = sessionInfo.SessionToken;
                         auData.LoginSingleSignOn = sessionInfo.LoginSingleSignOn;
-                        auData.ServerFeatures = sessionInfo.ServerFeatures;
+                        auData.ServerFeatures = (ServerFeature)sessionInfo.ServerFeatures;
                         auData.LoginFirstSignon = false;
                     }
                     else
@@ -172,6 +172,11 @@ namespace ELVAZO.NetworkClient.Resources
                     if (commandLine.Length > 15 && commandLine.Substring(14, 1) == "-")
                     {
                         string idx = (commandLine + new string(' ', 28)).Substring(15, 28);
+                        // a switch may follow the index within its 28 characters when the padding is missing (or lost, as in Mono's command line)
+                        if (idx.IndexOf(" /") > -1)
+                        {
+                            idx = idx.Substring(0, idx.IndexOf(" /"));
+                        }
                         int postFix = idx.LastIndexOf('-');
                         if (postFix > -1)
                         {
@@ -184,6 +189,11 @@ namespace ELVAZO.NetworkClient.Resources
                         if (commandLine.Length > 15)
                         {
                             idx = commandLine.Substring(15);
+                            // switches after the index (e.g. the appended /AUTOLOGIN=<pid>) are not part of it
+                            if (idx.IndexOf(" /") > -1)
+                            {
+                                idx = idx.Substring(0, idx.IndexOf(" /"));
+                            }
                             postFix = idx.LastIndexOf('-');
                             if (postFix > -1)
                             {
@@ -352,11 +362,16 @@ namespace ELVAZO.NetworkClient.Resources
             logger.Client("Die Menudatei wird geladen...");
 
             byte[] menuFileBytes = LoadResource(menuFile);
-            menucachestream = new MemoryStream(menuFileBytes);
+            // nothing loaded (unchanged, server error): the cached menu file is used
+            menucachestream = menuFileBytes != null ? new MemoryStream(menuFileBytes) : LoadStreamFromCache(sessionData, "menufile.dat");
+            if (menucachestream == null)
+            {
+                throw new NotInCacheException("Die Menudatei konnte nicht geladen werden (" + menufileUrl + ").");
+            }
 
             logger.Debug("Die Menudatei wird geparst...");
             menucachestream.Position = 0;
-            using (StreamReader sr = new StreamReader(menucachestream, Encoding.Default))
+            using (StreamReader sr = new StreamReader(menucachestream, Encoding.GetEncoding(1252)))
             {
                 Menufile menu = new Menufile();
                 menu.Icon = ResourceIcon.GetResoure("ELVAZO-iS.ico");
@@ -392,7 +407,7 @@ namespace ELVAZO.NetworkClient.Resources
                                 menuDIV = newMenuDIV;
                                 break;
                             case "ITM":
-                                if (parts.Length > 2)
+                                if (parts.Length > 4)
                                 {
                                     MenufileItem pgmEntry = new MenufileItem();
                                     pgmEntry.Beschreibung = parts[1];
@@ -468,7 +483,7 @@ namespace ELVAZO.NetworkClient.Resources
                     CleanUpEmptyMenuEntries(subGroup);
                 }
             }
-            menuFileGroup.Entries.RemoveAll(x => x is MenufileGroup && x.Entries.Count == 0);
+            menuFileGroup.Entries.RemoveAll(x => x is MenufileGroup && ((MenufileGroup)x).Entries.Count == 0);
         }
 
         public static ConfigPresentation VB6ReadPresentationConfiguration(SessionData sessionData)
@@ -605,7 +620,7 @@ namespace ELVAZO.NetworkClient.Resources
                     }
                 }
                 psi.Verb = "open";
-                psi.FileName = Assembly.GetEntryAssembly().CodeBase;
+                psi.FileName = Assembly.GetEntryAssembly().Location;
                 psi.Arguments = command.Substring(8) + " /AUTOLOGIN=" + Process.GetCurrentProcess().Id;
             }
             else if (command.ToUpper().StartsWith("CONSOLE "))
@@ -624,7 +639,7 @@ namespace ELVAZO.NetworkClient.Resources
             else
             {
                 //verschachtelte Programmaufrufe, Enclosing Quotes nur beim ausführbaren Programm
-                string cmd = "";
+                string cmd = command;
                 string args = "";
 
                 bool isQuote = false;
@@ -678,11 +693,11 @@ namespace ELVAZO.NetworkClient.Resources
                 {
                     try
                     {
-                        if (Environment.OSVersion.Platform == PlatformID.Unix && psi.Verb == "open" && string.IsNullOrEmpty(psi.Arguments))
+                        if (Environment.OSVersion.Platform == PlatformID.Unix && (psi.Verb == "open" || psi.Verb == "print") && string.IsNullOrEmpty(psi.Arguments))
                         {
-                            // on Linux xdg-open is the association (Mono's shell execute does not hand a file to it)
+                            // on Linux xdg-open is the association and lp prints (Mono's shell execute does not hand a file to them)
                             psi.Arguments = "\"" + psi.FileName + "\"";
-                            psi.FileName = "xdg-open";
+                            psi.FileName = psi.Verb == "print" ? "lp" : "xdg-open";
                         }
                         Process.Start(psi);
                     }
@@ -1286,7 +1301,7 @@ namespace ELVAZO.NetworkClient.Resources
         public static void ClearRememberedLogin(SessionData session)
         {
             session.Terminating = true;
-            ExecuteCommand(session, "Diasclient.exe /LOGIN");
+            ExecuteCommand(session, "%INSTPATH%ElvazoClient.exe /LOGIN");
         }
     }
 }

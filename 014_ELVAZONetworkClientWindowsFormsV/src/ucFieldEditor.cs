@@ -19,26 +19,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
     {
         #region Api-Definitions
 
-        private const uint EM_FMTLINES = 0x00C8;    // add or remove soft line-break character
-        private const uint WM_SETREDRAW = 0x000B;   // as WParam: Send TRUE or FALSE before and after appending rich text to not refreh while appending to null (fixes caret issue for scrollbar position)
-        private const uint EM_LINESCROLL = 0x00B6;  // as lParam: VScroll the scrollbar to position
-        private const uint EM_GETFIRSTVISIBLELINE = 0xce;
-
-        [DllImport("user32.dll")]
-        static extern bool CreateCaret(IntPtr hWnd, IntPtr hBitmap, int nWidth, int nHeight);
-        [DllImport("user32.dll")]
-        static extern bool ShowCaret(IntPtr hWnd);
-        [DllImport("User32.dll")]
-        private static extern bool DestroyCaret();
-        [DllImport("user32.dll")]
-        static extern int SendMessage(IntPtr hWnd, uint Msg, int wParam, int lParam);
-        [DllImport("user32.dll")]
-        private static extern int SetScrollPos(IntPtr hWnd, int nBar, int nPos, bool bRedraw);
-        [DllImport("User32.dll")]
-        private static extern int GetScrollPos(IntPtr hWnd, int nBar);
-
-        private const int EM_LINEFROMCHAR = 0xc9;
-        private const int EM_LINEINDEX = 0xbb;
+        // The user32 caret, scroll and edit messages are not available under Mono; the TextBox's
+        // managed members (GetLineFromCharIndex, GetFirstCharIndexFromLine, ScrollToCaret) stand
+        // in for them.
         #endregion
 
         #region private members
@@ -102,8 +85,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 this.invalidCharChar = textBox.PasswordChar;
             }
 
-            // Reading tbTextbox.Handle here forces the edit window to be created so the caret can
-            // be attached.
+            // Creates the edit window.
             SetCaret();
             SetControlPositions(); // actually not necessary, since the code within will be run again on every resize of the control (during initialisation)
         }
@@ -115,6 +97,10 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
             this.ClientSize = new Size(this.CalculateTextboxWidth(this.numberOfChars), this.ClientSize.Height);
             this.trTopRuler.Left = 0;
             this.trTopRuler.Width = this.ClientSize.Width;
+            // The text box fills the height between ruler and status bar, which is as wide as the
+            // control (their anchoring does not follow under Mono).
+            this.tbTextbox.Height = Math.Max(this.sbStatus.Top - this.tbTextbox.Top, 0);
+            this.sbStatus.Width = this.ClientSize.Width;
 
             int posHelpLine = this.GetPositionOfCharIndex(this.HelpLinePosition);
 
@@ -186,28 +172,32 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
         }
 
         /// <summary>
-        /// Each thread owns a single Win32 caret, so the old one is destroyed before a new one is
-        /// created. Insert mode uses a 1-pixel bar. Overwrite mode uses a bar half the width of
-        /// "W".
+        /// Creates the edit window. The caret keeps the text box's own shape in both modes (a
+        /// caret of its own needs user32, which Mono lacks).
         /// </summary>
         private void SetCaret()
         {
-            int width = 1;
-            if (this.insertMode == false)
-            {
-                width = TextRenderer.MeasureText("W", this.Font).Width;
-                width = width / 2;
-            }
-            DestroyCaret();
-            CreateCaret(tbTextbox.Handle, IntPtr.Zero, width, TextRenderer.MeasureText("W", this.Font).Height);
-            ShowCaret(tbTextbox.Handle);
+            tbTextbox.CreateControl();
+        }
+
+        /// <summary>
+        /// 0-based row (soft wraps included) of a character index, found from the rows' first
+        /// characters; GetLineFromCharIndex counts from 1 under Mono.
+        /// </summary>
+        private static int GetRowOfCharIndex(TextBox textBox, int index)
+        {
+            int row = 0;
+            int start;
+            while ((start = textBox.GetFirstCharIndexFromLine(row + 1)) != -1 && start <= index)
+                row++;
+            return row;
         }
 
         Point GetXY()
         {
             var pos = this.tbTextbox.SelectionStart;
-            int row = SendMessage(this.tbTextbox.Handle, EM_LINEFROMCHAR, pos, 0);
-            int indexOfFirstChar = SendMessage(this.tbTextbox.Handle, EM_LINEINDEX, row, 0);
+            int row = GetRowOfCharIndex(this.tbTextbox, pos);
+            int indexOfFirstChar = this.tbTextbox.GetFirstCharIndexFromLine(row);
             var col = pos - indexOfFirstChar;
             return new Point(col + 1, row + 1);
         }
@@ -219,7 +209,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
         private void UpdatePosition()
         {
             var pos = this.tbTextbox.SelectionStart;
-            var firstVisibleRow = SendMessage(this.tbTextbox.Handle, EM_GETFIRSTVISIBLELINE, 0, 0);
+            var firstVisibleRow = GetRowOfCharIndex(this.tbTextbox, this.tbTextbox.GetCharIndexFromPosition(new Point(1, 1)));
 
             if (oldSelection != pos || !(oldFirstVisibleRow == firstVisibleRow))
             {
@@ -234,42 +224,29 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
 
         /// <summary>
         /// Reassigning Text makes the edit control recalculate its line breaks, but it also resets
-        /// the caret and scroll position. Both are saved first and restored afterwards. Redraw
-        /// stays off in between, so the jump is not painted.
+        /// the caret. The selection is saved first and restored afterwards.
         /// </summary>
         private void ReformatTextbox()
         {
             int selectionStart = this.tbTextbox.SelectionStart;
             int selectionLength = this.tbTextbox.SelectionLength;
-            SendMessage(this.tbTextbox.Handle, WM_SETREDRAW, 0, 0);
 
-            // nBar 1 is SB_VERT, the vertical scroll bar.
-            int scrollPos = GetScrollPos(this.tbTextbox.Handle, 1);
             this.tbTextbox.Text += "x";    // force recalculation of line breaks
             // Each Text assignment raises TextChanged. Outside tbTextbox_TextChanged, that handler
             // then runs its full pass again.
             this.tbTextbox.Text = this.tbTextbox.Text.Substring(0, this.tbTextbox.Text.Length - 1);   // remove x letter again
 
-            // SetScrollPos only moves the thumb. EM_LINESCROLL scrolls the content itself. It is
-            // relative to the current line, which is the top after the reassignment, so scrollPos
-            // lines gives the old position.
-            SetScrollPos(this.tbTextbox.Handle, 1, scrollPos, true);
-            SendMessage(this.tbTextbox.Handle, EM_LINESCROLL, 0, scrollPos);
-
-            SendMessage(this.tbTextbox.Handle, WM_SETREDRAW, 1, 0);
-
-            // The selection is restored after redraw is back on. ScrollToCaret keeps the caret in
-            // view if the restored scroll offset does not show it.
+            // ScrollToCaret brings the restored caret back into view.
             this.tbTextbox.SelectionStart = selectionStart;
             this.tbTextbox.SelectionLength = selectionLength;
             this.tbTextbox.ScrollToCaret();
         }
 
         /// <summary>
-        /// Lays the text out in a hidden TextBox of the same size and font. EM_FMTLINES with TRUE
-        /// writes "\r\r\n" at each soft wrap. Dropping every "\r" and mapping "\n" to "\r\n" turns
-        /// soft and hard breaks alike into CRLF. Example: "ab\r\r\ncd\r\nef" becomes
-        /// "ab\r\ncd\r\nef".
+        /// Lays the text out in a hidden TextBox of the same size and font. Each of its lines that
+        /// does not start after a "\n" begins at a soft wrap, where a "\n" is inserted. Dropping
+        /// every "\r" and mapping "\n" to "\r\n" turns soft and hard breaks alike into CRLF.
+        /// Example: "ab" soft-wrapped before "cd", then "\r\nef", becomes "ab\r\ncd\r\nef".
         /// </summary>
         public string GetLines()
         {
@@ -279,9 +256,17 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
             tb.Height = tbTextbox.Height;
             tb.Font = tbTextbox.Font;
             tb.ScrollBars = ScrollBars.Vertical;
+            tb.CreateControl();
             tb.Text = tbTextbox.Text;
-            SendMessage(tb.Handle, EM_FMTLINES, 1, 0);			// insert soft line-break character to wrapped textlines
-            return tb.Text.Replace("\r", "").Replace("\n", "\r\n");
+            var text = new StringBuilder(tb.Text);
+            for (int row = GetRowOfCharIndex(tb, tb.TextLength); row > 0; row--)
+            {
+                int start = tb.GetFirstCharIndexFromLine(row);
+                if (tb.Text[start - 1] != '\n')
+                    text.Insert(start, "\n");			// insert soft line-break character to wrapped textlines
+            }
+            tb.Dispose();
+            return text.ToString().Replace("\r", "").Replace("\n", "\r\n");
         }
 
         /// <summary>
@@ -380,7 +365,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
         /// <summary>
         /// Runs only when InvalidCharMask is set. Tabs are always expanded to spaces. Every other
         /// character except '\n' is checked against the mask, which is indexed by character code.
-        /// Characters above 256, or those marked false, become invalidCharChar.
+        /// Characters from 256 on, or those marked false, become invalidCharChar.
         /// </summary>
         private void HandleSpecialChars()
         {
@@ -415,7 +400,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                     {
                         lastNewlineIndex = i;
                     }
-                    else if (currentChar > 256 || this.InvalidCharMask[currentChar] == false)
+                    else if (currentChar >= 256 || this.InvalidCharMask[currentChar] == false)
                     {
                         strBldTemp[i] = this.invalidCharChar;
                     }
@@ -1060,17 +1045,10 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
             {
                 this.fireTextChangedEvent = false; // prevent recursion
                 
-                SendMessage(this.tbTextbox.Handle, WM_SETREDRAW, 0, 0);
-                int scrollPos = GetScrollPos(this.tbTextbox.Handle, 1);
-
                 this.HandleSpecialChars();
                 this.ApplyWordWrap();
 
-                SetScrollPos(this.tbTextbox.Handle, 1, scrollPos, true); // restore position of vscrollbar
-                SendMessage(this.tbTextbox.Handle, WM_SETREDRAW, 1, 0);
-
-                // Runs after redraw is enabled again, so line breaks are recalculated for the
-                // already processed text.
+                // Line breaks are recalculated for the already processed text.
                 this.ReformatTextbox();
 
                 this.fireTextChangedEvent = true;

@@ -175,7 +175,7 @@ namespace ELVAZO.NetworkClient.Model
       {
         info.SessionToken = this.SessionToken;
       }
-      info.ServerFeatures = this.ServerFeatures;
+      info.ServerFeatures = (long)this.ServerFeatures;
 
       return info;
     }

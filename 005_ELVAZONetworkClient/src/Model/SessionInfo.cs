@@ -34,9 +34,9 @@ namespace ELVAZO.NetworkClient.Model
 		public string SessionToken { get; set; }
 
 		/// <summary>
-		/// Vom Server unterstützte Features
+		/// Vom Server unterstützte Features (die Bits von ServerFeature, auch die ohne Namen)
 		/// </summary>
-		public ServerFeature ServerFeatures { get; set; }
+		public long ServerFeatures { get; set; }
 
 		/// <summary>
 		/// Soll das Ouputfenster der Anwendung unsichtbar sein?

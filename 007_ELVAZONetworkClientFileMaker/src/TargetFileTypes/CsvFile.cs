@@ -18,7 +18,7 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 
 		public void Init(string targetFile, string programmName, string listenvariante)
 		{
-			_writer = new StreamWriter(targetFile, false, Encoding.Default);
+			_writer = new StreamWriter(targetFile, false, Encoding.GetEncoding(1252));
 		}
 
 		public void WriteHeader(List<HeaderInfo> lstColumnNames)

@@ -36,7 +36,7 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 				rightTrim = true;
 			}
 
-			_writer = new StreamWriter(targetFile, false, Encoding.Default);
+			_writer = new StreamWriter(targetFile, false, Encoding.GetEncoding(1252));
 
 			_targetFile = targetFile;
 		}

@@ -28,7 +28,7 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 			{
 				// Any failure to create the instance becomes NotSupportedException, with the cause
 				// kept as the inner exception.
-				_app = (Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+				_app = (Application)Microsoft.VisualBasic.Interaction.CreateObject("Excel.Application");
 			}
 			catch (Exception ex)
 			{
@@ -67,7 +67,7 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 							}
 
 							// Every enumerated sheet is released, including the matching one.
-							Marshal.ReleaseComObject(sheet);
+							if (Marshal.IsComObject(sheet)) Marshal.ReleaseComObject(sheet);
 							if (found)
 							{
 								break;
@@ -82,7 +82,7 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 					}
 					finally
 					{
-						Marshal.ReleaseComObject(workBookSheets);
+						if (Marshal.IsComObject(workBookSheets)) Marshal.ReleaseComObject(workBookSheets);
 					}
 
 					// The sheet is fetched again through ActiveSheet because the loop reference
@@ -100,7 +100,7 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 			}
 			finally
 			{
-				Marshal.ReleaseComObject(xlBooks);
+				if (Marshal.IsComObject(xlBooks)) Marshal.ReleaseComObject(xlBooks);
 			}
 		}
 
@@ -149,25 +149,25 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 				// then the application.
 				if (_range != null)
 				{
-					Marshal.ReleaseComObject(_range);
+					if (Marshal.IsComObject(_range)) Marshal.ReleaseComObject(_range);
 					_range = null;
 				}
 
 				if (_worksheet != null)
 				{
-					Marshal.ReleaseComObject(_worksheet);
+					if (Marshal.IsComObject(_worksheet)) Marshal.ReleaseComObject(_worksheet);
 					_worksheet = null;
 				}
 
 				if (_workbook != null)
 				{
-					Marshal.ReleaseComObject(_workbook);
+					if (Marshal.IsComObject(_workbook)) Marshal.ReleaseComObject(_workbook);
 					_workbook = null;
 				}
 
 				if (_app != null)
 				{
-					Marshal.ReleaseComObject(_app);
+					if (Marshal.IsComObject(_app)) Marshal.ReleaseComObject(_app);
 					_app = null;
 				}
 			}

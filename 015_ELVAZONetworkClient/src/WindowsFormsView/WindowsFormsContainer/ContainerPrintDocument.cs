@@ -129,6 +129,10 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
 
         protected override void OnPrintPage(PrintPageEventArgs e)
         {
+            // Page coordinates are 1/100 inch: points scaled by 72/100 are the same on every
+            // surface (Mono's print surface draws Display units as points).
+            e.Graphics.PageUnit = GraphicsUnit.Point;
+            e.Graphics.ScaleTransform(0.72f, 0.72f);
             e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
             e.Graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
             e.Graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;

@@ -75,7 +75,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                     logger.DebugFormat("Container: Spaltenbreite für Spalte {0} wird automatisch ermittelt.", column.TextWide);
 
                 // Bilder (Icons) benötigen keine Breitenberechnung (fest 16 Pixel)
-                if (column.DataType == DataType.Image)
+                if (column.DataType == DataType.Picture)
                 {
                     // Image columns always get 16 px plus padding. They are then marked manual, so
                     // later calculations without autoSize keep that width.
@@ -113,7 +113,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                     var record = info.RecordInfos.ElementAt(iVisibleRecords).Key;
 
                     // Prüfen, ob der Record die Breite wideste Column-Breite hat
-                    int iCell = info.OrderedColumns.IndexOf(column);
+                    // (die Zelle der Spalte liegt an deren Stelle in ScreenContainer.Columns, wie ColumnInfos)
+                    int iCell = info.ColumnInfos.Keys.ToList().IndexOf(column);
 
                     // Prüfung ob eine Zelle existiert
                     if (record.Cells.Count <= iCell || iCell == -1)
@@ -190,7 +191,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                     var columnInfo = info.ColumnInfos.ElementAt(i).Value;
 
                     // Höhe bei Bildern bzw. Icons
-                    if (column.DataType == DataType.Image)
+                    if (column.DataType == DataType.Picture)
                     {
                         // Image columns contribute their inner width as the height, so icons stay
                         // square.
@@ -374,9 +375,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                     var columnInfo = info.ColumnInfos[column];
                     if (columnInfo.Visible)
                     {
-                        // Only the first column absorbs the expander area in its X step. The fill
-                        // itself starts after that area, so the expander column stays uncoloured.
-                        int expandWidth = i == 0 ? info.ExpandingAreaWidth : 0;
+                        // Only the first visible column absorbs the expander area in its X step. The
+                        // fill itself starts after that area, so the expander column stays uncoloured.
+                        int expandWidth = i == info.OrderedColumns.FindIndex(c => info.ColumnInfos[c].Visible) ? info.ExpandingAreaWidth : 0;
                         // Spalte
                         // Hintergrundfarbe wird pro Spalte gesetzt
                         if (column.AlternativeColor != null && !info.HideColors)
@@ -534,7 +535,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
 
                                         // Aktuelle Column betrachten:
                                         // Ist die Spalte ein Bild
-                                        if (column.DataType == DataType.Image)
+                                        if (column.DataType == DataType.Picture)
                                         {
                                             // keine Zeichnung bei schmaler Spalte (evtl. optisch nicht angesagt)
                                             if (cell_width >= 6)
@@ -635,13 +636,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
 
                                             switch (cell.Effect)
                                             {
-                                                case ScreenCellEffect.Normal:
+                                                case ScreenCellEffect.None:
                                                     f = info.Font;
                                                     break;
                                                 case ScreenCellEffect.Italic:
                                                     f = info.FontItalic;
                                                     break;
-                                                case ScreenCellEffect.Strikethrough:
+                                                case ScreenCellEffect.StrikeThru:
                                                     f = info.FontStrikethrough;
                                                     break;
                                                 case ScreenCellEffect.Bold:
@@ -711,7 +712,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                     if (columnInfo.Visible)
                     {
                         // Breite verschieben
-                        int expanderWidth = iCols == 0 ? info.ExpandingAreaWidth : 0;
+                        int expanderWidth = iCols == info.OrderedColumns.FindIndex(c => info.ColumnInfos[c].Visible) ? info.ExpandingAreaWidth : 0;
 
                         // Linie als Seperator ziehen
                         g.DrawLine(penSeperator, new Point(x + expanderWidth - 1, y + info.HeaderHeight), new Point(x + expanderWidth - 1, y + info.HeaderHeight + totalHeight - 1));

@@ -1,0 +1,175 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using ELVAZO.NetworkClient.Controller;
+using ELVAZO.NetworkClient.WindowsFormsView.Slidebar;
+using Xunit;
+
+namespace ELVAZO.Tests.Client
+{
+    // ElvazoClient (003 with the library): controller, DUCP adapter and Windows Forms view joined as Program.cs
+    // joins them, one session against the stand-in DUCP server, the windows filled and clicked through their controls.
+    public class ClientTests
+    {
+        private Exception sessionError = null;
+
+        [Fact]
+        public void SessionSendsTypedValuesAndFunctionAndEndsWithUbidx()
+        {
+            var output = new StringBuilder();
+            var server = StartServer(Path.Combine("szenarien", "maske.txt"), output, out int port);
+            try
+            {
+                string ubidx = null;
+                var session = StartSession("PGTEST00001-300", x => ubidx = x);
+
+                var login = WaitForForm("LoginForm", null);
+                Do(login, () =>
+                {
+                    var configurations = (ComboBox)Find(login, "cbConfiguration");
+                    configurations.SelectedIndex = configurations.Items.Count - 1;
+                    Find(login, "tbServer").Text = "127.0.0.1";
+                    Find(login, "tbPort").Text = port.ToString();
+                    Find(login, "tbLibrary").Text = "ELVLIB";
+                    Find(login, "tbUser").Text = "tester";
+                    Find(login, "tbPassword").Text = "geheim";
+                    ((Button)Find(login, "btnLogin")).PerformClick();
+                });
+
+                var screen = WaitForForm("ScreenForm", "NAME");
+                Do(screen, () =>
+                {
+                    Find(screen, "NAME").Text = "Alice";
+                    Find(screen, "ALTER").Text = "42";
+                    ((ucSlidebar)Find(screen, "slidebar")).PerformItemClick(1);
+                });
+
+                var message = WaitForForm("MessageForm", "btnOk");
+                Assert.Contains("Gespeichert: Alice, 42 Jahre", Find(message, "lbText").Text);
+                Do(message, () => ((Button)Find(message, "btnOk")).PerformClick());
+
+                Assert.True(session.Join(30000));
+                Assert.Equal("UBIDX-Alice", ubidx);
+                string sent = output.ToString();
+                Assert.Contains("C< DTA|NAME|Alice|", sent);
+                Assert.Contains("C< DTA|ALTER|42|", sent);
+                Assert.Contains("C< FKT|0001|", sent);
+                Assert.Contains("C< OK|", sent);
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        [Fact]
+        public void CancelledLoginEndsWithoutSession()
+        {
+            string ubidx = "";
+            var session = StartSession("PGTEST00001-300", x => ubidx = x);
+            var login = WaitForForm("LoginForm", null);
+            Do(login, () => ((Button)Find(login, "btnCancel")).PerformClick());
+            Assert.True(session.Join(30000));
+            Assert.Null(ubidx);
+        }
+
+        private Thread StartSession(string commandLine, Action<string> ended)
+        {
+            var controller = new NetworkClientController
+            {
+                Adapter = new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter(),
+                View = new ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsView()
+            };
+            var session = new Thread(() =>
+            {
+                try
+                {
+                    ended(controller.StartProgram(commandLine));
+                }
+                catch (Exception ex)
+                {
+                    sessionError = ex;
+                }
+            });
+            session.IsBackground = true;
+            session.Start();
+            return session;
+        }
+
+        private Process StartServer(string scenario, StringBuilder output, out int port)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "ELVAZO.sln")))
+            {
+                dir = Path.GetDirectoryName(dir);
+            }
+            string stub = Path.Combine(dir, "stubs", "DucpServer");
+            var server = Process.Start(new ProcessStartInfo("mono", "bin/Debug/net48/DucpServer.exe " + scenario + " " + port)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = stub,
+            });
+            server.OutputDataReceived += (sender, e) =>
+            {
+                lock (output)
+                {
+                    output.AppendLine(e.Data);
+                }
+            };
+            server.BeginOutputReadLine();
+            Wait(() => output.ToString().Contains("wartet"));
+            return server;
+        }
+
+        // The form with that name once it holds a control named so (any, when null).
+        private Form WaitForForm(string name, string control)
+        {
+            Form form = null;
+            Wait(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Name == name && x.Visible
+                && (control == null || (bool)x.Invoke((Func<bool>)(() => x.Controls.Find(control, true).Length > 0))))) != null);
+            return form;
+        }
+
+        private static Control Find(Form form, string name)
+        {
+            return (Control)form.Invoke((Func<Control>)(() => form.Controls.Find(name, true).First()));
+        }
+
+        private static void Do(Form form, Action action)
+        {
+            form.Invoke(action);
+        }
+
+        private void Wait(Func<bool> condition)
+        {
+            Func<bool> met = () =>
+            {
+                try
+                {
+                    return condition();
+                }
+                catch (InvalidOperationException)
+                {
+                    return false; // a window opening or closing meanwhile
+                }
+            };
+            for (int i = 0; i < 300 && !met(); i++)
+            {
+                Assert.Null(sessionError);
+                Thread.Sleep(100);
+            }
+            Assert.True(met());
+        }
+    }
+}
