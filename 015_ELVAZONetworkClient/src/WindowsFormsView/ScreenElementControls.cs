@@ -77,6 +77,11 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
                 this.windowSized = container;
                 control = container;
             }
+            else if (element is ScreenCanvas)
+            {
+                control = CreateCanvas((ScreenCanvas)element);
+                this.windowSized = control;
+            }
             else if (element is ScreenMatrix)
             {
                 control = CreateMatrix((ScreenMatrix)element);
@@ -97,6 +102,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             else if (element is ScreenFrame)
             {
                 var frame = new GroupBox();
+                frame.Name = element.Name;
                 frame.Text = element.Name;
                 frame.Bounds = AreaOf(element.Position);
                 content.Controls.Add(frame);
@@ -322,6 +328,79 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
                     grid.Rows[rows].Cells[c].Value = Enumerable.Range(0, rows).Sum(r => number(grid.Rows[r].Cells[c].Value)).ToString(CultureInfo.CurrentCulture);
                 }
             }
+        }
+
+        /// <summary>
+        /// The designer canvas: its fields as boxes on the grid, moved with the mouse when the
+        /// canvas is editable; a double click opens a field's settings page (CES), the context
+        /// menu removes a field or asks for the designer's help.
+        /// </summary>
+        private Control CreateCanvas(ScreenCanvas canvas)
+        {
+            var panel = new Panel();
+            panel.BorderStyle = BorderStyle.FixedSingle;
+            panel.BackColor = SystemColors.Window;
+            panel.AutoScroll = true;
+            panel.AutoScrollMinSize = new Size((canvas.Columns + 1) * charWidth, (canvas.Rows + 1) * rowHeight);
+            panel.ContextMenuStrip = new ContextMenuStrip();
+            panel.ContextMenuStrip.Items.Add("Hilfe zum Designer", null, (sender, e) => choose(new CanvasHelpAction { ScreenCanvas = canvas }));
+            for (int i = 0; i < canvas.Fields.Count; i++)
+            {
+                var field = canvas.Fields[i];
+                if (field.Deleted)
+                {
+                    continue;
+                }
+                int index = i;
+                var box = new Label();
+                box.Text = field.Description;
+                box.AutoEllipsis = true;
+                box.BorderStyle = BorderStyle.FixedSingle;
+                box.BackColor = SystemColors.Info;
+                box.TextAlign = field.Alignment == ScreenCanvasFieldAlignment.Rechts ? ContentAlignment.MiddleRight : field.Alignment == ScreenCanvasFieldAlignment.Center ? ContentAlignment.MiddleCenter : ContentAlignment.MiddleLeft;
+                box.Bounds = new Rectangle(field.Column * charWidth, field.Row * rowHeight, Math.Max(field.Width, 1) * charWidth, rowHeight - 4);
+                box.DoubleClick += (sender, e) =>
+                {
+                    if (field.HasSettingsPage)
+                    {
+                        choose(new ShowDesignerElementSettingsPageAction { ScreenCanvasFieldIndex = index });
+                    }
+                };
+                box.ContextMenuStrip = new ContextMenuStrip();
+                box.ContextMenuStrip.Items.Add("Hilfe zum Designer", null, (sender, e) => choose(new CanvasHelpAction { ScreenCanvas = canvas }));
+                if (canvas.Editable && field.CanBeDeleted)
+                {
+                    box.ContextMenuStrip.Items.Add("Entfernen", null, (sender, e) =>
+                    {
+                        field.Deleted = true;
+                        box.Dispose();
+                    });
+                }
+                if (canvas.Editable)
+                {
+                    // dragged in whole grid cells inside the canvas
+                    Point grab = Point.Empty;
+                    box.MouseDown += (sender, e) => grab = e.Location;
+                    box.MouseMove += (sender, e) =>
+                    {
+                        if (e.Button != MouseButtons.Left)
+                        {
+                            return;
+                        }
+                        var at = panel.PointToClient(box.PointToScreen(e.Location));
+                        int column = Math.Max(0, Math.Min(canvas.Columns - Math.Max(field.Width, 1) + 1, (at.X - grab.X - panel.AutoScrollPosition.X + charWidth / 2) / charWidth));
+                        int row = Math.Max(1, Math.Min(canvas.Rows, (at.Y - grab.Y - panel.AutoScrollPosition.Y + rowHeight / 2) / rowHeight));
+                        if (column != field.Column || row != field.Row)
+                        {
+                            field.Column = column;
+                            field.Row = row;
+                            box.Location = new Point(column * charWidth + panel.AutoScrollPosition.X, row * rowHeight + panel.AutoScrollPosition.Y);
+                        }
+                    };
+                }
+                panel.Controls.Add(box);
+            }
+            return panel;
         }
 
         private Control CreateImage(ScreenImage screenImage)

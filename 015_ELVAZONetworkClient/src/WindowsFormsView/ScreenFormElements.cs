@@ -39,6 +39,29 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
         }
 
         /// <summary>
+        /// Toggle rules: the target field, or the fields of the target page or frame (and the
+        /// frame), are shown while the source field's value passes the rule.
+        /// </summary>
+        private void ApplyToggleFields()
+        {
+            foreach (var toggle in screen.ToggleFields)
+            {
+                Control source;
+                if (!fieldControls.TryGetValue(toggle.SourceField, out source))
+                {
+                    continue;
+                }
+                var fields = toggle.TargetElement is ScreenField ? new[] { (ScreenField)toggle.TargetElement } : toggle.TargetElement.Elements.WhereScreenElement(x => x is ScreenField).Cast<ScreenField>().ToArray();
+                var targets = fields.Where(x => fieldControls.ContainsKey(x)).Select(x => fieldControls[x]).ToList();
+                targets.AddRange(content.Controls.Find(toggle.TargetElement.Name ?? "", false).OfType<GroupBox>());
+                var rule = toggle;
+                EventHandler apply = (sender, e) => targets.ForEach(x => x.Visible = rule.CheckValue(source.Text));
+                source.TextChanged += apply;
+                apply(source, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
         /// A button beside each input field with a search function.
         /// </summary>
         private void AddSearchButtons()
@@ -157,6 +180,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
         {
             ElementControls.Finish();
             AddSearchButtons();
+            ApplyToggleFields();
             var container = ElementControls.Container;
             statusbar.ShowContainerBlock = container != null;
             if (container == null)
