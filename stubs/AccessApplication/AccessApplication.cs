@@ -24,8 +24,11 @@ namespace Microsoft.Office.Interop.Access
 
         public void OpenCurrentDatabase(string filepath, object Exclusive = null, object bstrPassword = null)
         {
-            connection = new SqliteConnection("Data Source=" + filepath);
-            connection.Open();
+            // like Access, outside any .NET transaction of the caller's thread (Mono's WCF can leave one behind on a pool thread)
+            connection = new SqliteConnection("Data Source=" + filepath + ";Enlist=N");
+            var opener = new System.Threading.Thread(connection.Open);
+            opener.Start();
+            opener.Join();
         }
 
         public void CloseCurrentDatabase()

@@ -99,6 +99,7 @@ namespace ELVAZO.Tests.Fax
         private static void ShowUntilSent(int port, HttpListener web)
         {
             var context = new QueueContext();
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             SynchronizationContext.SetSynchronizationContext(context);
             using (var form = new NorraVoForm(new[] { "127.0.0.1:" + port, "/fax/settings.txt" }))
             {

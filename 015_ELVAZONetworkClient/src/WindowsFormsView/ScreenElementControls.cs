@@ -27,6 +27,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
         private readonly Dictionary<ScreenField, ucFieldEditor> editors = new Dictionary<ScreenField, ucFieldEditor>();
         private readonly Dictionary<ScreenMatrixCell, DataGridViewCell> matrixCells = new Dictionary<ScreenMatrixCell, DataGridViewCell>();
         private Control windowSized = null;
+        private Action columnSettingsChanged = null;
+        private string pendingFileLoad = null;
         private SessionData sessionData = null;
         private ScreenStructure screen = null;
         private Queue<RecordAction> scheduledRecordActions = null;
@@ -55,6 +57,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             this.editors.Clear();
             this.matrixCells.Clear();
             this.windowSized = null;
+            this.columnSettingsChanged = null;
+            this.pendingFileLoad = null;
             // record actions still to answer move on to the next screen's container
             this.scheduledRecordActions = this.Container?.ScreenContainer.ScheduledRecordActions;
             this.Container = null;
@@ -69,7 +73,20 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             Control control = null;
             if (element is ScreenContainer)
             {
+                if (screen.MaskPresentationConfig == null)
+                {
+                    // without settings from the server (CCG), those of older clients kept in the registry
+                    screen.MaskPresentationConfig = Resources.ResourceProvider.VB6ReadMaskPresentationConfig(sessionData);
+                    if (screen.MaskPresentationConfig != null)
+                    {
+                        var keptIn = sessionData;
+                        var mask = screen.MaskPresentationConfig;
+                        this.columnSettingsChanged = () => Resources.ResourceProvider.VB6WriteMaskPresentationConfig(keptIn, mask);
+                    }
+                }
                 var container = new ucContainer((ScreenContainer)element, screen.MaskPresentationConfig);
+                container.ColumnSettingsChanged += (sender, e) => this.columnSettingsChanged?.Invoke();
+                LoadCellImages(container);
                 container.Font = content.Font;
                 container.Screen = screen;
                 container.RecordActionChosen += (sender, e) => choose(e.Action);
@@ -184,6 +201,21 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
         }
 
         /// <summary>
+        /// The download (FIL) of a server (IFS) image the screen shows and the cache lacks, or
+        /// null; the screen comes again once it is loaded.
+        /// </summary>
+        public LoadBinaryFileAction TakeFileLoad()
+        {
+            if (this.pendingFileLoad == null)
+            {
+                return null;
+            }
+            var action = new LoadBinaryFileAction { FileName = this.pendingFileLoad, TargetStream = Resources.ResourceProvider.SaveStreamToCache(sessionData, System.IO.Path.GetFileName(this.pendingFileLoad)) };
+            this.pendingFileLoad = null;
+            return action;
+        }
+
+        /// <summary>
         /// Records that fit into the container (the answer to CTS), or null without a container.
         /// </summary>
         public int? CalcContainerSize()
@@ -252,6 +284,43 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             editor.Visible = !field.Hidden && !field.Invisible;
             this.editors.Add(field, editor);
             return editor;
+        }
+
+        /// <summary>
+        /// The pictures of picture columns: a cell's text names the server's file, loaded in the
+        /// background; the container is painted again once they are there.
+        /// </summary>
+        private void LoadCellImages(ucContainer container)
+        {
+            var images = new List<ResourceMultiSizeImage>();
+            var records = container.ScreenContainer.Records.Concat(container.ScreenContainer.Records.SelectMany(x => x.SubRecords));
+            for (int i = 0; i < container.ScreenContainer.Columns.Count; i++)
+            {
+                if (container.ScreenContainer.Columns[i].DataType != DataType.Picture)
+                {
+                    continue;
+                }
+                foreach (var cell in records.Where(x => x.Cells.Count > i).Select(x => x.Cells[i]).Where(x => x.Image == null && !string.IsNullOrWhiteSpace(x.Text)))
+                {
+                    cell.Image = new ResourceMultiSizeImage(cell.Text.Trim());
+                    Resources.ResourceProvider.UpdateResource(sessionData, cell.Image);
+                    images.Add(cell.Image);
+                }
+            }
+            if (images.Count > 0)
+            {
+                var timer = new Timer { Interval = 250 };
+                timer.Tick += (sender, e) =>
+                {
+                    if (images.All(x => x.OriginalImage != null || x.Status == AsyncResourceStatus.Error))
+                    {
+                        timer.Stop();
+                    }
+                    container.Invalidate();
+                };
+                container.Disposed += (sender, e) => timer.Dispose();
+                timer.Start();
+            }
         }
 
         /// <summary>
@@ -407,7 +476,22 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
         {
             var picture = new PictureBox();
             picture.SizeMode = PictureBoxSizeMode.Zoom;
-            if (screenImage.Image == null && !string.IsNullOrEmpty(screenImage.Name))
+            if (screenImage.Image == null && screenImage.IfsImage)
+            {
+                // an image of the server's IFS comes with FIL into the cache
+                var cached = new ResourceMultiSizeImage(screenImage.Name);
+                cached.TempPath = Resources.ResourceProvider.GetSessionTempDir(sessionData);
+                if (cached.Exists)
+                {
+                    cached.LoadInfo();
+                    screenImage.Image = cached;
+                }
+                else
+                {
+                    this.pendingFileLoad = screenImage.Name;
+                }
+            }
+            else if (screenImage.Image == null && !string.IsNullOrEmpty(screenImage.Name))
             {
                 // loaded from the server in the background (GetFile, or Icons before ELVAZO 4.1)
                 screenImage.Image = new ResourceMultiSizeImage(screenImage.Name);

@@ -53,7 +53,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
                 }
                 var fields = toggle.TargetElement is ScreenField ? new[] { (ScreenField)toggle.TargetElement } : toggle.TargetElement.Elements.WhereScreenElement(x => x is ScreenField).Cast<ScreenField>().ToArray();
                 var targets = fields.Where(x => fieldControls.ContainsKey(x)).Select(x => fieldControls[x]).ToList();
-                targets.AddRange(content.Controls.Find(toggle.TargetElement.Name ?? "", false).OfType<GroupBox>());
+                targets.AddRange(content.Controls.OfType<GroupBox>().Where(x => toggle.TargetElement is ScreenFrame && x.Name == toggle.TargetElement.Name));
                 var rule = toggle;
                 EventHandler apply = (sender, e) => targets.ForEach(x => x.Visible = rule.CheckValue(source.Text));
                 source.TextChanged += apply;
@@ -183,6 +183,18 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             ApplyToggleFields();
             var container = ElementControls.Container;
             statusbar.ShowContainerBlock = container != null;
+            // a server image missing in the cache is loaded first (FIL)
+            BeginInvoke(new Action(() =>
+            {
+                if (WaitingForAction)
+                {
+                    var load = ElementControls.TakeFileLoad();
+                    if (load != null)
+                    {
+                        Choose(load);
+                    }
+                }
+            }));
             if (container == null)
             {
                 return;

@@ -877,14 +877,14 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                         if (vsrSortDown != null)
                             vsrSortDown.DrawBackground(g, new Rectangle(x + width - info.HeaderPadding.Right - sortMarkerWidth, y + info.HeaderPadding.Top, sortMarkerWidth, clientHeight));
                         else
-                            g.DrawString("▲", info.Font, brushBlack, new Rectangle(x + width - info.HeaderPadding.Right - sortMarkerWidth, y + info.HeaderPadding.Top, sortMarkerWidth, clientHeight));
+                            g.DrawString("▼", info.Font, brushBlack, new Rectangle(x + width - info.HeaderPadding.Right - sortMarkerWidth, y + info.HeaderPadding.Top, sortMarkerWidth, clientHeight));
                     }
                     else
                     {
                         if (vsrSortUp != null)
                             vsrSortUp.DrawBackground(g, new Rectangle(x + width - info.HeaderPadding.Right - sortMarkerWidth, y + info.HeaderPadding.Top, sortMarkerWidth, clientHeight));
                         else
-                            g.DrawString("▼", info.Font, brushBlack, new Rectangle(x + width - info.HeaderPadding.Right - sortMarkerWidth, y + info.HeaderPadding.Top, sortMarkerWidth, clientHeight));
+                            g.DrawString("▲", info.Font, brushBlack, new Rectangle(x + width - info.HeaderPadding.Right - sortMarkerWidth, y + info.HeaderPadding.Top, sortMarkerWidth, clientHeight));
                     }
                 }
 

@@ -22,11 +22,18 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
         private readonly ConfigPresentationMask mask;
         private readonly ContainerRenderInfo info = new ContainerRenderInfo();
         private ScreenRecord lastClicked = null;
+        private int sizingStartX = 0;
+        private int sizingStartWidth = 0;
 
         /// <summary>
         /// Raised when the user chose a pop-up function for the selected records.
         /// </summary>
         public event EventHandler<RecordActionEventArgs> RecordActionChosen;
+
+        /// <summary>
+        /// Raised when the user changed the column settings kept in the mask.
+        /// </summary>
+        public event EventHandler ColumnSettingsChanged;
 
         public ucContainer(ScreenContainer screenContainer, ConfigPresentationMask mask)
         {
@@ -196,7 +203,16 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             this.Focus();
             if (e.Y < info.HeaderHeight)
             {
-                SortByColumnAt(e.X);
+                info.ColumnSizing = ColumnBorderAt(e.X);
+                if (info.ColumnSizing != null)
+                {
+                    sizingStartX = e.X;
+                    sizingStartWidth = info.ColumnInfos[info.ColumnSizing].CurrentWidth;
+                    return;
+                }
+                info.ColumnClicked = ColumnAt(e.X);
+                sizingStartX = e.X;
+                Invalidate();
                 return;
             }
             var record = RecordAt(e.Y);
@@ -232,6 +248,86 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
         }
 
         /// <summary>
+        /// The column whose right border lies at x in the header (3 pixels either side), or null.
+        /// </summary>
+        private ScreenColumn ColumnBorderAt(int x)
+        {
+            int right = this.AutoScrollPosition.X + info.ExpandingAreaWidth;
+            foreach (var column in info.OrderedColumns.Where(c => info.ColumnInfos[c].Visible))
+            {
+                right += info.ColumnInfos[column].CurrentWidth;
+                if (Math.Abs(x - right) <= 3)
+                {
+                    return column;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Dragging a header border sizes the column.
+        /// </summary>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (info.ColumnSizing != null && e.Button == MouseButtons.Left)
+            {
+                var columnInfo = info.ColumnInfos[info.ColumnSizing];
+                columnInfo.CurrentWidth = Math.Max(info.CellPadding.Left + info.CellPadding.Right + 4, sizingStartWidth + e.X - sizingStartX);
+                columnInfo.ManualWidth = true;
+                Invalidate();
+            }
+            else if (info.ColumnClicked != null && e.Button == MouseButtons.Left && Math.Abs(e.X - sizingStartX) > 5)
+            {
+                // a header dragged sideways moves the column
+                info.ColumnDragging = info.ColumnClicked;
+                info.ColumnHovered = ColumnAt(e.X);
+                Invalidate();
+            }
+            this.Cursor = info.ColumnSizing != null || (e.Y < info.HeaderHeight && ColumnBorderAt(e.X) != null) ? Cursors.SizeWE : Cursors.Default;
+        }
+
+        /// <summary>
+        /// A sized column's width is kept in the mask's column sizes.
+        /// </summary>
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (info.ColumnDragging != null)
+            {
+                var target = ColumnAt(e.X);
+                if (target != null && target != info.ColumnDragging)
+                {
+                    int to = info.OrderedColumns.IndexOf(target);
+                    info.OrderedColumns.Remove(info.ColumnDragging);
+                    info.OrderedColumns.Insert(to, info.ColumnDragging);
+                    if (mask != null)
+                    {
+                        mask.ColumnOrders = info.OrderedColumns.Select(c => screenContainer.Columns.IndexOf(c)).ToArray();
+                        ColumnSettingsChanged?.Invoke(this, EventArgs.Empty);
+                    }
+                }
+            }
+            else if (info.ColumnClicked != null && e.Y < info.HeaderHeight)
+            {
+                SortByColumn(info.ColumnClicked);
+            }
+            info.ColumnDragging = null;
+            info.ColumnClicked = null;
+            info.ColumnHovered = null;
+            Invalidate();
+            if (info.ColumnSizing != null)
+            {
+                info.ColumnSizing = null;
+                if (mask != null)
+                {
+                    mask.ColumnSizes = screenContainer.Columns.Select(c => info.ColumnInfos[c].CurrentWidth).ToArray();
+                    ColumnSettingsChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        /// <summary>
         /// Selects only this record.
         /// </summary>
         public void SelectRecord(ScreenRecord record)
@@ -256,9 +352,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
         }
 
         /// <summary>
-        /// Sorts the records by the column under x; a second click reverses the order.
+        /// The shown column at x, or null.
         /// </summary>
-        private void SortByColumnAt(int x)
+        private ScreenColumn ColumnAt(int x)
         {
             int left = this.AutoScrollPosition.X + info.ExpandingAreaWidth;
             foreach (var column in info.OrderedColumns.Where(c => info.ColumnInfos[c].Visible))
@@ -266,17 +362,25 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 int width = info.ColumnInfos[column].CurrentWidth;
                 if (x >= left && x < left + width)
                 {
-                    info.Descending = info.ColumnOrdered == column && !info.Descending;
-                    info.ColumnOrdered = column;
-                    int index = screenContainer.Columns.IndexOf(column);
-                    Func<ScreenRecord, string> key = r => r.Cells.Count > index ? r.Cells[index].Text : "";
-                    info.OrderedRecords = info.Descending ? screenContainer.Records.OrderByDescending(key).ToList() : screenContainer.Records.OrderBy(key).ToList();
-                    info.FlattenRecords = ContainerRenderer.FlattenOrderedScreenRecords(info);
-                    Invalidate();
-                    return;
+                    return column;
                 }
                 left += width;
             }
+            return null;
+        }
+
+        /// <summary>
+        /// Sorts the records by the column; a second click reverses the order.
+        /// </summary>
+        private void SortByColumn(ScreenColumn column)
+        {
+            info.Descending = info.ColumnOrdered == column && !info.Descending;
+            info.ColumnOrdered = column;
+            int index = screenContainer.Columns.IndexOf(column);
+            Func<ScreenRecord, string> key = r => r.Cells.Count > index ? r.Cells[index].Text : "";
+            info.OrderedRecords = info.Descending ? screenContainer.Records.OrderByDescending(key).ToList() : screenContainer.Records.OrderBy(key).ToList();
+            info.FlattenRecords = ContainerRenderer.FlattenOrderedScreenRecords(info);
+            Invalidate();
         }
 
         private void AddPopups(ToolStripItemCollection items, IEnumerable<ScreenFunction> popups)
