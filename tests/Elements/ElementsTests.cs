@@ -34,18 +34,9 @@ namespace ELVAZO.Tests.Elements
         {
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, scenario.Concat(new[] { "END|UBIDX|" }));
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DucpServer.exe") + "\" \"" + file + "\" " + port);
-            start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
-            start.StandardOutputEncoding = System.Text.Encoding.UTF8;
-            start.EnvironmentVariables["LANG"] = "C.UTF-8";
-            using (Process server = Process.Start(start))
+            int port;
+            using (Process server = ELVAZO.Tests.Programs.StandInServer.Start(file, out port))
             {
-                server.StandardOutput.ReadLine();
                 var sessionData = new SessionData
                 {
                     ConfigClient = new ConfigClient { ServerAddress = "127.0.0.1", Port = port, Library = "ELVLIB" },

@@ -208,16 +208,9 @@ namespace ELVAZO.Tests.Requests
         {
             string scenarioFile = Path.Combine(folder, "szenario.txt");
             File.WriteAllLines(scenarioFile, scenario);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DucpServer.exe") + "\" \"" + scenarioFile + "\" " + port);
-            start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
-            using (Process server = Process.Start(start))
+            int port;
+            using (Process server = ELVAZO.Tests.Programs.StandInServer.Start(scenarioFile, out port))
             {
-                server.StandardOutput.ReadLine();
                 var controller = new NetworkClientController { Adapter = new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter(), View = new TestView(port, screenAnswer) };
                 try
                 {
