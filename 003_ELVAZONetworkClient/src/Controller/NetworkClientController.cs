@@ -205,20 +205,27 @@ namespace ELVAZO.NetworkClient.Controller
 			e.TargetString = ResourceProvider.ReplaceVariables(e.SessionData, e.SourceString);
 		}
 
+		// The file the host's lines of the running download are gathered in, from PCA to PCE.
+		private string downloadFile;
+		private System.IO.StreamWriter downloadWriter;
+
 		private void Adapter_FileDownloadStarted(object sender, NetworkClientEventArgs e)
 		{
 			// The host's lines are gathered in the session's temp folder as FileMaker reads them (Windows ANSI).
-			System.IO.File.WriteAllText(System.IO.Path.Combine(ResourceProvider.GetSessionTempDir(e.SessionData), "PCDownload.txt"), e.SessionData.FileDownloadData + Environment.NewLine, System.Text.Encoding.GetEncoding(1252));
+			downloadFile = System.IO.Path.Combine(ResourceProvider.GetSessionTempDir(e.SessionData), "PCDownload.txt");
+			downloadWriter = new System.IO.StreamWriter(downloadFile, false, System.Text.Encoding.GetEncoding(1252));
+			downloadWriter.WriteLine(e.SessionData.FileDownloadData);
 		}
 
 		private void Adapter_FileDownloadRecordReceived(object sender, NetworkClientEventArgs e)
 		{
-			System.IO.File.AppendAllText(System.IO.Path.Combine(ResourceProvider.GetSessionTempDir(e.SessionData), "PCDownload.txt"), e.SessionData.FileDownloadData + Environment.NewLine, System.Text.Encoding.GetEncoding(1252));
+			downloadWriter.WriteLine(e.SessionData.FileDownloadData);
 		}
 
 		private void Adapter_FileDownloadCompleted(object sender, FileDownloadCompletedEventArgs e)
 		{
-			var sourceFile = System.IO.Path.Combine(ResourceProvider.GetSessionTempDir(e.SessionData), "PCDownload.txt");
+			downloadWriter.Dispose();
+			var sourceFile = downloadFile;
 			var targetFile = e.FileDownloadParameter.Zieldatei;
 			// The target file's extension names the format (CSV, XLSX, ...); without a target the user chooses file and format.
 			var fileType = string.IsNullOrWhiteSpace(targetFile) ? null : System.IO.Path.GetExtension(targetFile).TrimStart('.');
