@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using ELVAZO.NetworkClient.Controller;
 using ELVAZO.NetworkClient.WindowsFormsView.Slidebar;
+using ELVAZO.Tests.Programs;
 using Xunit;
 
 namespace ELVAZO.Tests.Client
@@ -29,18 +30,7 @@ namespace ELVAZO.Tests.Client
                 string ubidx = null;
                 var session = StartSession("PGTEST00001-300", x => ubidx = x);
 
-                var login = WaitForForm("LoginForm", null);
-                Do(login, () =>
-                {
-                    var configurations = (ComboBox)Find(login, "cbConfiguration");
-                    configurations.SelectedIndex = configurations.Items.Count - 1;
-                    Find(login, "tbServer").Text = "127.0.0.1";
-                    Find(login, "tbPort").Text = port.ToString();
-                    Find(login, "tbLibrary").Text = "ELVLIB";
-                    Find(login, "tbUser").Text = "tester";
-                    Find(login, "tbPassword").Text = "geheim";
-                    ((Button)Find(login, "btnLogin")).PerformClick();
-                });
+                Login(port);
 
                 var screen = WaitForForm("ScreenForm", "NAME");
                 Do(screen, () =>
@@ -77,6 +67,63 @@ namespace ELVAZO.Tests.Client
             Do(login, () => ((Button)Find(login, "btnCancel")).PerformClick());
             Assert.True(session.Join(30000));
             Assert.Null(ubidx);
+        }
+
+        [Fact]
+        public void NcmFileOfNCMStarterFillsItsMaskOnce()
+        {
+            var temp = ProgramRunner.NewFolder();
+            ProgramRunner.FakeDesktop(temp);
+            var document = Path.Combine(temp, "rechnung.txt");
+            File.WriteAllText(document, "x");
+            string started;
+            Assert.Equal(0, ProgramRunner.Run("NCMStarter.exe", "/PGM=PGRECHN001 /MASK=RE01 /PATH=DOKPFAD /DATE=DOKDAT /TEXT=DOKTITEL \"" + document + "\"", temp, out started));
+            var output = new StringBuilder();
+            var server = StartServer(Path.Combine("szenarien", "ncm.txt"), output, out int port);
+            try
+            {
+                // as the desktop opens the .ncm file: ElvazoClient.exe <file>
+                var session = StartSession(Path.Combine(temp, "TempNCM.ncm"), x => { });
+                Login(port);
+
+                var screen = WaitForForm("ScreenForm", "DOKPFAD");
+                var date = File.GetLastWriteTime(document).ToString("dd.MM.yyyy");
+                Assert.Equal(document + "|" + date + "|rechnung|", string.Join("|", new[] { "DOKPFAD", "DOKDAT", "DOKTITEL", "BETRAG" }.Select(x => Find(screen, x).Text)));
+                Do(screen, () => ((ucSlidebar)Find(screen, "slidebar")).PerformItemClick(0));
+                // the mask's second showing keeps what the host sends
+                Wait(() => (string)screen.Invoke((Func<string>)(() => screen.Text)) == "Rechnung pruefen");
+                Do(screen, () => ((ucSlidebar)Find(screen, "slidebar")).PerformItemClick(0));
+                var message = WaitForForm("MessageForm", "btnOk");
+                Do(message, () => ((Button)Find(message, "btnOk")).PerformClick());
+                Assert.True(session.Join(30000));
+
+                string sent = output.ToString();
+                int second = sent.LastIndexOf("C< DTA|DOKPFAD|");
+                Assert.Contains("C< DTA|DOKPFAD|" + document + "|", sent.Substring(0, second));
+                Assert.Contains("C< DTA|DOKDAT|" + date + "|", sent.Substring(0, second));
+                Assert.Contains("C< DTA|DOKTITEL|rechnung|", sent.Substring(0, second));
+                Assert.Contains("C< DTA|DOKTITEL||", sent.Substring(second));
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        private void Login(int port)
+        {
+            var login = WaitForForm("LoginForm", null);
+            Do(login, () =>
+            {
+                var configurations = (ComboBox)Find(login, "cbConfiguration");
+                configurations.SelectedIndex = configurations.Items.Count - 1;
+                Find(login, "tbServer").Text = "127.0.0.1";
+                Find(login, "tbPort").Text = port.ToString();
+                Find(login, "tbLibrary").Text = "ELVLIB";
+                Find(login, "tbUser").Text = "tester";
+                Find(login, "tbPassword").Text = "geheim";
+                ((Button)Find(login, "btnLogin")).PerformClick();
+            });
         }
 
         private Thread StartSession(string commandLine, Action<string> ended)

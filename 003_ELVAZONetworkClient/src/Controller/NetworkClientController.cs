@@ -153,6 +153,17 @@ namespace ELVAZO.NetworkClient.Controller
 				e.Action = new LoadBinaryFileAction { FileName = e.SessionData.DelayedDownload, TargetStream = System.IO.File.Create(System.IO.Path.Combine(ResourceProvider.GetSessionTempDir(e.SessionData), System.IO.Path.GetFileName(e.SessionData.DelayedDownload))) };
 				return;
 			}
+			var ncm = e.SessionData.LoginNcm;
+			var screen = e.SessionData.Screens.LastOrDefault();
+			if (ncm != null && screen != null && screen.ProgramName == ncm.ProgramName && screen.MaskName == ncm.MaskName)
+			{
+				// The .ncm file's values go into its mask once, at its first showing, as if the user had typed them.
+				e.SessionData.LoginNcm = null;
+				foreach (var field in screen.FlatFieldList.Where(x => ncm.FieldData.ContainsKey(x.Name)))
+				{
+					field.Data = ncm.FieldData[field.Name];
+				}
+			}
 			BeforePaintingScreen?.Invoke(this, e);
 			e.Action = View.RequestScreen(e.SessionData);
 			BeforeSendingFields?.Invoke(this, e);
