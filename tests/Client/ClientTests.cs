@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using ELVAZO.NetworkClient.Controller;
+using ELVAZO.NetworkClient.Debug;
 using ELVAZO.NetworkClient.WindowsFormsView.Slidebar;
 using ELVAZO.Tests.Programs;
 using Xunit;
@@ -107,6 +108,52 @@ namespace ELVAZO.Tests.Client
             finally
             {
                 server.Kill();
+            }
+        }
+
+        [Fact]
+        public void SessionLogCarriesTheScreenMarkersTheLogViewerAnalyses()
+        {
+            ELVAZO.NetworkClient.ElvazoClientLogger.GetLogger(GetType());
+            var log = ((log4net.Appender.FileAppender)log4net.LogManager.GetRepository().GetAppenders().First(x => x is log4net.Appender.FileAppender)).File;
+            Func<string[]> readLog = () =>
+            {
+                using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.UTF7))
+                {
+                    return reader.ReadToEnd().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                }
+            };
+            int before = readLog().Length;
+            var output = new StringBuilder();
+            var server = StartServer(Path.Combine("szenarien", "maske.txt"), output, out int port);
+            try
+            {
+                var session = StartSession("PGTEST0001-300", x => { });
+                Login(port);
+                var screen = WaitForForm("ScreenForm", "NAME");
+                Do(screen, () => ((ucSlidebar)Find(screen, "slidebar")).PerformItemClick(1));
+                var message = WaitForForm("MessageForm", "btnOk");
+                Do(message, () => ((Button)Find(message, "btnOk")).PerformClick());
+                Assert.True(session.Join(30000));
+            }
+            finally
+            {
+                server.Kill();
+            }
+
+            // this session's lines as a log of their own, as the viewer reads it
+            var lines = readLog().Skip(before).ToArray();
+            var markers = new[] { "TIME BUILD_SCREEN_START", "SCREEN PGTEST MASK1", "TIME USER_START", "TIME USER_END" };
+            Assert.Equal(markers.Concat(markers), lines.Select(x => x.Substring(x.IndexOf(" - ") + 3)).Where(x => markers.Contains(x)));
+            var sessionLog = Path.Combine(ProgramRunner.NewFolder(), "NCSESSION__1.log");
+            File.WriteAllText(sessionLog, string.Concat(lines.Select(x => x + "\r\n")), Encoding.UTF7);
+            using (var viewer = new DebugForm())
+            {
+                var analysis = (PerformanceSession)typeof(DebugForm).GetMethod("CalculatePerformanceData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(viewer, new object[] { new ElvazoSession(sessionLog) });
+                Assert.Equal(new[] { "PGTEST MASK1", "PGTEST MASK1" }, analysis.Screens.Select(x => x.Name));
+                // each screen's build time (BUILD_SCREEN_START to USER_START) and the user's time (USER_START to USER_END)
+                Assert.All(analysis.Screens, x => Assert.Equal(new[] { PerformanceEntryType.ScreenBuildingTime, PerformanceEntryType.UserInputTime },
+                    x.Entries.Select(y => y.EntryType).Where(y => y == PerformanceEntryType.ScreenBuildingTime || y == PerformanceEntryType.UserInputTime).ToArray()));
             }
         }
 

@@ -1,6 +1,7 @@
 using ELVAZO.NetworkClient.Model;
 using ELVAZO.NetworkClient.Model.Actions;
 using System;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -89,15 +90,24 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             });
         }
 
+        /// <summary>
+        /// Shows the screen or message and waits for the user's answer. The session log gets the markers
+        /// of the log viewer's performance analysis: BUILD_SCREEN_START, SCREEN, USER_START, USER_END.
+        /// </summary>
         public ScreenAction RequestScreen(SessionData sessionData)
         {
+            var screen = sessionData.Screens.LastOrDefault();
+            logger.Key("TIME BUILD_SCREEN_START");
+            logger.Key("SCREEN {0} {1}", screen?.ProgramName, screen?.MaskName);
             if (sessionData.Message != null)
             {
                 return Run(() =>
                 {
                     using (var messageForm = new MessageForm(sessionData.Message))
                     {
+                        messageForm.Shown += (sender, e) => logger.Key("TIME USER_START");
                         messageForm.ShowDialog(screenForm.Visible ? screenForm : null);
+                        logger.Key("TIME USER_END");
                         return new MessageAction { Answer = messageForm.Answer };
                     }
                 });
@@ -108,7 +118,10 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
                 screenForm.ShowScreen(sessionData);
                 screenForm.WaitingForAction = true;
             });
-            return WaitForAction();
+            logger.Key("TIME USER_START");
+            var action = WaitForAction();
+            logger.Key("TIME USER_END");
+            return action;
         }
 
         public ScreenAction ShowDialog(SessionData sessionData, ScreenDialog screenDialog)
