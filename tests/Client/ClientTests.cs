@@ -36,19 +36,28 @@ namespace ELVAZO.Tests.Client
                 var screen = WaitForForm("ScreenForm", "NAME");
                 Do(screen, () =>
                 {
-                    Find(screen, "NAME").Text = "Alice";
+                    Find(screen, "NAME").Text = "Huber & Soehne";
                     Find(screen, "ALTER").Text = "42";
                     ((ucSlidebar)Find(screen, "slidebar")).PerformItemClick(1);
                 });
 
                 var message = WaitForForm("MessageForm", "btnOk");
-                Assert.Contains("Gespeichert: Alice, 42 Jahre", Find(message, "lbText").Text);
+                var text = (Label)Find(message, "lbText");
+                Assert.Contains("Gespeichert: Huber & Soehne, 42 Jahre", text.Text);
+                // shown with its "&", as wide as the text with the "&" escaped from mnemonics
+                Assert.True((bool)message.Invoke((Func<bool>)(() =>
+                {
+                    using (var plain = new Label { AutoSize = true, MaximumSize = text.MaximumSize, Font = text.Font, Text = text.Text.Replace("&", "&&") })
+                    {
+                        return plain.PreferredSize == text.PreferredSize;
+                    }
+                })));
                 Do(message, () => ((Button)Find(message, "btnOk")).PerformClick());
 
                 Assert.True(session.Join(30000));
-                Assert.Equal("UBIDX-Alice", ubidx);
+                Assert.Equal("UBIDX-Huber & Soehne", ubidx);
                 string sent = output.ToString();
-                Assert.Contains("C< DTA|NAME|Alice|", sent);
+                Assert.Contains("C< DTA|NAME|Huber & Soehne|", sent);
                 Assert.Contains("C< DTA|ALTER|42|", sent);
                 Assert.Contains("C< FKT|0001|", sent);
                 Assert.Contains("C< OK|", sent);
@@ -202,7 +211,7 @@ namespace ELVAZO.Tests.Client
             free.Start();
             port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = ProgramRunner.OutputDir;
             while (!File.Exists(Path.Combine(dir, "ELVAZO.sln")))
             {
                 dir = Path.GetDirectoryName(dir);

@@ -3,8 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using ELVAZO.NetworkClient.Exceptions;
 using ELVAZO.NetworkClient.Model;
 using ELVAZO.NetworkClient.Resources;
@@ -90,6 +92,38 @@ namespace ELVAZO.Tests.Menu
                 var recent = Assert.Single(sessionData.ConfigClient.PresentationConfig.MenuRecents);
                 Assert.Equal(item, recent);
                 Assert.Equal("Kunde erfassen|4", recent.Beschreibung + "|" + recent.IconNummer);
+            }
+            finally
+            {
+                Directory.Delete(ResourceProvider.GetSessionTempDir(sessionData), true);
+            }
+        }
+
+        [Fact]
+        public void ProgramWithIndexStartedAgainAfterARestartIsListedOnce()
+        {
+            var sessionData = NewSession("127.0.0.1:1");
+            sessionData.ConfigClient.PresentationConfig.MenuRecents = new MenufileItem[0];
+            ResourceProvider.VB6WriteMenuMaskPresentationConfig(sessionData, new ConfigPresentationMask());
+            File.WriteAllText(Path.Combine(ResourceProvider.GetSessionTempDir(sessionData), "menufile.dat"), MenuText, Encoding.GetEncoding(1252));
+            var menuType = typeof(ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsView).Assembly.GetType("ELVAZO.NetworkClient.WindowsFormsView.ucMenu");
+            try
+            {
+                // the menu started, the indexed item started from it, the client ended; twice
+                for (int start = 0; start < 2; start++)
+                {
+                    sessionData.ConfigClient.PresentationConfig = new ConfigPresentation();
+                    using (var menu = (Control)Activator.CreateInstance(menuType, sessionData, new ScreenStructureMenu()))
+                    {
+                        var menufile = (Menufile)menuType.GetField("menufile", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+                        var item = menufile.Entries.OfType<MenufileGroup>().SelectMany(x => x.Entries).OfType<MenufileItem>().Single(x => x.Ubidx == "4711");
+                        menuType.GetMethod("StartProgram", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, new object[] { item });
+                    }
+                }
+
+                Assert.Single(sessionData.ConfigClient.PresentationConfig.MenuRecents);
+                ResourceProvider.GetMenuFile(sessionData, ResourceProvider.GetMenufileUrl(sessionData));
+                Assert.Equal("PGAUFTRAG1", Assert.Single(sessionData.ConfigClient.PresentationConfig.MenuRecents).Program);
             }
             finally
             {

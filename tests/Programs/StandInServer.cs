@@ -17,7 +17,7 @@ namespace ELVAZO.Tests.Programs
             listener.Start();
             port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DucpServer.exe") + "\" \"" + scenarioFile + "\" " + port);
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(ProgramRunner.OutputDir, "DucpServer.exe") + "\" \"" + scenarioFile + "\" " + port);
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             start.StandardOutputEncoding = System.Text.Encoding.UTF8;

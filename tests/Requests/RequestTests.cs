@@ -102,26 +102,15 @@ namespace ELVAZO.Tests.Requests
         [InlineData("kunden.xlsx&MSEXCELTOXML")]
         public void UploadConvertsThroughGalsaVan(string request)
         {
-            string install = ResourceProvider.GetInstallPath();
-            // the test runner shadow-copies the library alone: GalsaVan.exe and its libraries go beside it, as installed
-            foreach (string program in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(x => !File.Exists(Path.Combine(install, Path.GetFileName(x)))))
-            {
-                File.Copy(program, Path.Combine(install, Path.GetFileName(program)));
-            }
-            File.WriteAllLines(Path.Combine(install, "DIASPLUS.TXT"), new[]
-            {
-                "[KUNDEN]",
-                "Dfilerec                        30",
-                "D NAME                    1     20  A",
-                "D PLZ                    21     25  0",
-            });
-            File.WriteAllText(Path.Combine(install, "MsExcelToXml.xml"), "<MsExcelToXml Sheet=\"KUNDEN\" Record=\"KUNDE\"><Column Letter=\"A\" Element=\"NAME\" /></MsExcelToXml>");
+            // GalsaVan.exe, the layout DIASPLUS.TXT and the configuration MsExcelToXml.xml lie in the client's folder, as the build puts them
             File.WriteAllLines(Path.Combine(folder, "kunden.csv"), new[] { "KUNDEN", "NAME;PLZ", "Mueller AG;8001" });
             using (var book = new ClosedXML.Excel.XLWorkbook())
             {
                 var sheet = book.AddWorksheet("KUNDEN");
                 sheet.Cell(1, 1).Value = "NAME";
                 sheet.Cell(2, 1).Value = "Mueller AG";
+                sheet.Cell(1, 2).Value = "PLZ";
+                sheet.Cell(2, 2).Value = 8001;
                 book.SaveAs(Path.Combine(folder, "kunden.xlsx"));
             }
 

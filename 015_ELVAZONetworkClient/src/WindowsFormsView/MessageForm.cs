@@ -43,13 +43,14 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             }
             if (!string.IsNullOrEmpty(message.HeadingLine))
             {
-                panel.Controls.Add(new Label { AutoSize = true, Text = message.HeadingLine, Font = new Font(Font, FontStyle.Bold) });
+                panel.Controls.Add(new Label { AutoSize = true, UseMnemonic = false, Text = message.HeadingLine, Font = new Font(Font, FontStyle.Bold) });
             }
-            panel.Controls.Add(new Label { Name = "lbText", AutoSize = true, MaximumSize = new Size(500, 0), Text = message.Text ?? "" });
+            panel.Controls.Add(new Label { Name = "lbText", AutoSize = true, UseMnemonic = false, MaximumSize = new Size(500, 0), Text = message.Text ?? "" });
             foreach (Match link in Regex.Matches(message.Link ?? "", "<a href=\"([^\"]*)\">([^<]*)</a>"))
             {
                 var linkLabel = new LinkLabel();
                 linkLabel.AutoSize = true;
+                linkLabel.UseMnemonic = false;
                 linkLabel.Text = link.Groups[2].Value;
                 linkLabel.Tag = link.Groups[1].Value;
                 linkLabel.LinkClicked += (sender, e) => Process.Start((string)((LinkLabel)sender).Tag);

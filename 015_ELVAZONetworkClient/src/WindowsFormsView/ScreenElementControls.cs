@@ -424,6 +424,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
                 var box = new Label();
                 box.Text = field.Description;
                 box.AutoEllipsis = true;
+                box.UseMnemonic = false;
                 box.BorderStyle = BorderStyle.FixedSingle;
                 box.BackColor = SystemColors.Info;
                 box.TextAlign = field.Alignment == ScreenCanvasFieldAlignment.Rechts ? ContentAlignment.MiddleRight : field.Alignment == ScreenCanvasFieldAlignment.Center ? ContentAlignment.MiddleCenter : ContentAlignment.MiddleLeft;

@@ -257,6 +257,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             {
                 var title = new Label();
                 title.AutoSize = true;
+                title.UseMnemonic = false;
                 title.Text = field.Description;
                 title.Location = new Point(location.X, location.Y + 3);
                 title.Visible = visible;
@@ -269,6 +270,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
             {
                 var output = new Label();
                 output.BorderStyle = BorderStyle.Fixed3D;
+                output.UseMnemonic = false;
                 output.TextAlign = ContentAlignment.MiddleLeft;
                 control = output;
             }

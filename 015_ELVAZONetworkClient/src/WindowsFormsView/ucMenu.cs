@@ -331,7 +331,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
                 MessageBox.Show(FindForm(), "Das Programm " + item.Beschreibung + " konnte nicht gestartet werden." + Environment.NewLine + ex.Message, "ELVAZO Network Client", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            var recents = presentationConfig.MenuRecents.Where(x => !x.Equals(item)).ToList();
+            // The recent items read back from the registry hold the index padded to 28 characters.
+            var padded = new MenufileItem { Program = item.Program, ProgramMode = item.ProgramMode, Ubidx = item.Ubidx?.PadExactRight(28) };
+            var recents = presentationConfig.MenuRecents.Where(x => !x.Equals(item) && !x.Equals(padded)).ToList();
             recents.Insert(0, item);
             presentationConfig.MenuRecents = recents.ToArray();
             ResourceProvider.VB6WriteMenuMaskPresentationConfig(sessionData, menuConfig);
