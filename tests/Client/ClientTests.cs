@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -24,8 +21,7 @@ namespace ELVAZO.Tests.Client
         [Fact]
         public void SessionSendsTypedValuesAndFunctionAndEndsWithUbidx()
         {
-            var output = new StringBuilder();
-            var server = StartServer(Path.Combine("szenarien", "maske.txt"), output, out int port);
+            var server = StandInServer.Start(StandInServer.Scenario("maske.txt"), out int port);
             try
             {
                 string ubidx = null;
@@ -56,16 +52,16 @@ namespace ELVAZO.Tests.Client
 
                 Assert.True(session.Join(30000));
                 Assert.Equal("UBIDX-Huber & Soehne", ubidx);
-                string sent = output.ToString();
-                Assert.Contains("C< DTA|NAME|Huber & Soehne|", sent);
-                Assert.Contains("C< DTA|ALTER|42|", sent);
-                Assert.Contains("C< FKT|0001|", sent);
-                Assert.Contains("C< OK|", sent);
             }
             finally
             {
                 server.Kill();
             }
+            string sent = server.StandardOutput.ReadToEnd();
+            Assert.Contains("C< DTA|NAME|Huber & Soehne|", sent);
+            Assert.Contains("C< DTA|ALTER|42|", sent);
+            Assert.Contains("C< FKT|0001|", sent);
+            Assert.Contains("C< OK|", sent);
         }
 
         [Fact]
@@ -88,8 +84,8 @@ namespace ELVAZO.Tests.Client
             File.WriteAllText(document, "x");
             string started;
             Assert.Equal(0, ProgramRunner.Run("NCMStarter.exe", "/PGM=PGRECHN001 /MASK=RE01 /PATH=DOKPFAD /DATE=DOKDAT /TEXT=DOKTITEL \"" + document + "\"", temp, out started));
-            var output = new StringBuilder();
-            var server = StartServer(Path.Combine("szenarien", "ncm.txt"), output, out int port);
+            var date = File.GetLastWriteTime(document).ToString("dd.MM.yyyy");
+            var server = StandInServer.Start(StandInServer.Scenario("ncm.txt"), out int port);
             try
             {
                 // as the desktop opens the .ncm file: ElvazoClient.exe <file>
@@ -97,7 +93,6 @@ namespace ELVAZO.Tests.Client
                 Login(port);
 
                 var screen = WaitForForm("ScreenForm", "DOKPFAD");
-                var date = File.GetLastWriteTime(document).ToString("dd.MM.yyyy");
                 Assert.Equal(document + "|" + date + "|rechnung|", string.Join("|", new[] { "DOKPFAD", "DOKDAT", "DOKTITEL", "BETRAG" }.Select(x => Find(screen, x).Text)));
                 Do(screen, () => ((ucSlidebar)Find(screen, "slidebar")).PerformItemClick(0));
                 // the mask's second showing keeps what the host sends
@@ -106,18 +101,17 @@ namespace ELVAZO.Tests.Client
                 var message = WaitForForm("MessageForm", "btnOk");
                 Do(message, () => ((Button)Find(message, "btnOk")).PerformClick());
                 Assert.True(session.Join(30000));
-
-                string sent = output.ToString();
-                int second = sent.LastIndexOf("C< DTA|DOKPFAD|");
-                Assert.Contains("C< DTA|DOKPFAD|" + document + "|", sent.Substring(0, second));
-                Assert.Contains("C< DTA|DOKDAT|" + date + "|", sent.Substring(0, second));
-                Assert.Contains("C< DTA|DOKTITEL|rechnung|", sent.Substring(0, second));
-                Assert.Contains("C< DTA|DOKTITEL||", sent.Substring(second));
             }
             finally
             {
                 server.Kill();
             }
+            string sent = server.StandardOutput.ReadToEnd();
+            int second = sent.LastIndexOf("C< DTA|DOKPFAD|");
+            Assert.Contains("C< DTA|DOKPFAD|" + document + "|", sent.Substring(0, second));
+            Assert.Contains("C< DTA|DOKDAT|" + date + "|", sent.Substring(0, second));
+            Assert.Contains("C< DTA|DOKTITEL|rechnung|", sent.Substring(0, second));
+            Assert.Contains("C< DTA|DOKTITEL||", sent.Substring(second));
         }
 
         [Fact]
@@ -133,8 +127,7 @@ namespace ELVAZO.Tests.Client
                 }
             };
             int before = readLog().Length;
-            var output = new StringBuilder();
-            var server = StartServer(Path.Combine("szenarien", "maske.txt"), output, out int port);
+            var server = StandInServer.Start(StandInServer.Scenario("maske.txt"), out int port);
             try
             {
                 var session = StartSession("PGTEST0001-300", x => { });
@@ -203,36 +196,6 @@ namespace ELVAZO.Tests.Client
             session.IsBackground = true;
             session.Start();
             return session;
-        }
-
-        private Process StartServer(string scenario, StringBuilder output, out int port)
-        {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string dir = ProgramRunner.OutputDir;
-            while (!File.Exists(Path.Combine(dir, "ELVAZO.sln")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            string stub = Path.Combine(dir, "stubs", "DucpServer");
-            var server = Process.Start(new ProcessStartInfo("mono", "bin/Debug/net48/DucpServer.exe " + scenario + " " + port)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = stub,
-            });
-            server.OutputDataReceived += (sender, e) =>
-            {
-                lock (output)
-                {
-                    output.AppendLine(e.Data);
-                }
-            };
-            server.BeginOutputReadLine();
-            Wait(() => output.ToString().Contains("wartet"));
-            return server;
         }
 
         // The form with that name once it holds a control named so (any, when null).

@@ -1,10 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using ELVAZO.NetworkClient.Model;
 using ELVAZO.NetworkClient.Model.Actions;
 using ELVAZO.NetworkClient.Model.Enums;
@@ -35,64 +31,41 @@ namespace ELVAZO.Tests.Ducp
                 "BOX|Gespeichert: {NAME}, {ALTER} Jahre<BR>{FKT}|I|OK|",
                 "END|UBIDX-{NAME}|",
             });
-            int port;
-            using (Process server = ELVAZO.Tests.Programs.StandInServer.Start(scenario, out port))
+            var sessionData = new SessionData { ConfigClient = new ConfigClient { UseSsl = useSsl } };
+            var adapter = new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter();
+            ScreenStructure screen = null;
+            string message = null;
+            adapter.LoggedOn += (s, e) => { };
+            adapter.RequestScreenEvent += (s, e) =>
             {
-                var sessionData = new SessionData
+                if (e.CanRetrieveAdditionalData)
                 {
-                    ConfigClient = new ConfigClient { ServerAddress = "127.0.0.1", Port = port, UseSsl = useSsl, Library = "ELVLIB" },
-                    LoginUserId = "tester",
-                    LoginPassword = "secret",
-                    LoginProgram = "PGTEST",
-                    LoginFkt = "3",
-                    LoginLsf = "0",
-                };
-                var adapter = new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter();
-                ScreenStructure screen = null;
-                string message = null;
-                adapter.LoggedOn += (s, e) => { };
-                adapter.RequestScreenEvent += (s, e) =>
-                {
-                    if (e.CanRetrieveAdditionalData)
-                    {
-                        screen = e.SessionData.Screens.Last();
-                        screen.FlatFieldList[0].Data = "Jörg";
-                        screen.FlatFieldList[1].Data = "42";
-                        e.Action = new EnterAction();
-                    }
-                    else
-                    {
-                        message = e.SessionData.Message.Text;
-                        e.Action = new MessageAction { Answer = MessageAnswer.Ok };
-                    }
-                };
-                Task session = Task.Run(() => adapter.RunTerminalServerSession(sessionData));
-                bool ended;
-                try
-                {
-                    ended = session.Wait(30000);
+                    screen = e.SessionData.Screens.Last();
+                    screen.FlatFieldList[0].Data = "Jörg";
+                    screen.FlatFieldList[1].Data = "42";
+                    e.Action = new EnterAction();
                 }
-                finally
+                else
                 {
-                    server.Kill();
+                    message = e.SessionData.Message.Text;
+                    e.Action = new MessageAction { Answer = MessageAnswer.Ok };
                 }
-                string received = server.StandardOutput.ReadToEnd();
+            };
+            string received = ELVAZO.Tests.Programs.StandInServer.RunSession(scenario, adapter, sessionData);
 
-                Assert.True(ended, received);
-                Assert.Equal("ELVLIB", sessionData.SessionLibrary);
-                Assert.Equal(new[] { "NAME", "ALTER" }, screen.FlatFieldList.Select(f => f.Name));
-                ScreenField name = screen.FlatFieldList[0];
-                Assert.Equal("B2", name.Position.ToString());
-                Assert.Equal(FieldAttachmentBehaviour.UntenOhneTextwechselUeberschrift, screen.FlatFieldList[1].Position.FieldAttachmentBehaviour);
-                Assert.Contains(screen.FlatFieldList[1], name.Elements);
-                Assert.Contains("C< DTA|NAME|Jörg|\nC< DTA|ALTER|42|\nC< FKT|0000|", received);
-                Assert.Equal("Gespeichert: Jörg, 42 Jahre" + Environment.NewLine + "FKT 0000", message);
-                Assert.Contains("C< OK|", received);
-                Assert.Equal(useSsl, received.Contains("(SSL)"));
-                Assert.True(sessionData.Terminating);
-                Assert.Equal("UBIDX-Jörg", sessionData.TerminatingUBIDX);
-                Assert.Empty(sessionData.Screens);
-            }
+            Assert.Equal("ELVLIB", sessionData.SessionLibrary);
+            Assert.Equal(new[] { "NAME", "ALTER" }, screen.FlatFieldList.Select(f => f.Name));
+            ScreenField name = screen.FlatFieldList[0];
+            Assert.Equal("B2", name.Position.ToString());
+            Assert.Equal(FieldAttachmentBehaviour.UntenOhneTextwechselUeberschrift, screen.FlatFieldList[1].Position.FieldAttachmentBehaviour);
+            Assert.Contains(screen.FlatFieldList[1], name.Elements);
+            Assert.Contains("C< DTA|NAME|Jörg|\nC< DTA|ALTER|42|\nC< FKT|0000|", received);
+            Assert.Equal("Gespeichert: Jörg, 42 Jahre" + Environment.NewLine + "FKT 0000", message);
+            Assert.Contains("C< OK|", received);
+            Assert.Equal(useSsl, received.Contains("(SSL)"));
+            Assert.True(sessionData.Terminating);
+            Assert.Equal("UBIDX-Jörg", sessionData.TerminatingUBIDX);
+            Assert.Empty(sessionData.Screens);
         }
     }
 }

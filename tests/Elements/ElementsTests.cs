@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using ELVAZO.NetworkClient.Model;
 using ELVAZO.NetworkClient.Model.Actions;
@@ -34,53 +30,28 @@ namespace ELVAZO.Tests.Elements
         {
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, scenario.Concat(new[] { "END|UBIDX|" }));
-            int port;
-            using (Process server = ELVAZO.Tests.Programs.StandInServer.Start(file, out port))
+            var adapter = new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter();
+            adapter.LoggedOn += (s, e) => { };
+            adapter.BinaryFileLoaded += (s, e) => { };
+            adapter.InvalidCharSetEvent += (s, e) => ELVAZO.NetworkClient.Resources.ResourceProvider.SaveInvalidCharSetMask(e.SessionData, e.ValidChars);
+            adapter.RequestScreenEvent += (s, e) =>
             {
-                var sessionData = new SessionData
+                using (var form = new Form { ClientSize = new Size(700, 500) })
                 {
-                    ConfigClient = new ConfigClient { ServerAddress = "127.0.0.1", Port = port, Library = "ELVLIB" },
-                    LoginUserId = "tester",
-                    LoginPassword = "secret",
-                    LoginProgram = "PGTEST",
-                    LoginFkt = "3",
-                    LoginLsf = "0",
-                };
-                var adapter = new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter();
-                adapter.LoggedOn += (s, e) => { };
-                adapter.BinaryFileLoaded += (s, e) => { };
-                adapter.InvalidCharSetEvent += (s, e) => ELVAZO.NetworkClient.Resources.ResourceProvider.SaveInvalidCharSetMask(e.SessionData, e.ValidChars);
-                adapter.RequestScreenEvent += (s, e) =>
-                {
-                    using (var form = new Form { ClientSize = new Size(700, 500) })
-                    {
-                        var panel = new Panel { Dock = DockStyle.Fill };
-                        form.Controls.Add(panel);
-                        ScreenAction chosen = null;
-                        var controls = new ScreenElementControls(panel, 8, 24, a => chosen = a);
-                        controls.Clear(e.SessionData);
-                        AddAll(controls, e.SessionData.Screens.Last().Elements);
-                        controls.Finish();
-                        form.Show();
-                        Application.DoEvents();
-                        e.Action = act(form, controls) ?? chosen;
-                        controls.ReadBack();
-                    }
-                };
-                Task session = Task.Run(() => adapter.RunTerminalServerSession(sessionData));
-                bool ended;
-                try
-                {
-                    ended = session.Wait(30000);
+                    var panel = new Panel { Dock = DockStyle.Fill };
+                    form.Controls.Add(panel);
+                    ScreenAction chosen = null;
+                    var controls = new ScreenElementControls(panel, 8, 24, a => chosen = a);
+                    controls.Clear(e.SessionData);
+                    AddAll(controls, e.SessionData.Screens.Last().Elements);
+                    controls.Finish();
+                    form.Show();
+                    Application.DoEvents();
+                    e.Action = act(form, controls) ?? chosen;
+                    controls.ReadBack();
                 }
-                finally
-                {
-                    server.Kill();
-                }
-                string received = server.StandardOutput.ReadToEnd();
-                Assert.True(ended, received);
-                return received;
-            }
+            };
+            return ELVAZO.Tests.Programs.StandInServer.RunSession(file, adapter, new SessionData { ConfigClient = new ConfigClient() });
         }
 
         private static void AddAll(ScreenElementControls controls, IEnumerable<ScreenElement> elements)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -49,10 +48,7 @@ namespace ELVAZO.Tests.Fax
                 { "/fax/settings.txt", Encoding.ASCII.GetBytes("0441234567\r\n/fax/body.tif\r\nTIF\r\n*FAXSERVER\r\nMuster AG\r\nHans Muster\r\nOfferte\r\nlocalhost") },
                 { "/fax/body.tif", TwoPageTiff },
             };
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = ELVAZO.Tests.Programs.StandInServer.FreePort();
             var web = new HttpListener();
             web.Prefixes.Add("http://127.0.0.1:" + port + "/");
             web.Start();

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using ELVAZO.NetworkClient.Model;
 using ELVAZO.NetworkClient.Model.Enums;
@@ -65,10 +64,7 @@ namespace ELVAZO.Tests.Manager
             Directory.CreateDirectory(Path.Combine(updateFolder, "alt"));
             File.WriteAllText(Path.Combine(updateFolder, "alt.txt"), "x");
 
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = StandInServer.FreePort();
             var web = new HttpListener();
             web.Prefixes.Add("http://127.0.0.1:" + port + "/");
             web.Start();
