@@ -197,7 +197,7 @@ namespace ELVAZO.NetworkClient
 				using (WebClient wc = new WebClient())
 				{
 					wc.DownloadFile(
-						"http://" + (System.Configuration.ConfigurationManager.AppSettings["UpdateServer"] ?? "www.client-updates.example") + "/telnonodotnet/versions/v" + updateVersion + "/ElvazoNetworkClientNET.msi",
+						"https://" + (System.Configuration.ConfigurationManager.AppSettings["UpdateServer"] ?? "www.client-updates.example") + "/telnonodotnet/versions/v" + updateVersion + "/ElvazoNetworkClientNET.msi",
 						setupFileName);
 				}
 

@@ -496,8 +496,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
 
                         if ((certificate.Subject == certificate.Issuer) && (status.Status == X509ChainStatusFlags.UntrustedRoot))
                         {
-                            //Dies ist das interne Diasgate-Zertifikat, welches andernfalls nicht akzeptiert werden würde.
-                            continue;
+                            //Ein selbst signiertes Zertifikat wird nur akzeptiert, wenn ihm diese Maschine vertraut.
+                            return false;
                         }
                         else
                             if ((status.Status != X509ChainStatusFlags.NoError))
@@ -1090,8 +1090,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             {
                                 logger.DebugFormat("Der Watchdog hat einen Verbindungsunterbruch festgestellt, der DUCP Thread wird benachrichtigt.");
                                 ducpThread.Abort(new WatchDogNotifyObject());
+                                return;
                             }
-                            return;
                         }
                         else
                         {

@@ -1562,8 +1562,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             break;
                     }
 
-                    // Unknown type or button codes leave the defaults of a new ScreenMessage.
-                    switch (wkarray[3])
+                    // Unknown type or button codes, or none, leave the defaults of a new ScreenMessage.
+                    switch (wkarraymax >= 3 ? wkarray[3] : string.Empty)
                     {
                         case "OK":
                             sessionData.Message.Buttons = MessageButtons.Ok;
@@ -1798,7 +1798,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // Without a current screen, and for PGAAGAPASS on servers before version 4,
                     // policies build the session list: "B" starts it, "D" adds field 2, "E"
                     // completes it. Otherwise every line adds field 2 to the screen's own list,
-                    // whatever the code in field 1.
+                    // whatever the code in field 1; a line without field 2 adds nothing.
                     if (protocolParserData.CurrentScreen == null || (protocolParserData.CurrentScreen.ProgramName == "PGAAGAPASS" && sessionData.SessionVersionElvazo < 4))
                     {
                         if (wkarray[1] == "B")
@@ -1814,7 +1814,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             return new PolicyReceivedServerAction();
                         }
                     }
-                    else
+                    else if (wkarraymax >= 2)
                     {
                         protocolParserData.CurrentScreen.Policy.Add(wkarray[2]);
                     }

@@ -1,6 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+using ELVAZO.NetworkClient.Exceptions;
 using ELVAZO.NetworkClient.Model;
 using ELVAZO.NetworkClient.Model.Actions;
 using ELVAZO.NetworkClient.Model.Enums;
@@ -66,6 +72,89 @@ namespace ELVAZO.Tests.Ducp
             Assert.True(sessionData.Terminating);
             Assert.Equal("UBIDX-Jörg", sessionData.TerminatingUBIDX);
             Assert.Empty(sessionData.Screens);
+        }
+
+        // Short lines the host may send: a policy line with only its code on a screen, a message box without its
+        // buttons field and delimiter; with presentation settings and a screen without mask settings, the settings
+        // go with the shutdown answer.
+        [Fact]
+        public void SessionTakesShortLines()
+        {
+            string scenario = Path.GetTempFileName();
+            File.WriteAllLines(scenario, new[]
+            {
+                "FEA|001|",
+                "DSP|PGTEST|MASK1||1|Kunde erfassen|20240102030405|",
+                "FLD|NAME|30|30|A|1|0|0|Name|||B2|B|0|||",
+                "POL|B|",
+                "POL|D|RECHT1|",
+                "POL|E|",
+                "GET|",
+                "BOX|Ohne Knoepfe|I",
+                "END|UBIDX-KURZ|",
+            });
+            var sessionData = new SessionData { ConfigClient = new ConfigClient() };
+            var adapter = new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter();
+            ScreenStructure screen = null;
+            ScreenMessage message = null;
+            adapter.LoggedOn += (s, e) => { };
+            adapter.RequestScreenEvent += (s, e) =>
+            {
+                if (e.CanRetrieveAdditionalData)
+                {
+                    screen = e.SessionData.Screens.Last();
+                    e.Action = new ExitAction { SystemIsShuttingdown = true };
+                }
+                else
+                {
+                    message = e.SessionData.Message;
+                    e.Action = new MessageAction { Answer = MessageAnswer.Ok };
+                }
+            };
+            string received = ELVAZO.Tests.Programs.StandInServer.RunSession(scenario, adapter, sessionData);
+
+            Assert.Equal(new[] { "RECHT1" }, screen.Policy);
+            Assert.Contains("C< FKT|EXSD|", received);
+            Assert.Equal("Ohne Knoepfe", message.Text);
+            Assert.Equal(new ScreenMessage().Buttons, message.Buttons);
+            Assert.Equal("UBIDX-KURZ", sessionData.TerminatingUBIDX);
+        }
+
+        // A server whose self-signed certificate this machine does not trust is refused before the login.
+        [Fact]
+        public void SessionRefusesACertificateThisMachineDoesNotTrust()
+        {
+            var certificate = new X509Certificate2(Path.Combine(ELVAZO.Tests.Programs.ProgramRunner.OutputDir, "FremdServer.pfx"), "");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (var ssl = new SslStream(client.GetStream()))
+                {
+                    try
+                    {
+                        ssl.AuthenticateAsServer(certificate);
+                        ssl.Read(new byte[1024], 0, 1024);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            });
+            var sessionData = new SessionData { ConfigClient = new ConfigClient { UseSsl = true, ServerAddress = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port, Library = "ELVLIB" } };
+            sessionData.LoginUserId = "tester";
+            sessionData.LoginPassword = "secret";
+            sessionData.LoginProgram = "PGTEST";
+            Task session = Task.Run(() => new ELVAZO.NetworkClient.DUCPAdapter.DUCPAdapter().RunTerminalServerSession(sessionData));
+            try
+            {
+                Assert.IsType<CertificateFailedException>(Assert.Throws<AggregateException>(() => session.Wait(30000)).InnerException);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 }

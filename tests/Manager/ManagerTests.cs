@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using ELVAZO.NetworkClient.Model;
 using ELVAZO.NetworkClient.Model.Enums;
@@ -64,17 +67,27 @@ namespace ELVAZO.Tests.Manager
             Directory.CreateDirectory(Path.Combine(updateFolder, "alt"));
             File.WriteAllText(Path.Combine(updateFolder, "alt.txt"), "x");
 
-            int port = StandInServer.FreePort();
-            var web = new HttpListener();
-            web.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            // the installer comes over HTTPS from a server of this machine with the certificate it trusts
+            var certificate = StandInServer.TrustCertificate();
+            var web = new TcpListener(IPAddress.Loopback, 0);
             web.Start();
+            int port = ((IPEndPoint)web.LocalEndpoint).Port;
             string requested = null;
             var serve = new Thread(() =>
             {
-                var context = web.GetContext();
-                requested = context.Request.RawUrl;
-                context.Response.OutputStream.Write(new byte[] { 1, 2, 3 }, 0, 3);
-                context.Response.Close();
+                using (TcpClient client = web.AcceptTcpClient())
+                using (var ssl = new SslStream(client.GetStream()))
+                {
+                    ssl.AuthenticateAsServer(certificate);
+                    var reader = new StreamReader(ssl);
+                    requested = reader.ReadLine().Split(' ')[1];
+                    while (reader.ReadLine() != string.Empty)
+                    {
+                    }
+                    var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 3\r\nConnection: close\r\n\r\n");
+                    ssl.Write(head, 0, head.Length);
+                    ssl.Write(new byte[] { 1, 2, 3 }, 0, 3);
+                }
             });
             serve.IsBackground = true;
             serve.Start();
@@ -91,7 +104,7 @@ namespace ELVAZO.Tests.Manager
             finally
             {
                 File.WriteAllText(config, original);
-                web.Close();
+                web.Stop();
             }
 
             var setup = Path.Combine(updateFolder, "ElvazoNetworkClientNET.msi");

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using ELVAZO.NetworkClient.Model;
 using Xunit;
@@ -41,6 +42,7 @@ namespace ELVAZO.Tests.Programs
         /// </summary>
         public static Process Start(string scenarioFile, out int port)
         {
+            TrustCertificate();
             port = FreePort();
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(ProgramRunner.OutputDir, "DucpServer.exe") + "\" \"" + scenarioFile + "\" " + port);
             start.UseShellExecute = false;
@@ -50,6 +52,21 @@ namespace ELVAZO.Tests.Programs
             Process server = Process.Start(start);
             server.StandardOutput.ReadLine();
             return server;
+        }
+
+        /// <summary>
+        /// This machine trusts the stand-in's self-signed certificate for 127.0.0.1, as a site trusts its host's.
+        /// </summary>
+        public static X509Certificate2 TrustCertificate()
+        {
+            var certificate = new X509Certificate2(Path.Combine(ProgramRunner.OutputDir, "DucpServer.pfx"), "");
+            string pem = Path.GetTempFileName();
+            File.WriteAllText(pem, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(certificate.RawData, Base64FormattingOptions.InsertLineBreaks) + "\n-----END CERTIFICATE-----\n");
+            using (Process sync = Process.Start(new ProcessStartInfo("cert-sync", "--quiet --user \"" + pem + "\"") { UseShellExecute = false }))
+            {
+                sync.WaitForExit();
+            }
+            return certificate;
         }
 
         /// <summary>
