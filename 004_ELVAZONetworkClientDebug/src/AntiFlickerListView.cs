@@ -4,8 +4,8 @@ using System.Windows.Forms;
 
 namespace ELVAZO.NetworkClient.Debug {
     class AntiFlickerListView : ListView {
-        private const int TVM_SETEXTENDEDSTYLE = 0x1100 + 44;
-        private const int TVS_EX_DOUBLEBUFFER = 0x0004;
+        private const int LVM_SETEXTENDEDLISTVIEWSTYLE = 0x1000 + 54;
+        private const int LVS_EX_DOUBLEBUFFER = 0x00010000;
 
         [DllImport("user32.dll")]
         static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wp, IntPtr lp);
@@ -24,10 +24,10 @@ namespace ELVAZO.NetworkClient.Debug {
             int flat = 0;
             //Vista and later, more fancy
             if (DoubleBuffered)
-                flat |= TVS_EX_DOUBLEBUFFER;
+                flat |= LVS_EX_DOUBLEBUFFER;
 
             if (flat != 0)
-                SendMessage(Handle, TVM_SETEXTENDEDSTYLE, (IntPtr)TVS_EX_DOUBLEBUFFER, (IntPtr)flat);
+                SendMessage(Handle, LVM_SETEXTENDEDLISTVIEWSTYLE, (IntPtr)LVS_EX_DOUBLEBUFFER, (IntPtr)flat);
         }
     }
 }

@@ -81,6 +81,7 @@ namespace ELVAZO.NetworkClient.Debug
                         if (!session.StillActive)
                         {
                             activeSessions.Remove(activeSessions[i]);
+                            i--;
                         }
                     }
                 }
@@ -293,7 +294,11 @@ namespace ELVAZO.NetworkClient.Debug
         private void bwLogUploader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             uploadForm.Close();
-            if (e.Cancelled)
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, "Bei der Übermittlung ist ein Fehler aufgetreten: " + e.Error.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            else if (e.Cancelled)
             {
                 MessageBox.Show(this, "Bei der Übermittlung sind Fehler aufgetreten. Es wurden nicht alles fehlerhaften Logs übermittelt.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
@@ -382,14 +387,16 @@ namespace ELVAZO.NetworkClient.Debug
                     {
                         // The prefix before " - " is split on spaces, keeping its trailing space.
                         // For example, "42 t1 INFO Net - hi" gives "42","t1","INFO","Net","",
-                        // which is 5 parts. Shorter prefixes are shown as raw lines.
+                        // which is 5 parts. Shorter prefixes, and prefixes not led by the
+                        // millisecond stamp (e.g. continuation lines), are shown as raw lines.
                         int pos = line.IndexOf(" - ");
                         if (pos > 0)
                         {
                             string[] preData = line.Substring(0, pos + 1).Split(' ');
-                            if (preData.Length > 4)
+                            int ms;
+                            if (preData.Length > 4 && int.TryParse(preData[0], out ms))
                             {
-                                ucSession.AppenLine(Convert.ToInt32(preData[0]), preData[1], preData[2], preData[3]
+                                ucSession.AppenLine(ms, preData[1], preData[2], preData[3]
                                     , line.Substring(pos + 3).Replace("\t", "    "));
                             }
                             else { ucSession.AppenLine(line); }

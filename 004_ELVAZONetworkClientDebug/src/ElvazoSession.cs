@@ -83,9 +83,12 @@ namespace ELVAZO.NetworkClient.Debug
                         try
                         {
                             // An exclusive open succeeds only once the client has closed the file;
-                            // if it fails, the catch keeps the session active.
+                            // if it fails, the catch keeps the session active. The shared reader
+                            // it replaces is closed.
+                            StreamReader sharedReader = streamReader;
                             stream = new FileStream(File, FileMode.Open, FileAccess.Read);
                             streamReader = new StreamReader(stream, Encoding.UTF7);
+                            sharedReader.Dispose();
                             //Prüfung, ob Datei noch von Client geöffnet wird
                             StillActive = false;
                             UpdateNormallyEnded();
@@ -194,14 +197,16 @@ namespace ELVAZO.NetworkClient.Debug
                 if (seperator > 0)
                 {
                     // Only the part before " - " is split on spaces: field 0 is the millisecond
-                    // stamp and field 2 is the category.
+                    // stamp and field 2 is the category. A line not led by a stamp (e.g. a
+                    // continuation line) is no entry.
                     var split = currentLine.Substring(0, seperator + 1).Split(' ');
-                    if (split.Length > 4)
+                    int stamp;
+                    if (split.Length > 4 && int.TryParse(split[0], out stamp))
                     {
                         if (split[2] == "KEY")
                         {
                             KeyEntry ke = new KeyEntry();
-                            ke.Stamp = TimeSpan.FromMilliseconds(Convert.ToInt32(split[0]));
+                            ke.Stamp = TimeSpan.FromMilliseconds(stamp);
                             ke.Text = currentLine.Substring(seperator + 3);
                             result.Add(ke);
                         }

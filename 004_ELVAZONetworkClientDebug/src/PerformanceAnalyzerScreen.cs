@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 namespace ELVAZO.NetworkClient.Debug {
@@ -42,18 +43,18 @@ namespace ELVAZO.NetworkClient.Debug {
                               Environment.NewLine +
                               "Gesamte Antwortzeit:" + Environment.NewLine +
                               "Benutzer Eingabezeit:" + Environment.NewLine;
-            // The s\.fff format shows only the seconds component, so 75.5 s prints as 15.500.
+            // Times are shown as total seconds with three decimals, so 75.5 s prints as 75.500.
             // Total response time is the elapsed time minus the UserInputTime entries,
             // which are shown separately as user input time.
             labelZahlen.Text = Environment.NewLine + Environment.NewLine +
-                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.SendingTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
-                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ServerAnswerTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
-                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ReceivingAndCalculatingTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
-                               (TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.InternalCalculationTime ? y.Time.TotalMilliseconds : 0)) + realBuildingTime).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
-                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ScreenBuildingTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
+                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.SendingTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
+                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ServerAnswerTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
+                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ReceivingAndCalculatingTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
+                               (TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.InternalCalculationTime ? y.Time.TotalMilliseconds : 0)) + realBuildingTime).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
+                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ScreenBuildingTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
                                Environment.NewLine +
-                               (screen.TimestampEnd - screen.TimestampStart - TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0))).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine +
-                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0)).ToString(@"s\.fff") + " Sekunden" + Environment.NewLine;;
+                               (screen.TimestampEnd - screen.TimestampStart - TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0))).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
+                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine;;
         }
 
         protected override void Dispose(bool disposing)

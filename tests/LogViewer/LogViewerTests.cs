@@ -100,6 +100,44 @@ namespace ELVAZO.Tests.LogViewer
             }
         }
 
+        [Fact]
+        public void PerformanceWindowCountsMinutesInSeconds()
+        {
+            var dir = NewFolder();
+            var lines = Sample.Take(9).Concat(new[] { "76200 [1] KEY x - TIME USER_END", "80000 [1] KEY P - END" });
+            var file = WriteLog(dir, DateTime.Now, "", lines, 1);
+            using (var form = new DebugForm())
+            {
+                var session = (PerformanceSession)Call(form, "CalculatePerformanceData", new ElvazoSession(file));
+                using (var window = new PerformanceAnalyzerScreen { Screen = Assert.Single(session.Screens) })
+                {
+                    // Gesamte Antwortzeit 76.100 - 75.000, Benutzer Eingabezeit 75.000 (1 min 15 s).
+                    Assert.EndsWith("1.100 Sekunden" + Environment.NewLine + "75.000 Sekunden" + Environment.NewLine, window.Controls["labelZahlen"].Text);
+                }
+            }
+        }
+
+        // Lines of a multi-line message (an exception's text) carry no stamp, even where they hold " - ".
+        [Fact]
+        public void ContinuationLinesAreShownRawAndSkippedByThePerformanceAnalysis()
+        {
+            var dir = NewFolder();
+            var file = WriteLog(dir, DateTime.Now, "", Sample.Concat(new[] { "3300 [1] ERROR P - Taste nicht belegt",
+                "Fehler: unbekannter KEY F25 - Taste nicht belegt", "System.IO.IOException: Die Verbindung wurde unterbrochen - Host antwortet nicht" }), 0);
+            DebugSettings.Default["LogPath"] = dir;
+            using (var form = new DebugForm())
+            {
+                Call(form, "DebugForm_Load", form, EventArgs.Empty);
+                var tab = (ucElvazoSession)Field<TabControl>(form, "tabControl").TabPages[1].Tag;
+                Assert.Equal(13, tab.LogEntryCount);
+                var last = Field<ListView>(tab, "listView").Items.Cast<ListViewItem>().Last();
+                Assert.Equal("|System.IO.IOException: Die Verbindung wurde unterbrochen - Host antwortet nicht", last.Text + "|" + last.SubItems[4].Text);
+
+                var session = (PerformanceSession)Call(form, "CalculatePerformanceData", new ElvazoSession(file));
+                Assert.Equal(5, Assert.Single(session.Screens).Entries.Count);
+            }
+        }
+
         [Theory]
         [InlineData("START MANAGER")]
         [InlineData("START UPDATE")]
@@ -169,6 +207,32 @@ namespace ELVAZO.Tests.LogViewer
                     Assert.Equal(0, work.Result);
                 }
                 listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void UploadFailureIsReported()
+        {
+            using (var form = new DebugForm())
+            {
+                form.GetType().GetField("uploadForm", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new UploadForm());
+                string shown = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, a) =>
+                {
+                    var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible && !(f is UploadForm));
+                    if (box != null)
+                    {
+                        timer.Stop();
+                        shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                // What the worker hands on when its work throws, e.g. the log folder cannot be read.
+                Call(form, "bwLogUploader_RunWorkerCompleted", null, new RunWorkerCompletedEventArgs(null, new IOException("Zugriff verweigert"), false));
+                timer.Dispose();
+                Assert.Equal("Bei der Übermittlung ist ein Fehler aufgetreten: Zugriff verweigert", shown);
             }
         }
     }
