@@ -661,6 +661,10 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
             Rectangle rect = ClientRectangle;
             if (rect.Width > 0 && rect.Height > 0)
             {
+                // The set built by the previous call is released before the new one is built.
+                foreach (var old in new IDisposable[] { penBackground, brushBackground, penButtonNormal, brushButtonNormal, penButtonHighlight, brushButtonHighlight, penButtonSelected, brushButtonSelected, penTriangle, brushTriangle, brushFrame, penLine, penBackground1, penBackground2 })
+                    old?.Dispose();
+
                 penBackground = new Pen(SystemColors.Control);
                 brushBackground = new SolidBrush(SystemColors.Control);
 
@@ -702,16 +706,21 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
 
                     var darkColor = Color.FromArgb(identificationColor.A, (int)r, (int)g, (int)b);
 
+                    penBackground.Dispose();
+                    brushBackground.Dispose();
                     penBackground = new Pen(darkColor);
                     brushBackground = new SolidBrush(darkColor);
 
                     bgColor = identificationColor;
+                    brushFrame.Dispose();
                     brushFrame = new SolidBrush(bgColor);
                 }
 
                 // In the flat style the panels take the frame colour, so no darker panel shows.
                 if (useMetro)
                 {
+                    penBackground.Dispose();
+                    brushBackground.Dispose();
                     penBackground = new Pen(bgColor);
                     brushBackground = new SolidBrush(bgColor);
                 }
@@ -916,7 +925,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
                                 if (traction == 0)
                                 {
                                     // neu.2012-01-31 - Hover wackelt wenn die Sliderbar rubber-paging liefert.
-                                    var tmpX = mainButtonIndentX;
+                                    var tmpX = roundedBorder + buttonIndentY;
                                     if (selected > 0)
                                     {
                                         // Left edge of the pressed strip button: strip start plus
@@ -1057,7 +1066,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
         protected override void OnHandleDestroyed(EventArgs e)
         {
             // Stops the timer and detaches the icon handlers, so neither calls back into a control
-            // without a window.
+            // without a window. A handle that is only recreated keeps both.
+            if (RecreatingHandle)
+            {
+                base.OnHandleDestroyed(e);
+                return;
+            }
+
             if (springTimer != null)
             {
                 springTimer.Tick -= new EventHandler(springTimer_Tick);

@@ -122,6 +122,8 @@ namespace ELVAZO.Tests.Core
 
             var read = Assert.Single(other.MenuRecents);
             Assert.Equal(item, read);
+            // equal items are one in a hash set, as in Distinct
+            Assert.Single(new[] { item, read }.Distinct());
             Assert.Equal("Kunden", read.Beschreibung);
             Assert.Equal(3, read.IconNummer);
         }

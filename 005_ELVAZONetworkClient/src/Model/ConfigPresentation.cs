@@ -98,10 +98,9 @@ namespace ELVAZO.NetworkClient.Model
 				{
 					try
 					{
-                        // No culture is passed here, and the setter also writes with the current
-                        // culture. The value therefore reads back only under a matching decimal
-                        // separator, for example "1,5" against "1.5".
-                        return Convert.ToSingle(value);
+                        // Read and written with the invariant culture, so "1.5" reads back under
+                        // any decimal separator.
+                        return Convert.ToSingle(value, CultureInfo.InvariantCulture);
 					}
 					catch (Exception ex)
 					{
@@ -111,7 +110,7 @@ namespace ELVAZO.NetworkClient.Model
 				return 0;
 			}
 			set {
-                this.CurrentScreenPresentationConfiguration.SetModified("FontSizeDelta", value.ToString());
+                this.CurrentScreenPresentationConfiguration.SetModified("FontSizeDelta", value.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		/// <summary>
@@ -261,8 +260,8 @@ namespace ELVAZO.NetworkClient.Model
 				if (this.recognitionBitmap == null && this.RecognitionColor.HasValue)
 				{
 					this.recognitionBitmap = new Bitmap(16, 16);
-					var g = Graphics.FromImage(recognitionBitmap);
-					g.Clear(this.RecognitionColor.Value);
+					using (var g = Graphics.FromImage(recognitionBitmap))
+						g.Clear(this.RecognitionColor.Value);
 				}
 				return this.recognitionBitmap;
 			}
@@ -734,14 +733,18 @@ namespace ELVAZO.NetworkClient.Model
 
 				if (customIcon != null)
 				{
-					g.DrawImageUnscaled(customIcon.ToBitmap(), 0, 0);
+					using (var customBitmap = customIcon.ToBitmap())
+						g.DrawImageUnscaled(customBitmap, 0, 0);
 				}
 
 				// A 10x10 square is drawn from (6,6) to the bottom-right corner of the 16x16
 				// image, so the custom icon stays visible above and to the left of the marker.
-				g.FillRectangle(new SolidBrush(this.RecognitionColor.Value), new Rectangle(6, 6, 10, 10));
+				using (var brush = new SolidBrush(this.RecognitionColor.Value))
+					g.FillRectangle(brush, new Rectangle(6, 6, 10, 10));
+				g.Dispose();
 
 				this.recognitionIcon = Icon.FromHandle(icon.GetHicon());
+				icon.Dispose();
 			}
 
 			// With no recognition colour the caller's icon comes back unchanged, which is null if

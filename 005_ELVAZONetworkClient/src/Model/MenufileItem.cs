@@ -44,7 +44,8 @@ namespace ELVAZO.NetworkClient.Model
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Built from the members Equals compares, so equal items share a hash code.
+            return (this.Program ?? string.Empty).GetHashCode() ^ (this.ProgramMode ?? string.Empty).GetHashCode() ^ (this.Ubidx ?? string.Empty).GetHashCode();
         }
     }
 }

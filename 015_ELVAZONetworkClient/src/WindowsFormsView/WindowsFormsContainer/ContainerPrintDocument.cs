@@ -31,6 +31,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             }
             set
             {
+                var visible = ContainerRenderInfo.ColumnInfos.ToDictionary(x => x.Key, x => x.Value.Visible);
                 try
                 {
                     for (int i = 0; i < value.Length; i++)
@@ -52,6 +53,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 }
                 catch (ArgumentOutOfRangeException)
                 {
+                    // Entries applied before the mismatch are taken back, so none of the settings is kept.
+                    foreach (var kvp in visible)
+                        ContainerRenderInfo.ColumnInfos[kvp.Key].Visible = kvp.Value;
                     logger.Debug("Die Containerspalteneinstellungen für den Druck entsprechen nicht mehr der definition im ELVAZO, die Einstellungen werden verworfen.");
                 }
             }
@@ -242,28 +246,32 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
 
             // Footer text is drawn below the bottom margin. The font size is divided by zoom so
             // the text prints at a constant 6 pt whatever the scaling.
-            e.Graphics.DrawString(DocumentName, new Font(FontFamily.GenericSansSerif, 6.0f / zoom)
-                , new SolidBrush(Color.Black),
+            var footerFont = new Font(FontFamily.GenericSansSerif, 6.0f / zoom);
+            var footerBrush = new SolidBrush(Color.Black);
+            e.Graphics.DrawString(DocumentName, footerFont
+                , footerBrush,
                 (e.MarginBounds.Left) / zoom,
                 (e.MarginBounds.Bottom) / zoom
                     );
             string pageString = "Seite " + PageCount;
             // Measured at the same zoomed font so the page number ends exactly at the right
             // margin.
-            float pageStringWidth = e.Graphics.MeasureString(pageString, new Font(FontFamily.GenericSansSerif, 6.0f / zoom)).Width;
-            e.Graphics.DrawString(pageString, new Font(FontFamily.GenericSansSerif, 6.0f / zoom)
-                , new SolidBrush(Color.Black),
+            float pageStringWidth = e.Graphics.MeasureString(pageString, footerFont).Width;
+            e.Graphics.DrawString(pageString, footerFont
+                , footerBrush,
                 (e.MarginBounds.Right) / zoom - pageStringWidth,
                 (e.MarginBounds.Bottom) / zoom
                     );
 
             // Measured with the margin width as a wrap limit so long field lists wrap inside the
             // margins. The leading newline places the fields on the line below the title.
-            SizeF fieldMaxSize = e.Graphics.MeasureString(Environment.NewLine + fieldString, new Font(FontFamily.GenericSansSerif, 6.0f / zoom), (int)((e.MarginBounds.Right - e.MarginBounds.Left) / zoom));
-            e.Graphics.DrawString(Environment.NewLine + fieldString, new Font(FontFamily.GenericSansSerif, 6.0f / zoom)
-                , new SolidBrush(Color.Black),
+            SizeF fieldMaxSize = e.Graphics.MeasureString(Environment.NewLine + fieldString, footerFont, (int)((e.MarginBounds.Right - e.MarginBounds.Left) / zoom));
+            e.Graphics.DrawString(Environment.NewLine + fieldString, footerFont
+                , footerBrush,
                 new RectangleF(new PointF((e.MarginBounds.Left) / zoom, (e.MarginBounds.Bottom) / zoom),fieldMaxSize)
                     );
+            footerFont.Dispose();
+            footerBrush.Dispose();
 
             // Step 3: Paginate horizontally and vertically if there are columns or rows left over unpainted
 

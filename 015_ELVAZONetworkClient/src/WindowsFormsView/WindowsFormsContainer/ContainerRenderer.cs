@@ -527,10 +527,11 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                         }
                                         if ((cell.BackgroundColor != null) && (!recordInfo.Selected))
                                         {
-                                            // This brush is not disposed. A per-cell background
-                                            // overrides the alternating stripe, but it is skipped
-                                            // on selected rows so the selection colour stays.
-                                            g.FillRectangle(new SolidBrush(cell.BackgroundColor.Value), new Rectangle(x, y, columnInfo.CurrentWidth, recordInfo.CurrentHeight));
+                                            // A per-cell background overrides the alternating
+                                            // stripe, but it is skipped on selected rows so the
+                                            // selection colour stays.
+                                            using (var cellBrush = new SolidBrush(cell.BackgroundColor.Value))
+                                                g.FillRectangle(cellBrush, new Rectangle(x, y, columnInfo.CurrentWidth, recordInfo.CurrentHeight));
                                         }
 
                                         // Aktuelle Column betrachten:
