@@ -961,7 +961,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 {
                     var endSelection = this.tbTextbox.SelectionStart + this.tbTextbox.SelectionLength;
                     var space = this.tbTextbox.Text.Substring(0, this.tbTextbox.SelectionStart - 1).LastIndexOf(" ") + 1;
-                    space = Math.Max(this.tbTextbox.Text.Substring(0, this.tbTextbox.SelectionStart - 1).LastIndexOf("\n") - 1, space);  // fixes issue with 0 selectionstart at beginning of line
+                    space = Math.Max(this.tbTextbox.Text.Substring(0, this.tbTextbox.SelectionStart - 1).LastIndexOf("\n") + 1, space);  // fixes issue with 0 selectionstart at beginning of line
                     if (space == -1)
                         space = 0;
                     this.tbTextbox.SelectionStart = space;
@@ -1112,8 +1112,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
 
         private void sbStatus_HelplineShiftLeft(object sender, EventArgs e)
         {
-            // Allows stepping down to 0, which the getter then reports as numberOfChars.
-            if ((this.HelpLinePosition - 1) >= 0)
+            // Stops at column 1, as SetHelplinePosition does; 0 would read back as numberOfChars.
+            if ((this.HelpLinePosition - 1) >= 1)
             {
                 this.HelpLinePosition -= 1;
                 SetControlPositions();

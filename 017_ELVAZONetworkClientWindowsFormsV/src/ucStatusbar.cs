@@ -1569,6 +1569,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                     {
                         g.DrawIcon(this.defaultActionIcon, rowleft - this.defaultActionIcon.Width - 2, rowtop + (lineheight1 / 2 - defaultActionIcon.Height / 2));
                     } 
+                    boldFont.Dispose();
                     #endregion
 
                     #endregion
@@ -1638,6 +1639,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
         /// </summary>
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
+
             // Rebuilds the height-dependent background gradient and repaints the whole bar.
             SelectColorStyle();
             this.Invalidate();
@@ -1748,6 +1751,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                     if (this.txtInformation.Length > 0)
                     {
                         this.offsetYInformation = this.Height;
+                        this.txtRollingInformation = this.txtInformation;
                         this.rolling = RollingState.RollingToInformation;
                     }
                     else
@@ -1766,6 +1770,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                         if (this.txtAttention.Length > 0)
                         {
                             this.offsetYAttention = this.Height;
+                            this.txtRollingAttention = this.txtAttention;
                             this.rolling = RollingState.RollingToAttention;
                         }
                         else

@@ -10,6 +10,7 @@ using ELVAZO.NetworkClient.Model.Actions;
 using ELVAZO.NetworkClient.WindowsFormsView;
 using ELVAZO.NetworkClient.WindowsFormsView.Chart;
 using ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor;
+using ELVAZO.NetworkClient.WindowsFormsView.Statusbar;
 using ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer;
 using Xunit;
 
@@ -153,6 +154,100 @@ namespace ELVAZO.Tests.Elements
                 return new EnterAction();
             });
             Assert.Contains("C< DTA|NOTIZ|A" + masked + "B|", received);
+        }
+
+        [Fact]
+        public void FieldEditorCtrlBackspaceOnSecondLineKeepsTheLineBreak()
+        {
+            RunScreen(new[]
+            {
+                "DSP|PGTEXT|TEXT1||1|Notiz|20240102030408|",
+                "FLD|NOTIZ|60|20|A|3|0|0|Notiz|||B2|B|0||alt|",
+                "GET|",
+            }, (form, controls) =>
+            {
+                var editor = Find<ucFieldEditor>(form);
+                var entry = Find<TextEntry>(editor);
+                foreach (var text in new[] { "eins\r\nzwei", "eins zwei\r\ndrei" })
+                {
+                    editor.Text = text;
+                    entry.SelectionStart = entry.TextLength;
+                    Raise(entry, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Back));
+                    Assert.Equal(text.Substring(0, text.IndexOf('\n') + 1), editor.Text);
+                }
+                return new EnterAction();
+            });
+        }
+
+        /// <summary>
+        /// The status bar as the screen window sets it (Information, then Attention): a message
+        /// clicked away lets the pending one roll in, drawn as if it alone had been set.
+        /// </summary>
+        [Fact]
+        public void StatusbarRollsInThePendingMessageWhenTheShownOneIsClickedAway()
+        {
+            using (var form = new Form { ClientSize = new Size(700, 500) })
+            {
+                var bars = Enumerable.Range(0, 3).Select(x => new ucStatusbar { Dock = DockStyle.Bottom }).ToArray();
+                foreach (var bar in bars)
+                {
+                    bar.Height = bar.GetPreferredControlHeight(32);
+                    form.Controls.Add(bar);
+                }
+                form.Show();
+                bars[0].Information = "Datensatz gespeichert";
+                bars[1].Attention = "Wert fehlt";
+                bars[2].Information = "Datensatz gespeichert";
+                bars[2].Attention = "Feld ist leer";
+                Roll(bars);
+                Raise(bars[2], "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                Roll(bars);
+                Assert.Equal(Render(bars[0]), Render(bars[2]));
+
+                bars[2].Attention = "Wert fehlt";
+                Raise(bars[2], "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                Roll(bars);
+                Assert.Equal(Render(bars[1]), Render(bars[2]));
+            }
+        }
+
+        [Fact]
+        public void StatusbarRaisesResize()
+        {
+            using (var bar = new ucStatusbar { Size = new Size(700, 50) })
+            {
+                int resized = 0;
+                bar.Resize += (s, e) => resized++;
+                bar.Width = 800;
+                Assert.Equal(1, resized);
+            }
+        }
+
+        /// <summary>
+        /// Runs the bars' roll timer through the wait and the roll (150 ticks of 20 ms).
+        /// </summary>
+        private static void Roll(IEnumerable<ucStatusbar> bars)
+        {
+            var tick = typeof(ucStatusbar).GetMethod("rollingTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (var bar in bars)
+            {
+                for (int i = 0; i < 150; i++)
+                {
+                    tick.Invoke(bar, new object[] { null, EventArgs.Empty });
+                }
+            }
+        }
+
+        private static int[] Render(Control control)
+        {
+            using (var bitmap = new Bitmap(control.Width, control.Height))
+            {
+                using (var g = Graphics.FromImage(bitmap))
+                {
+                    Raise(control, "OnPaint", new PaintEventArgs(g, control.ClientRectangle));
+                }
+                return Enumerable.Range(0, bitmap.Width * bitmap.Height).Select(i => bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width).ToArgb()).ToArray();
+            }
         }
 
         [Fact]
