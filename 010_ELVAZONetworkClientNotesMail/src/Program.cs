@@ -59,7 +59,9 @@ namespace ELVAZO.NetworkClient.NotesMail
 
             // Dokument vom Server holen
             string tempDir = System.Environment.GetEnvironmentVariable("TEMP");
-            fileName = tempDir + "\\" + url.Substring(url.LastIndexOfAny(new char[] { '/', '\\' }) + 1);
+            // A query string is not part of the file name.
+            string path = url.Split('?')[0];
+            fileName = tempDir + "\\" + path.Substring(path.LastIndexOfAny(new char[] { '/', '\\' }) + 1);
             webClient = new WebClient();
 
             Form1 fObj = new Form1();
@@ -70,7 +72,7 @@ namespace ELVAZO.NetworkClient.NotesMail
             {
                 try
                 {
-                    webClient.OpenRead(url);
+                    webClient.OpenRead(url).Close();
                 }
                 catch (Exception exc)
                 {
@@ -242,10 +244,11 @@ namespace ELVAZO.NetworkClient.NotesMail
 
                 if (serverNames.GetValue(0).ToString() != "")
                 {
-                    // The server name is in canonical form, and only the common name between "CN="
-                    // and the next "/" is kept, e.g. "CN=Srv01/O=Org" gives "Srv01".
+                    // Only the common name between "CN=" and the next "/" is kept, e.g.
+                    // "CN=Srv01/O=Org" gives "Srv01"; a flat name such as "Srv01" is kept whole.
                     int start = serverNames.GetValue(0).ToString().IndexOf("CN=") + 3;
-                    int cnt = serverNames.GetValue(0).ToString().IndexOf("/", start) - start;
+                    if (start < 3) start = 0;
+                    int cnt = (serverNames.GetValue(0).ToString() + "/").IndexOf("/", start) - start;
                     serverName = serverNames.GetValue(0).ToString().Substring(start, cnt);
                     url = "Notes://" + serverName + "/" + fileName + "/0/" + docInfo;
                 }

@@ -14,7 +14,7 @@ namespace ELVAZO.NetworkClient.IncomingCall
             var cmdLine = Environment.CommandLine;
 
             var start = cmdLine.IndexOf(AppDomain.CurrentDomain.FriendlyName);
-            if (start > 0)
+            if (start >= 0)
             {
                 // Skips the program name and the closing quote, where the line has one.
                 var skip = start + AppDomain.CurrentDomain.FriendlyName.Length;

@@ -40,14 +40,27 @@ namespace ELVAZO.Tests.Fax
             Assert.Equal(line4 == "1" ? "localhost" : "", Field(settings, "Notes"));
         }
 
-        [Fact]
-        public void SendsTheFaxAndShowsTheJobUntilCompleted()
+        // Line four "*FAXSERVER" takes the fax server from the settings, any other the prefix and server from the registry.
+        [Theory]
+        [InlineData("*FAXSERVER", "localhost", "0441234567")]
+        [InlineData("0", "Notiz", "00441234567")]
+        public void SendsTheFaxAndShowsTheJobUntilCompleted(string line4, string line8, string dialled)
         {
             var files = new Dictionary<string, byte[]>
             {
-                { "/fax/settings.txt", Encoding.ASCII.GetBytes("0441234567\r\n/fax/body.tif\r\nTIF\r\n*FAXSERVER\r\nMuster AG\r\nHans Muster\r\nOfferte\r\nlocalhost") },
+                { "/fax/settings.txt", Encoding.ASCII.GetBytes("0441234567\r\n/fax/body.tif\r\nTIF\r\n" + line4 + "\r\nMuster AG\r\nHans Muster\r\nOfferte\r\n" + line8) },
                 { "/fax/body.tif", TwoPageTiff },
             };
+            const string installer = @"Software\VB and VBA Program Settings\ELVAZOClient\Installer";
+            var existed = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(installer) != null;
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(installer))
+            {
+                key.SetValue("FaxPrefix", "0 ");
+                key.SetValue("FaxServer", "localhost");
+            }
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(output));
             var port = ELVAZO.Tests.Programs.StandInServer.FreePort();
             var web = new HttpListener();
             web.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -76,8 +89,17 @@ namespace ELVAZO.Tests.Fax
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             ui.Join();
+            Console.SetOut(console);
+            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(installer, true))
+            {
+                key.DeleteValue("FaxPrefix");
+                key.DeleteValue("FaxServer");
+            }
+            if (!existed)
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(installer);
             if (failure != null)
                 throw failure;
+            Assert.Contains(" an " + dialled + " (Muster AG, Hans Muster)", output.ToString());
         }
 
         // Mono's Windows Forms context posts to the thread that first made a control, which another test may own:

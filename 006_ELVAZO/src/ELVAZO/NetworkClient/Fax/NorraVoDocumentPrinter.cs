@@ -50,6 +50,7 @@ namespace ELVAZO.NetworkClient.Fax
                 img.Save(BitmapFileName, ImageFormat.Bmp);
                 Bitmaps.Add(BitmapFileName);
             }            
+            img.Dispose();
             string ControlFile = Path.GetTempFileName();
             logger.DebugFormat("Kontrolldatei wird nach {0} geschrieben...", ControlFile);
             // Format is printer;page1;page2;..., so two pages give
@@ -60,18 +61,19 @@ namespace ELVAZO.NetworkClient.Fax
             // Blocks until the helper finishes, because the page files must still exist while it
             // prints.
             p.WaitForExit();
-            // Only a positive exit code counts as failure.
-            if (p.ExitCode > 0)
-            {
-                logger.DebugFormat("Fehler in der Ausführung von NorraVoPipe.exe, Exception wird ausgelöst...");
-                throw new Exception("Fehler in der Ausführung von NorraVoPipe.exe");
-            }
 
-            // Reached only when the helper succeeded.
+            // The helper has finished, so the files are deleted whether it succeeded or not.
             logger.DebugFormat("Temporäre Dateien + Kontrolldatei löschen...");
             foreach (string s in Bitmaps)
                 File.Delete(s);
             File.Delete(ControlFile);
+
+            // Any exit code other than 0 counts as failure, also the negative codes of a crash.
+            if (p.ExitCode != 0)
+            {
+                logger.DebugFormat("Fehler in der Ausführung von NorraVoPipe.exe, Exception wird ausgelöst...");
+                throw new Exception("Fehler in der Ausführung von NorraVoPipe.exe");
+            }
         }
     }
 }

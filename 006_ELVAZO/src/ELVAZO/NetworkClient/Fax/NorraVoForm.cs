@@ -139,6 +139,7 @@ namespace ELVAZO.NetworkClient.Fax
                     prefix = rk.GetValue("FaxPrefix", "").ToString();
                     faxServer = rk.GetValue("FaxServer", "").ToString();
                     coverpage = rk.GetValue("Coverpage", "").ToString();
+                    rk.Close();
                 }
                 catch { }
             }
@@ -158,6 +159,7 @@ namespace ELVAZO.NetworkClient.Fax
 
             if (bwSendFax.CancellationPending)
             {
+                System.IO.File.Delete(tempFile);
                 e.Cancel = true;
                 return;
             }
@@ -199,21 +201,29 @@ namespace ELVAZO.NetworkClient.Fax
             // Set fax server.
             norraVo.ServerName = faxServer;
 
-            // Send fax and get job id.
-            e.Result = norraVo.SendFax();
+            // Send fax and get job id. The temporary body file is deleted also when sending fails.
+            try
+            {
+                e.Result = norraVo.SendFax();
+            }
+            catch
+            {
+                System.IO.File.Delete(tempFile);
+                throw;
+            }
 
             // Any failure here is swallowed and leaves faxPrinter empty, which keeps the console
-            // button disabled. The temporary body file is deleted only if the earlier steps in
-            // this block succeed.
+            // button disabled. The temporary body file is deleted first, so also when no printer
+            // name was written.
             logger.DebugFormat("Der Faxdrucker wird aus der temporären Datei NorraVoPrinter.txt ermittlet");
 
             // Get Fax printer name (contains text based on user language).
             try
             {
+                System.IO.File.Delete(tempFile);
                 faxPrinter = System.IO.File.ReadAllText(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NorraVoPrinter.txt"));
                 logger.DebugFormat("Der Faxdrucker ist {0}", faxPrinter);
                 System.IO.File.Delete(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NorraVoPrinter.txt"));
-                System.IO.File.Delete(tempFile);
             }
             catch { }
         }
