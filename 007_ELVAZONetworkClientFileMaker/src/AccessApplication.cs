@@ -34,7 +34,8 @@ namespace ELVAZO.NetworkClient.FileMaker
 
 		public void OpenCurrentDatabase(string filepath, AcNewDatabaseFormat FileFormat = AcNewDatabaseFormat.acNewDatabaseFormatUserDefault)
 		{
-			InvokeMember(_app, "OpenCurrentDatabase", new object[] { filepath, FileFormat, System.Type.Missing });
+			// Access reads the format from the file; its second argument is Exclusive, so it stays false.
+			InvokeMember(_app, "OpenCurrentDatabase", new object[] { filepath, false, System.Type.Missing });
 		}
 
 		public void RunSQL(string sql)

@@ -98,6 +98,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
                         SourceRecord.AddFieldsToRecord(gkDataReader, positionSection, subrecord);
                         record.AddSubrecord(subrecord);
                       }
+                      gkDataReader.Close();
                     }
                   }
 

@@ -56,11 +56,15 @@ namespace ELVAZO.NetworkClient.GalsaVan
               }
               else if (currentLine[i] == ';')
               {
-                // A ';' inside quotes is dropped, not kept, so the value loses it.
+                // A ';' inside quotes is kept as part of the value.
                 if (!inDoubleQuoted)
                 {
                   splitRow.Add(field.ToString());
                   field = new StringBuilder();
+                }
+                else
+                {
+                  field.Append(currentLine[i]);
                 }
               }
               else

@@ -24,7 +24,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
       }
 
       // Den Dateityp ermitteln
-      var fileType = Path.GetExtension(sourceFileName).Substring(1).ToUpperInvariant();
+      var fileType = Path.GetExtension(sourceFileName).TrimStart('.').ToUpperInvariant();
       var fileLoader = ElvazoPlusLayoutConfiguration.CreateSourceFileLoader(fileType);
       if (fileLoader == null)
       {
@@ -213,6 +213,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
           }
         }
       }
+      oledbDataReader.Close();
 
       return providerName;
     }

@@ -99,6 +99,11 @@ namespace ELVAZO.NetworkClient.GalsaVan
                           // GetString throws when a cell in the name row is not text.
                           tempFieldNames.Add(dataReader.GetString(i));
                         }
+                        else
+                        {
+                          // An empty cell keeps its place, so later names stay in their columns.
+                          tempFieldNames.Add(string.Empty);
+                        }
                       }
                       positionFieldNames = tempFieldNames.ToArray();
                     }

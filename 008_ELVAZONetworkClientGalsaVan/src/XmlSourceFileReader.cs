@@ -60,8 +60,9 @@ namespace ELVAZO.NetworkClient.GalsaVan
 
               foreach (XmlNode fieldNode in childNode.ChildNodes)
               {
-                // If the section has no position layout, positionSection is null and this throws.
-                if (positionSection.ContainsField(fieldNode.Name))
+                // If the section has no position layout, positionSection is null and the POS fields
+                // are skipped.
+                if (positionSection != null && positionSection.ContainsField(fieldNode.Name))
                 {
                   childRecord.AddField(fieldNode.Name, fieldNode.InnerText);
                 }

@@ -28,9 +28,12 @@ namespace ELVAZO.Tests.FileMaker
         [InlineData("XML", "Kunde;Nummer;Betrag\nMüller AG;00000123;1234.50\nMeier;7;-12.00")]
         [InlineData("XLSX", "Kunde;Nummer;Betrag\nMüller AG;123;1234.5\nMeier;7;-12")]
         [InlineData("ACCDB", "F1_Kunde;F2_Nummer;F3_Betrag\nMüller AG;123;1234.5\nMeier;7;-12")]
-        public void ExportIsWrittenInEachFormat(string type, string expected)
+        // a decimal comma in a comma-separated file is quoted
+        [InlineData("CSVC", "\"Kunde\",\"Nummer\",\"Betrag\"\n\"Müller AG\",123,\"1234,50\"\n\"Meier\",7,\"-12,00\"", "de-DE")]
+        public void ExportIsWrittenInEachFormat(string type, string expected, string culture = null)
         {
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo before = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = culture == null ? CultureInfo.InvariantCulture : new CultureInfo(culture);
             string folder = Path.Combine(Path.GetTempPath(), "filemaker-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string source = Path.Combine(folder, "export.txt");
@@ -45,6 +48,7 @@ namespace ELVAZO.Tests.FileMaker
                 targetFile.Init(target, "P1", "@C");
                 FileConverter.ConvertFileVariable(source, targetFile);
             }
+            Thread.CurrentThread.CurrentCulture = before;
 
             Assert.Equal(expected, ReadBack(type, target));
         }

@@ -53,13 +53,14 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 					default:
 						// Apostrophes are removed, the value is parsed with the invariant culture
 						// and written in the current culture. For example, "1'234.5" becomes
-						// "1234,5" under a German culture. A blank value gives an empty field, and
-						// non-numeric text throws.
+						// "1234,5" under a German culture. A value holding the delimiter is quoted.
+						// A blank value gives an empty field, and non-numeric text throws.
 						string s = lstRowData[i].Replace("'", "").Trim();
 						if (s.Length > 0)
 						{
 							decimal n = Convert.ToDecimal(s, System.Globalization.CultureInfo.InvariantCulture);
-							builder.Append(n.ToString(System.Globalization.CultureInfo.CurrentCulture));
+							string v = n.ToString(System.Globalization.CultureInfo.CurrentCulture);
+							builder.Append(v.IndexOf(this.Delimiter) < 0 ? v : '"' + v + '"');
 						}
 						break;
 				}
