@@ -70,7 +70,7 @@ namespace ELVAZO.NetworkClient.Resources
 
                                         if (licensingSubKeys.Count() == 0)
                                         {
-                                            MessageBox.Show(licensingSubKeys.Count().ToString());
+                                            logger.DebugFormat("ClickToRun Licensing: {0}", licensingSubKeys.Count());
                                             displayVersion = "Microsoft Office 2016";
 
                                             using (RegistryKey HKLMKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, GetRegistryView()))
@@ -141,6 +141,8 @@ namespace ELVAZO.NetworkClient.Resources
                                 for (int i = 0; i < 2; i++)
                                 {
                                     string officeKey = "";
+                                    // Each pass starts its own entries.
+                                    currentVersion = "";
 
                                     // The loop index only chooses which Office key to read. The
                                     // BitVersion stored for each entry comes from Outlook's
@@ -168,10 +170,9 @@ namespace ELVAZO.NetworkClient.Resources
 
                                                     foreach (string versionKeyName in officeKeys.GetSubKeyNames())
                                                     {
-                                                        // currentVersion persists across both bitness
-                                                        // passes. A version key name equal to the last one
-                                                        // seen is appended to the previous entry instead of
-                                                        // starting a new one.
+                                                        // A version key name equal to the last one seen in
+                                                        // this pass is appended to the previous entry instead
+                                                        // of starting a new one.
                                                         if (versionKeyName != currentVersion)
                                                         {
                                                             // The finished entry for the previous version is
@@ -332,10 +333,10 @@ namespace ELVAZO.NetworkClient.Resources
                         {
                             if (quickBackupKey != null)
                             {
-                                // A missing licensing key under HKCU makes GetSubKeyNames throw.
-                                // This method does not catch that, so it reaches the caller.
+                                // A missing licensing key under HKCU counts as one without
+                                // subkeys.
                                 RegistryKey regOfficeKey = quickBackupKey.OpenSubKey(REG_OFFICE_C2RBase);
-                                string[] regOfficeSubKeys = regOfficeKey.GetSubKeyNames();
+                                string[] regOfficeSubKeys = regOfficeKey?.GetSubKeyNames() ?? new string[0];
 
                                 if (regOfficeSubKeys.Count() == 0)
                                 {
@@ -442,10 +443,8 @@ namespace ELVAZO.NetworkClient.Resources
             if (!string.IsNullOrEmpty(finalOffice) && finalOffice.IndexOf('.') > 0)
             {
                 decimal version;
-                // Substring starts at the last '.', so for "Outlook.Application.16" the text ".16"
-                // is parsed as the decimal 0.16, not 16. The parse uses the current culture, so a
-                // locale whose decimal separator is a comma reads the dot differently.
-                var fastOfficeVersion = finalOffice.Substring(finalOffice.LastIndexOf('.'));
+                // The number after the last '.', so "Outlook.Application.16" gives 16.
+                var fastOfficeVersion = finalOffice.Substring(finalOffice.LastIndexOf('.') + 1);
                 if (decimal.TryParse(fastOfficeVersion, out version))
                 {
                     fastOfficeVersion = version.ToString("0.0");

@@ -1093,7 +1093,7 @@ namespace ELVAZO.NetworkClient.Resources
         {
             if (sessionData.SessionVersionElvazo >= 4.1M)
             {
-                if (!string.IsNullOrWhiteSpace(resource.Name) && (resource.Name.StartsWith("\\\\") || ((resource.Name.Length > 3) && (resource.Name.Substring(2, 2) == ":\\"))))
+                if (!string.IsNullOrWhiteSpace(resource.Name) && (resource.Name.StartsWith("\\\\") || ((resource.Name.Length > 3) && (resource.Name.Substring(1, 2) == ":\\"))))
                 {
                     return resource.Name;
                 }
@@ -1192,7 +1192,7 @@ namespace ELVAZO.NetworkClient.Resources
             {
                 try
                 {
-                    using (Stream stream = new FileStream(resource.Name, FileMode.Open))
+                    using (Stream stream = new FileStream(resource.Name, FileMode.Open, FileAccess.Read))
                     {
                         using (MemoryStream ms = new MemoryStream())
                         {
@@ -1205,7 +1205,11 @@ namespace ELVAZO.NetworkClient.Resources
                         }
                     }
                 }
-                catch { }
+                catch (Exception exc)
+                {
+                    resource.Status = AsyncResourceStatus.Error;
+                    logger.DebugFormatException(exc, "Fehler beim laden der Ressource {0}", resource.Name);
+                }
             }
             else
             {

@@ -7,7 +7,7 @@ namespace Shell32
     /// <summary>
     /// The Folder interface.
     /// </summary>
-    [ComImport, Guid("BBCBDE60-C3FF-11CE-8350-444553540000"), DefaultMember("Title")]
+    [ComImport, Guid("BBCBDE60-C3FF-11CE-8350-444553540000"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), DefaultMember("Title")]
     public interface Folder
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace Shell32
     /// <summary>
     /// The FolderItem interface.
     /// </summary>
-    [ComImport, Guid("FAC32C80-CBE4-11CE-8350-444553540000"), DefaultMember("Name")]
+    [ComImport, Guid("FAC32C80-CBE4-11CE-8350-444553540000"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), DefaultMember("Name")]
     public interface FolderItem
     {
         /// <summary>

@@ -74,7 +74,12 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
             var elvazoTray = Process.GetProcessesByName("ELVAZOTray").FirstOrDefault();
             if (elvazoTray != null)
             {
-                elvazoTray.CloseMainWindow();
+                // A tray without a main window gets no close message, and one that does not close
+                // would be waited for forever: it is ended.
+                if (!elvazoTray.CloseMainWindow() || !elvazoTray.WaitForExit(5000))
+                {
+                    elvazoTray.Kill();
+                }
                 elvazoTray.WaitForExit();
             }
         }

@@ -274,15 +274,17 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                         using (var regKeyWinMod = regKeyConfig.OpenSubKey(REG_CLIENT_WINMOD, false))
                         {
 
-                            presentationConfig.FontNormal = (string)regKeyConfigInstance.GetValue("FontNormal", "Segoe UI");
-                            presentationConfig.FontFixed = (string)regKeyConfigInstance.GetValue("FontFixed", "Lucida Console");
-                            presentationConfig.FontDropdown = (string)regKeyConfigInstance.GetValue("FontDropdown", "Lucida Console");
-                            presentationConfig.FontSizeDelta = Convert.ToSingle(regKeyConfigInstance.GetValue("FontSizeDelta", 0.0f), System.Globalization.NumberFormatInfo.InvariantInfo);
+                            // A configuration without a key of its own yet (a new one) keeps the
+                            // presentation defaults.
+                            presentationConfig.FontNormal = (string)regKeyConfigInstance?.GetValue("FontNormal", "Segoe UI");
+                            presentationConfig.FontFixed = (string)regKeyConfigInstance?.GetValue("FontFixed", "Lucida Console");
+                            presentationConfig.FontDropdown = (string)regKeyConfigInstance?.GetValue("FontDropdown", "Lucida Console");
+                            presentationConfig.FontSizeDelta = Convert.ToSingle(regKeyConfigInstance?.GetValue("FontSizeDelta", 0.0f), System.Globalization.NumberFormatInfo.InvariantInfo);
 
-                            presentationConfig.RecognitionText = (string)regKeyConfigInstance.GetValue("TitText");
+                            presentationConfig.RecognitionText = (string)regKeyConfigInstance?.GetValue("TitText");
                             // The colour is applied only when ColorShow is above zero. Otherwise
                             // RecognitionColor keeps its default.
-                            if (Convert.ToInt16(regKeyConfigInstance.GetValue("ColorShow"), System.Globalization.NumberFormatInfo.InvariantInfo) > 0)
+                            if (Convert.ToInt16(regKeyConfigInstance?.GetValue("ColorShow"), System.Globalization.NumberFormatInfo.InvariantInfo) > 0)
                             {
                                 // The stored colour is an OLE colour integer. ColorTranslator
                                 // converts it in both directions.
@@ -835,22 +837,22 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
         {
             using (var regKeyConfig = Registry.CurrentUser.OpenSubKey(REG_BASEKEY, false))
             {
-                using (var regKeyInstaller = regKeyConfig.OpenSubKey(REG_CLIENT_INSTALL, false))
+                using (var regKeyInstaller = regKeyConfig?.OpenSubKey(REG_CLIENT_INSTALL, false))
                 {
                     // The stored Client value is combined with the install path from the machine
-                    // key.
-                    return System.IO.Path.Combine(GetEnvironmentPath(), Convert.ToString(regKeyInstaller.GetValue("Client")));
+                    // key. Without a stored value (e.g. a new user profile) the install path is
+                    // returned.
+                    return System.IO.Path.Combine(GetEnvironmentPath(), Convert.ToString(regKeyInstaller?.GetValue("Client")));
                 }
             }
         }
 
         public static void SetClientEXEPath(string exe)
         {
-            // The key is opened for writing. It must already exist, because it is not created
-            // here.
-            using (var regKeyConfig = Registry.CurrentUser.OpenSubKey(REG_BASEKEY, true))
+            // The key is created when it does not exist yet (e.g. a new user profile).
+            using (var regKeyConfig = Registry.CurrentUser.CreateSubKey(REG_BASEKEY))
             {
-                using (var regKeyInstaller = regKeyConfig.OpenSubKey(REG_CLIENT_INSTALL, true))
+                using (var regKeyInstaller = regKeyConfig.CreateSubKey(REG_CLIENT_INSTALL))
                 {
 
                     regKeyInstaller.SetValue("Client", exe);

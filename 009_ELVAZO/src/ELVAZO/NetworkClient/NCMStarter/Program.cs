@@ -115,7 +115,7 @@ namespace ELVAZO.NetworkClient.NCMStarter
             var shell = (Shell32.Shell) Microsoft.VisualBasic.Interaction.CreateObject("Shell.Application");
 
             // Needed Metedata 
-            Shell32.Folder Folr = shell.NameSpace(Path.GetDirectoryName(@file));
+            Shell32.Folder Folr = shell.NameSpace(Path.GetDirectoryName(Path.GetFullPath(@file)));
             // ParseName takes only the bare file name, relative to the folder from NameSpace.
             Shell32.FolderItem FileElement = Folr.ParseName(Path.GetFileName(@file));
             // The enum value is passed as the column index.
