@@ -328,7 +328,7 @@ namespace ELVAZO.Tests.Elements
         /// <summary>
         /// Two columns shown in reverse order, with sub-records (expander area) and the first
         /// shown column hidden: each column is measured from its own cells, and the column
-        /// colour lies under the cells.
+        /// colour and the separator lines lie under and beside the cells.
         /// </summary>
         [Fact]
         public void ContainerRendersColumnsFromTheirOwnCellsWhenHiddenOrReordered()
@@ -363,6 +363,9 @@ namespace ELVAZO.Tests.Elements
                 int right = info.ExpandingAreaWidth + info.ColumnInfos[name].CurrentWidth - 3;
                 int y = info.HeaderHeight + 1;
                 Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(right, y).ToArgb());
+                // the separator lines lie on the left and right edges of the shown column's cells
+                Assert.Equal(Color.LightGray.ToArgb(), bitmap.GetPixel(info.ExpandingAreaWidth - 1, y).ToArgb());
+                Assert.Equal(Color.LightGray.ToArgb(), bitmap.GetPixel(right + 2, y).ToArgb());
             }
         }
     }
