@@ -55,9 +55,15 @@ namespace ELVAZO.Tests.Programs
         }
 
         /// <summary>
-        /// This machine trusts the stand-in's self-signed certificate for 127.0.0.1, as a site trusts its host's.
+        /// This machine trusts the stand-in's self-signed certificate for 127.0.0.1, as a site trusts its host's
+        /// (once for the test run).
         /// </summary>
         public static X509Certificate2 TrustCertificate()
+        {
+            return Trusted.Value;
+        }
+
+        private static readonly Lazy<X509Certificate2> Trusted = new Lazy<X509Certificate2>(() =>
         {
             var certificate = new X509Certificate2(Path.Combine(ProgramRunner.OutputDir, "DucpServer.pfx"), "");
             string pem = Path.GetTempFileName();
@@ -66,8 +72,9 @@ namespace ELVAZO.Tests.Programs
             {
                 sync.WaitForExit();
             }
+            File.Delete(pem);
             return certificate;
-        }
+        });
 
         /// <summary>
         /// Plays the scenario file to the adapter's session, logged on as user tester to library ELVLIB, and returns
