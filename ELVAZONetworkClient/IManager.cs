@@ -48,6 +48,6 @@ namespace ELVAZO.NetworkClient
         /// Converts an icon.
         /// </summary>
         [OperationContract]
-        void ConvertIcon(string originalPath, string newPath, System.Nullable<System.DateTime> timestamp, int width, int height, int originalWidth, int originalHeight);
+        void ConvertIcon(string originalPath, string newPath, System.DateTime? timestamp, int width, int height, int originalWidth, int originalHeight);
     }
 }

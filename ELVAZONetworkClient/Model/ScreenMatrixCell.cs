@@ -63,10 +63,10 @@ namespace ELVAZO.NetworkClient.Model
       {
         // Expects the same shape as the getter: a prefix and three numbers separated by
         // underscores, in Z, Y, X order.
-        string[] strX = value.Split(new char[] { '_' });
-        this.Z = Convert.ToInt32(strX[1], NumberFormatInfo.InvariantInfo);
-        this.Y = Convert.ToInt32(strX[2], NumberFormatInfo.InvariantInfo);
-        this.X = Convert.ToInt32(strX[3], NumberFormatInfo.InvariantInfo);
+        string[] parts = value.Split(new char[] { '_' });
+        this.Z = Convert.ToInt32(parts[1], NumberFormatInfo.InvariantInfo);
+        this.Y = Convert.ToInt32(parts[2], NumberFormatInfo.InvariantInfo);
+        this.X = Convert.ToInt32(parts[3], NumberFormatInfo.InvariantInfo);
       }
     }
 

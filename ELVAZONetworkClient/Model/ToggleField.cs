@@ -58,12 +58,12 @@ namespace ELVAZO.NetworkClient.Model
     /// </summary>
     private bool CheckValueNegativ(string value)
     {
-      bool b = true;
+      bool noneEqual = true;
       foreach (string s in this.Values)
       {
-        b &= s != value;
+        noneEqual &= s != value;
       }
-      return b;
+      return noneEqual;
     }
 
   }
