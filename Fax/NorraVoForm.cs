@@ -16,7 +16,7 @@ namespace ELVAZO.NetworkClient.Fax
         private static readonly IElvazoClientLog logger = ElvazoClientLogger.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         // Status variables
-        private NorraVoStatus dfs = null;
+        private NorraVoStatus jobStatusMonitor = null;
         /// <summary>
         /// Written by the worker thread and read in RunWorkerCompleted after the worker has
         /// finished.
@@ -286,9 +286,9 @@ namespace ELVAZO.NetworkClient.Fax
                     this.lblStatus.Text = "Der Fax wurde an den Fax Server übermittelt.";
                     // A status monitor exists only after a successful handover. It is disposed in
                     // NorraVoForm_FormClosing.
-                    this.dfs = new NorraVoStatus(faxServer, jobId);
-                    this.dfs.FaxJobStateChanged +=
-                        new NorraVoStatus.FaxJobStateChangedEventHandler(dfs_FaxJobStateChanged);
+                    this.jobStatusMonitor = new NorraVoStatus(faxServer, jobId);
+                    this.jobStatusMonitor.FaxJobStateChanged +=
+                        new NorraVoStatus.FaxJobStateChangedEventHandler(jobStatusMonitor_FaxJobStateChanged);
                 }
             }
             else
@@ -318,7 +318,7 @@ namespace ELVAZO.NetworkClient.Fax
         /// <summary>
         /// The state of the fax job at the Microsoft Fax Server has changed.
         /// </summary>
-        private void dfs_FaxJobStateChanged(FAXCOMEXLib.FaxJobStatus pJobStatus)
+        private void jobStatusMonitor_FaxJobStateChanged(FAXCOMEXLib.FaxJobStatus pJobStatus)
         {
             this.lblFaxServer.Visible = true;
 
@@ -339,10 +339,10 @@ namespace ELVAZO.NetworkClient.Fax
         /// </summary>
         private void NorraVoForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // dfs is null when the fax was cancelled or failed before the handover.
-            if (this.dfs != null)
+            // jobStatusMonitor is null when the fax was cancelled or failed before the handover.
+            if (this.jobStatusMonitor != null)
             {
-                this.dfs.Dispose();
+                this.jobStatusMonitor.Dispose();
             }
         }
 
