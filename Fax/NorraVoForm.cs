@@ -366,11 +366,11 @@ namespace ELVAZO.NetworkClient.Fax
         /// <summary>
         /// Get a status from a fax server job.
         /// </summary>
-        /// <param name="FAX_JOB_STATUS_ENUM">Status enum.</param>
+        /// <param name="status">Status enum.</param>
         /// <returns>Status Message.</returns>
-        string GetFaxJobStatusMessage(FAXCOMEXLib.FAX_JOB_STATUS_ENUM FAX_JOB_STATUS_ENUM)
+        string GetFaxJobStatusMessage(FAXCOMEXLib.FAX_JOB_STATUS_ENUM status)
         {
-            switch (FAX_JOB_STATUS_ENUM)
+            switch (status)
             {
                 case FAXCOMEXLib.FAX_JOB_STATUS_ENUM.fjsCANCELED: return "Abgebrochen";
                 case FAXCOMEXLib.FAX_JOB_STATUS_ENUM.fjsCANCELING: return "Wird abgebrochen";
@@ -391,11 +391,11 @@ namespace ELVAZO.NetworkClient.Fax
         /// <summary>
         /// Gets an extended status from a fax server job.
         /// </summary>
-        /// <param name="FAX_JOB_EXTENDED_STATUS_ENUM">Status enum.</param>
+        /// <param name="extendedStatus">Status enum.</param>
         /// <returns>Status message.</returns>
-        string GetFaxJobExtendedStatusMessage(FAXCOMEXLib.FAX_JOB_EXTENDED_STATUS_ENUM FAX_JOB_EXTENDED_STATUS_ENUM)
+        string GetFaxJobExtendedStatusMessage(FAXCOMEXLib.FAX_JOB_EXTENDED_STATUS_ENUM extendedStatus)
         {
-            switch (FAX_JOB_EXTENDED_STATUS_ENUM)
+            switch (extendedStatus)
             {
                 case FAXCOMEXLib.FAX_JOB_EXTENDED_STATUS_ENUM.fjesANSWERED: return "Geanwortet";
                 case FAXCOMEXLib.FAX_JOB_EXTENDED_STATUS_ENUM.fjesBAD_ADDRESS: return "Falsche Telefonnummer";
