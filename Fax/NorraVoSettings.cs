@@ -23,13 +23,13 @@ namespace ELVAZO.NetworkClient.Fax
         {
             FaxServer = "";
             Notes = "";
-            string[] s = settingString.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
-            RecipientNumber   = s[0];
-            BodyFile          = s[1];
-            DocumentType      = s[2];
+            string[] lines = settingString.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+            RecipientNumber   = lines[0];
+            BodyFile          = lines[1];
+            DocumentType      = lines[2];
             // Line four is both the cover flag ("1") and the marker "*FAXSERVER", and the marker
             // means no cover.
-            if (s[3] == "1")
+            if (lines[3] == "1")
             {
                 SendCover = true;
             }
@@ -37,7 +37,7 @@ namespace ELVAZO.NetworkClient.Fax
             {
                 SendCover = false;
             }
-            if (s[3] == "*FAXSERVER")
+            if (lines[3] == "*FAXSERVER")
             {
                 ELVAZOConfiguration = true;
             }
@@ -45,18 +45,18 @@ namespace ELVAZO.NetworkClient.Fax
             {
                 ELVAZOConfiguration = false;
             }
-            RecipientCompany  = s[4];
-            RecipientName     = s[5];
-            Subject           = s[6];
+            RecipientCompany  = lines[4];
+            RecipientName     = lines[5];
+            Subject           = lines[6];
 
             // Line eight is the fax server when the marker is set, and the notes otherwise.
             if (ELVAZOConfiguration)
             {
-                FaxServer         = s[7];
+                FaxServer         = lines[7];
             }
             else
             {
-                Notes             = s[7];
+                Notes             = lines[7];
             }
         }
     }
