@@ -72,15 +72,13 @@ namespace ELVAZO.NetworkClient.GalsaVan
         {
           if (!dataReader.IsDBNull(i))
           {
-            object fieldvalue = dataReader[i];
-            record.AddField(fieldName, fieldvalue.ToString());
+            record.AddField(fieldName, dataReader[i].ToString());
           }
         }
         if (fieldName.Equals("Id", StringComparison.OrdinalIgnoreCase))
         {
-          object fieldvalue = dataReader[i];
           // A DBNull Id gives an empty string.
-          id = fieldvalue.ToString();
+          id = dataReader[i].ToString();
         }
       }
 

@@ -71,8 +71,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
                           {
                             if (!dataReader.IsDBNull(i))
                             {
-                              object fieldvalue = dataReader.GetValue(i);
-                              positionRecord.AddField(fieldName, fieldvalue.ToString());
+                              positionRecord.AddField(fieldName, dataReader.GetValue(i).ToString());
                             }
                           }
                         }
