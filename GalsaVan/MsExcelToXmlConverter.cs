@@ -113,7 +113,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
       {
         mod = (div - 1) % 26;
         colLetter = (char)(65 + mod) + colLetter;
-        div = (int)((div - mod) / 26);
+        div = (div - mod) / 26;
       }
       return colLetter;
     }
