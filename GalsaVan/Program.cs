@@ -43,7 +43,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
               var elvazoPlusLayout = File.ReadAllLines(elvazoPlusPath);
               var sourceFileName = args[2];
               var targetDir = args[3];
-              var importedFiles = ElvazoPlusFileConverter.ConvertFile(elvazoPlusLayout, sourceFileName, targetDir, Environment.MachineName, DateTime.Now);
+              ElvazoPlusFileConverter.ConvertFile(elvazoPlusLayout, sourceFileName, targetDir, Environment.MachineName, DateTime.Now);
               break;
             case "MSEXCELTOXML":
               var msExcelXmlPath = args[1];
