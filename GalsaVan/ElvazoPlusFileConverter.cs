@@ -122,8 +122,8 @@ namespace ELVAZO.NetworkClient.GalsaVan
     private static string AddFieldToRecord(string originalString, SourceField sourceField, ElvazoPlusLayoutField layoutField)
     {
       var textToInsert = FormatFieldText(sourceField.Value, layoutField);
-      var firstpart = originalString.Substring(0, layoutField.Start - 1) ?? "";
-      var secondpart = originalString.Substring(layoutField.End) ?? "";
+      var firstpart = originalString.Substring(0, layoutField.Start - 1);
+      var secondpart = originalString.Substring(layoutField.End);
       return firstpart + textToInsert + secondpart;
     }
 
