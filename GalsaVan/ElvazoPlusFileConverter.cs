@@ -135,10 +135,10 @@ namespace ELVAZO.NetworkClient.GalsaVan
         switch (layoutField.Type)
         {
           case ElvazoPlusLayoutFieldType.Date:
-            var day = 0;
+            var numericDate = 0;
             // An 8-digit numeric value is taken as-is, as an already formatted yyyyMMdd date.
             // Other dates are parsed with the current culture.
-            if (int.TryParse(fieldText, out day) && fieldText.Trim().Length == 8)
+            if (int.TryParse(fieldText, out numericDate) && fieldText.Trim().Length == 8)
             {
               formattedText = fieldText;
             }

@@ -52,9 +52,9 @@ namespace ELVAZO.NetworkClient.GalsaVan
               break;
           }
         }
-        catch (NotSupportedException supportedEx)
+        catch (NotSupportedException notSupportedEx)
         {
-          Console.Error.Write(supportedEx.Message);
+          Console.Error.Write(notSupportedEx.Message);
           Environment.Exit(1);
         }
         catch (Exception ex)
