@@ -41,7 +41,7 @@ namespace ELVAZO.NetworkClient.IncomingCall
                 var filename = Path.Combine(Path.GetTempPath(), "call-in.elvazoPgm");
                 // The number is always 7 characters here, so it is padded with 21 spaces to a
                 // fixed 28-character field before the closing "-".
-                File.WriteAllText(filename, string.Format("{0}{1}{2}", "PGAAGCTELQ-300-", (tel).PadRight(28, ' '), "-"));
+                File.WriteAllText(filename, string.Format("{0}{1}{2}", "PGAAGCTELQ-300-", tel.PadRight(28, ' '), "-"));
                 // Opens the file through its file association (Mono's shell execute cannot hand a file to xdg-open).
                 System.Diagnostics.Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
                     ? new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + filename + "\"")
