@@ -43,7 +43,7 @@ namespace ELVAZO.NetworkClient.GalsaVan
               var elvazoPlusLayout = File.ReadAllLines(elvazoPlusPath);
               var sourceFileName = args[2];
               var targetDir = args[3];
-              var importedFiles = ElvazoPlusFileConverter.ConvertFile(elvazoPlusLayout, sourceFileName, targetDir, Environment.MachineName, DateTime.Now);
+              ElvazoPlusFileConverter.ConvertFile(elvazoPlusLayout, sourceFileName, targetDir, Environment.MachineName, DateTime.Now);
               break;
             case "MSEXCELTOXML":
               var msExcelXmlPath = args[1];
@@ -52,9 +52,9 @@ namespace ELVAZO.NetworkClient.GalsaVan
               break;
           }
         }
-        catch (NotSupportedException supportedEx)
+        catch (NotSupportedException notSupportedEx)
         {
-          Console.Error.Write(supportedEx.Message);
+          Console.Error.Write(notSupportedEx.Message);
           Environment.Exit(1);
         }
         catch (Exception ex)

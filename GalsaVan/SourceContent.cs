@@ -1,90 +1,57 @@
-using System;
+using ELVAZO.NetworkClient;
+using ELVAZO.NetworkClient.GalsaVan;
 using System.Collections.Generic;
-using System.Data.OleDb;
 
 namespace ELVAZO.NetworkClient.GalsaVan
 {
-  class SourceField
-  {
-    public string Name { get; set; }
-
-    public string Value { get; set; }
-
-    public SourceField(string name, string value)
+    class SourceContent
     {
-      Name = name;
-      Value = value;
-    }
+        #region Fields
 
-    public override string ToString()
-    {
-      return string.Format(System.Globalization.CultureInfo.CurrentUICulture, "Name: {0}, Value: {1}", Name, Value);
-    }
-  }
+        /// <summary>
+        /// Overwritten by the constructor, which stores whatever name is passed, including null.
+        /// </summary>
+        string name = string.Empty;
+        List<SourceRecord> records = new List<SourceRecord>();
 
-  class SourceRecord
-  {
-    public string Name { get; set; }
+        #endregion
 
-    public ElvazoPlusLayoutRecordType Type { get; set; }
+        #region Constructor
 
-    private List<SourceField> sourceFields = new List<SourceField>();
-
-    private List<SourceRecord> subRecords = new List<SourceRecord>();
-
-    public SourceRecord(string name)
-    {
-      // Names are stored in upper case; they serve as dictionary keys and output file names.
-      Name = name.ToUpperInvariant();
-    }
-
-    public List<SourceField> SourceFields
-    {
-      get { return this.sourceFields; }
-    }
-
-    public List<SourceRecord> SubRecords
-    {
-      get { return this.subRecords; }
-    }
-
-    public void AddField(string name, string value)
-    {
-      sourceFields.Add(new SourceField(name, value));
-    }
-
-    public void AddSubrecord(SourceRecord subRecord)
-    {
-      subRecords.Add(subRecord);
-    }
-
-    /// <summary>
-    /// Copies the non-null columns the section defines into the record. The "Id" column is returned
-    /// even when the section does not define it; empty means no Id column.
-    /// </summary>
-    public static string AddFieldsToRecord(OleDbDataReader dataReader, ElvazoPlusLayoutSection section, SourceRecord record)
-    {
-      var id = string.Empty;
-      for (int i = 0; i < dataReader.FieldCount; i++)
-      {
-        var fieldName = dataReader.GetName(i);
-        if (section.ContainsField(fieldName))
+        public SourceContent( string name )
         {
-          if (!dataReader.IsDBNull(i))
-          {
-            object fieldvalue = dataReader[i];
-            record.AddField(fieldName, fieldvalue.ToString());
-          }
+            this.name = name;
         }
-        if (fieldName.Equals("Id", StringComparison.OrdinalIgnoreCase))
-        {
-          object fieldvalue = dataReader[i];
-          // A DBNull Id gives an empty string.
-          id = fieldvalue.ToString();
-        }
-      }
 
-      return id;
+        #endregion
+
+        #region Properties
+
+        public string Name
+        {
+            get { return name; }
+        }
+
+        /// <summary>
+        /// The live list is returned, so callers can add or remove records directly without going
+        /// through AddRecord.
+        /// </summary>
+        public List<SourceRecord> Records
+        {
+            get { return records; }
+        }
+
+        #endregion
+
+        #region Methods
+
+        public void AddRecord( SourceRecord record )
+        {
+            // Accepts null and duplicate records.
+            records.Add( record );
+        }
+
+        #endregion
+
     }
-  }
 }
