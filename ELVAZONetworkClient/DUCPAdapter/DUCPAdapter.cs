@@ -181,7 +181,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         logger.Key("TIME RECEIVING_LOGIN");
                         logAnswerTime = false;
                     }
-                    if (b == (int)-1)
+                    if (b == -1)
                     {
                         throw new IOException("-1 wurde empfangen.");
                     }
@@ -217,7 +217,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 {
                     int bReadOrig = networkStream.ReadByte();
                     bRead = 0;
-                    if (bReadOrig == (int)-1)
+                    if (bReadOrig == -1)
                     {
                         throw new IOException("-1 wurde empfangen.");
                     }
@@ -257,32 +257,32 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             //Diese Länge nun vom Netzwerkstream lesen
                             //Anzeige für den Anwender in die Datenstruktur legen.
                             long bytesReceived = 0;
-                            byte[] readBuffer2 = new byte[81920];
+                            byte[] binaryBuffer = new byte[81920];
                             int percent = 0;
                             int previousPercent = percent;
                             DateTime previousSent = DateTime.Now;
                             DateTime now = DateTime.Now;
                             while (bytesReceived < estimatedSize)
                             {
-                                var bytesread = networkStream.Read(readBuffer2, 0, (int)Math.Min(estimatedSize - bytesReceived, readBuffer2.Length));
+                                var bytesread = networkStream.Read(binaryBuffer, 0, (int)Math.Min(estimatedSize - bytesReceived, binaryBuffer.Length));
                                 if (bytesread <= 0)
                                 {
                                     throw new IOException("-1 wurde empfangen.");
                                 }
-                                byte[] readBuffer3 = new byte[bytesread];
+                                byte[] binaryChunk = new byte[bytesread];
 
                                 if (sessionData.SessSSLUsed)
                                 {
                                     for (int i = 0; i < bytesread; i++)
                                     {
-                                        readBuffer3[i] = (byte)SymmetricDecrypt(sessionData, readBuffer2[i]);
+                                        binaryChunk[i] = (byte)SymmetricDecrypt(sessionData, binaryBuffer[i]);
                                     }
                                 }
                                 else
                                 {
-                                    Array.Copy(readBuffer2, readBuffer3, bytesread);
+                                    Array.Copy(binaryBuffer, binaryChunk, bytesread);
                                 }
-                                byteStream.Write(readBuffer3, 0, bytesread);
+                                byteStream.Write(binaryChunk, 0, bytesread);
                                 bytesReceived += bytesread;
 
                                 now = DateTime.Now;
@@ -367,8 +367,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         }
                         suspendWatchDog = true;
                         logger.Key("TIME SEND");
-                        byte[] srcSrcArray = null;
-                        byte[] lastLine = null;
+                        byte[] plainBytes = null;
+                        byte[] encryptedBytes = null;
                         foreach (ServerAnswer serverAnswer in serverAnswers)
                         {
                             String answerLine = ProtocolParser.ComposeAnswer(serverAnswer);
@@ -376,14 +376,14 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                             if (sessionData.SessSSLUsed)
                             {
                                 //Encryption
-                                srcSrcArray = Encoding.GetEncoding(1252).GetBytes(answerLine);
+                                plainBytes = Encoding.GetEncoding(1252).GetBytes(answerLine);
 
-                                lastLine = new byte[srcSrcArray.Length];
-                                for (int i = 0; i < srcSrcArray.Length; i++)
+                                encryptedBytes = new byte[plainBytes.Length];
+                                for (int i = 0; i < plainBytes.Length; i++)
                                 {
-                                    lastLine[i] = (byte)SymmetricEncrypt(sessionData, srcSrcArray[i]);
+                                    encryptedBytes[i] = (byte)SymmetricEncrypt(sessionData, plainBytes[i]);
                                 }
-                                encryptedAnswer = Encoding.GetEncoding(1252).GetString(lastLine);
+                                encryptedAnswer = Encoding.GetEncoding(1252).GetString(encryptedBytes);
                             }
                             else
                             {
@@ -865,7 +865,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 serverAnswers.Add(new ServerAnswer(new String[] { "REC", recordAction.ChosenRecord.Key, recordAction.ChosenPopup.Name, ((int)recordAction.Markierung).ToString(), recordAction.RecordCount.ToString() }));
                 if (!recordAction.ChosenPopup.Text.Contains("°"))
                 { //Man möchte die Combo anzeigen => Combobox merken, Anzeige erst im Container vornehmen.
-                    ScreenContainer screenContainer = ((ScreenStructure)sessionData.Screens.Last()).Elements.FindScreenElement(x => x is ScreenContainer) as ScreenContainer;
+                    ScreenContainer screenContainer = sessionData.Screens.Last().Elements.FindScreenElement(x => x is ScreenContainer) as ScreenContainer;
                     screenContainer.DefaultPopup = recordAction.ChosenPopup;
                 }
             }
