@@ -550,15 +550,15 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                         throw new RemoteProcessException("CNV Sub-Request muss DSP Request folgen");
                     }
 
-                    ScreenCanvas sc1 = new ScreenCanvas();
+                    ScreenCanvas canvas = new ScreenCanvas();
                     // A canvas is anchored at the bottom of its parent. Field 3 "B" makes it
                     // editable.
-                    sc1.Position = new Position(ScreenAnchor.Bottom);
-                    sc1.Rows = Convert.ToInt32(wkarray[1]);
-                    sc1.Columns = Convert.ToInt32(wkarray[2]);
-                    sc1.Editable = wkarray[3] == "B";
+                    canvas.Position = new Position(ScreenAnchor.Bottom);
+                    canvas.Rows = Convert.ToInt32(wkarray[1]);
+                    canvas.Columns = Convert.ToInt32(wkarray[2]);
+                    canvas.Editable = wkarray[3] == "B";
 
-                    AddTreeElement(protocolParserData, sc1, true);
+                    AddTreeElement(protocolParserData, canvas, true);
 
                     break;
                 case "CEM":
@@ -591,13 +591,13 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
 
                         if (!scf.IsPrintMark)
                         {
-                            var colorMatrix = wkarray[10];
+                            var alignmentCodes = wkarray[10];
                             // Each character of field 10 is one alignment the user may choose for
                             // this field.
-                            for (var i = 0; i < colorMatrix.Length; i++)
+                            for (var i = 0; i < alignmentCodes.Length; i++)
                             {
-                                var wa = colorMatrix[i];
-                                scf.AllowedAlignments.Add((ScreenCanvasFieldAlignment)wa);
+                                var alignmentCode = alignmentCodes[i];
+                                scf.AllowedAlignments.Add((ScreenCanvasFieldAlignment)alignmentCode);
                             }
                         }
 
@@ -615,8 +615,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     }
                     else
                     {
-                        int wx = Convert.ToInt32(wkarray[1].Substring(1));
-                        ScreenCanvasField scf = protocolParserData.CurrentCanvas.Fields[wx - 1];
+                        int fieldNumber = Convert.ToInt32(wkarray[1].Substring(1));
+                        ScreenCanvasField scf = protocolParserData.CurrentCanvas.Fields[fieldNumber - 1];
                         scf.Description = wkarray[2];
                         scf.Width = Convert.ToInt32(wkarray[3]);
                     }
@@ -807,21 +807,21 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // nothing after it sets neither bound. Without "/", the single value becomes
                     // both bounds. A blank field then copies the still-unset RangeLow into
                     // RangeHigh.
-                    int wur = wkarray[9].IndexOf('/');
-                    if (wur >= 0)
+                    int slashIndex = wkarray[9].IndexOf('/');
+                    if (slashIndex >= 0)
                     {
-                        if (wkarray[9].Length > wur + 1)
+                        if (wkarray[9].Length > slashIndex + 1)
                         {
-                            string wus = wkarray[9].Substring(0, wur);
-                            string wud = wkarray[9].Substring(wur + 1);
-                            if (wus.Length > 0)
+                            string rangeLow = wkarray[9].Substring(0, slashIndex);
+                            string rangeHigh = wkarray[9].Substring(slashIndex + 1);
+                            if (rangeLow.Length > 0)
                             {
-                                sf1.RangeLow = wus.Trim();
+                                sf1.RangeLow = rangeLow.Trim();
                             }
 
-                            if (wud.Length > 0)
+                            if (rangeHigh.Length > 0)
                             {
-                                sf1.RangeHigh = wud.Trim();
+                                sf1.RangeHigh = rangeHigh.Trim();
                             }
                         }
                     }
@@ -878,14 +878,14 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // Values 4 and above add a pale yellow background and are then read as value -
                     // 4. For example, 6 gives a yellow background with small normal font. After
                     // subtracting 4, a value still above 3 matches no font case.
-                    short wka = Convert.ToInt16(wkarray[13]);
-                    if (wka > 3)
+                    short fontCode = Convert.ToInt16(wkarray[13]);
+                    if (fontCode > 3)
                     {
                         sf1.ColorBackground = Color.FromArgb(255, 255, 225);
-                        wka -= 4;
+                        fontCode -= 4;
                     }
 
-                    switch (wka)
+                    switch (fontCode)
                     {
                         case 0:
                             sf1.FontType = FieldFontType.Normal;
@@ -1083,8 +1083,8 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
 
                     // VAL must come right after its FLD, because the field has to be on top of the
                     // element stack. Peek throws when the stack is empty.
-                    var screenField1 = protocolParserData.ElementStack.Peek() as ScreenField;
-                    if (screenField1 == null)
+                    var topField = protocolParserData.ElementStack.Peek() as ScreenField;
+                    if (topField == null)
                     {
                         throw new RemoteProcessException("VAL Sub-Request muss FLD Request folgen");
                     }
@@ -1092,12 +1092,12 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                     // "*ANY" allows free text entry and adds one empty value pair.
                     if (wkarray[1] == "*ANY")
                     {
-                        screenField1.CanEnterText = true;
-                        screenField1.Values.Add(new ScreenFieldValue(string.Empty, string.Empty));
+                        topField.CanEnterText = true;
+                        topField.Values.Add(new ScreenFieldValue(string.Empty, string.Empty));
                     }
                     else
                     {
-                        screenField1.Values.Add(new ScreenFieldValue(wkarray[1].TrimEnd(), wkarray[2].TrimEnd()));
+                        topField.Values.Add(new ScreenFieldValue(wkarray[1].TrimEnd(), wkarray[2].TrimEnd()));
                     }
 
                     break;
@@ -1336,45 +1336,45 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
 
                     CreateContainerIfNeeded(sessionData, protocolParserData);
                     {
-                        ScreenColumn sc2 = new ScreenColumn();
-                        sc2.TextSmall = wkarray[1];
+                        ScreenColumn screenColumn = new ScreenColumn();
+                        screenColumn.TextSmall = wkarray[1];
                         // The column code sets both alignment and data type. Unknown codes give
                         // centred alphabetical text.
                         switch (wkarray[2])
                         {
                             case "R":
-                                sc2.Alignment = ScreenColumnAlignment.Right;
-                                sc2.DataType = DataType.Numeric;
+                                screenColumn.Alignment = ScreenColumnAlignment.Right;
+                                screenColumn.DataType = DataType.Numeric;
                                 break;
                             case "L":
-                                sc2.Alignment = ScreenColumnAlignment.Left;
-                                sc2.DataType = DataType.Alpha;
+                                screenColumn.Alignment = ScreenColumnAlignment.Left;
+                                screenColumn.DataType = DataType.Alpha;
                                 break;
                             case "D":
-                                sc2.Alignment = ScreenColumnAlignment.Left;
-                                sc2.DataType = DataType.Date;
+                                screenColumn.Alignment = ScreenColumnAlignment.Left;
+                                screenColumn.DataType = DataType.Date;
                                 break;
                             case "P":
-                                sc2.Alignment = ScreenColumnAlignment.Left;
-                                sc2.DataType = DataType.Picture;
+                                screenColumn.Alignment = ScreenColumnAlignment.Left;
+                                screenColumn.DataType = DataType.Picture;
                                 break;
                             default:
-                                sc2.Alignment = ScreenColumnAlignment.Center;
-                                sc2.DataType = DataType.Alpha;
+                                screenColumn.Alignment = ScreenColumnAlignment.Center;
+                                screenColumn.DataType = DataType.Alpha;
                                 break;
                         }
 
-                        sc2.Width = Convert.ToInt32(wkarray[3], NumberFormatInfo.InvariantInfo);
-                        sc2.TextWide = wkarray[4];
+                        screenColumn.Width = Convert.ToInt32(wkarray[3], NumberFormatInfo.InvariantInfo);
+                        screenColumn.TextWide = wkarray[4];
                         // The alternative colour is cleared first, so a COL without field 5 never
                         // keeps an earlier value.
-                        sc2.AlternativeColor = null;
+                        screenColumn.AlternativeColor = null;
                         if (wkarraymax >= 5)
                         {
-                            sc2.AlternativeColor = GetColor(wkarray[5]);
+                            screenColumn.AlternativeColor = GetColor(wkarray[5]);
                         }
 
-                        protocolParserData.CurrentContainer.Columns.Add(sc2);
+                        protocolParserData.CurrentContainer.Columns.Add(screenColumn);
                     }
 
                     break;
@@ -2086,9 +2086,9 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
         /// Joins the fields with the delimiter and always adds a trailing delimiter. A carriage
         /// return ends the line unless the answer is raw data.
         /// </summary>
-        public static string ComposeAnswer(ServerAnswer ServerAnswer)
+        public static string ComposeAnswer(ServerAnswer serverAnswer)
         {
-            string wkresult = string.Join(DUCP_DELIMITER.ToString(), ServerAnswer.Data) + DUCP_DELIMITER;
+            string wkresult = string.Join(DUCP_DELIMITER.ToString(), serverAnswer.Data) + DUCP_DELIMITER;
             if (wkresult.StartsWith("DTA") && wkresult.Substring(4).StartsWith("PWD_"))
             {
                 logger.Network(true, "Password Feld gesendet (logging deaktiviert)");
@@ -2113,7 +2113,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 logger.Network(false, wkresult);
             }
 
-            if (!ServerAnswer.RawData)
+            if (!serverAnswer.RawData)
             {
                 wkresult += "\r";
             }
