@@ -89,7 +89,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
                 sessionData.SessionProjekt = wkarray.Length > 10 ? wkarray[10] : "";
 
                 // The server's version number chooses the visual style. 5 or higher selects
-                // Modern, anything lower selects File. EmbeddedResourceLoader.Style is global, so
+                // V400, anything lower selects Default. EmbeddedResourceLoader.Style is global, so
                 // the choice affects every later resource lookup.
                 if (sessionData.SessionVersionElvazo >= 5)
                 {
@@ -2165,8 +2165,6 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
         /// </summary>
         public static ServerAnswer ComposeCanvasFields(SessionData sessionData, int index)
         {
-            List<ServerAnswer> wkresult = new List<ServerAnswer>();
-
             ScreenCanvas sc = sessionData.Screens.Last().Elements.FindScreenElement(x => x is ScreenCanvas) as ScreenCanvas;
             if (index < 0 | index > sc.Fields.Count - 1)
             {

@@ -3,7 +3,7 @@ namespace ELVAZO.NetworkClient.DUCPAdapter
     using System;
 
     /// <summary>
-    /// An Exception type, so this notice can be thrown to unwind the call stack.
+    /// Passed to Thread.Abort as its state, so the session thread knows the watchdog aborted it.
     /// </summary>
     public class WatchDogNotifyObject : Exception
     {
