@@ -21,13 +21,13 @@ namespace ELVAZO.NetworkClient.Debug {
         protected override void OnHandleCreated(EventArgs e) {
             base.OnHandleCreated(e);
 
-            int flat = 0;
+            int styles = 0;
             //Vista and later, more fancy
             if (DoubleBuffered)
-                flat |= LVS_EX_DOUBLEBUFFER;
+                styles |= LVS_EX_DOUBLEBUFFER;
 
-            if (flat != 0)
-                SendMessage(Handle, LVM_SETEXTENDEDLISTVIEWSTYLE, (IntPtr)LVS_EX_DOUBLEBUFFER, (IntPtr)flat);
+            if (styles != 0)
+                SendMessage(Handle, LVM_SETEXTENDEDLISTVIEWSTYLE, (IntPtr)LVS_EX_DOUBLEBUFFER, (IntPtr)styles);
         }
     }
 }

@@ -167,8 +167,8 @@ namespace ELVAZO.NetworkClient.Debug
                     {
                         // Each file is read into a new ElvazoSession, so the analysis does not
                         // share a read position with the instance the list and tabs use.
-                        ElvazoSession j = new ElvazoSession(session.File);
-                        PerformanceSession asession = CalculatePerformanceData(j);
+                        ElvazoSession freshSession = new ElvazoSession(session.File);
+                        PerformanceSession asession = CalculatePerformanceData(freshSession);
                         if (asession != null)
                         {
                             psessions.Add(asession);
@@ -396,12 +396,12 @@ namespace ELVAZO.NetworkClient.Debug
                             int ms;
                             if (preData.Length > 4 && int.TryParse(preData[0], out ms))
                             {
-                                ucSession.AppenLine(ms, preData[1], preData[2], preData[3]
+                                ucSession.AppendLine(ms, preData[1], preData[2], preData[3]
                                     , line.Substring(pos + 3).Replace("\t", "    "));
                             }
-                            else { ucSession.AppenLine(line); }
+                            else { ucSession.AppendLine(line); }
                         }
-                        else { ucSession.AppenLine(line); }
+                        else { ucSession.AppendLine(line); }
                     }
                     ucSession.UpdateDisplay();
                     UpdateStatusbar();

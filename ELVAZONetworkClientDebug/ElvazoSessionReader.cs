@@ -22,8 +22,8 @@ namespace ELVAZO.NetworkClient.Debug
             if (Directory.Exists(Environment.ExpandEnvironmentVariables(logPath)))
             {
                 // The path may contain environment variables such as %APPDATA%.
-                var dir = Directory.EnumerateFiles(Environment.ExpandEnvironmentVariables(logPath));
-                var last1000 = dir.OrderByDescending(x => x).Take(1000);
+                var files = Directory.EnumerateFiles(Environment.ExpandEnvironmentVariables(logPath));
+                var last1000 = files.OrderByDescending(x => x).Take(1000);
                 foreach (var sessionFile in last1000)
                 {
                     try

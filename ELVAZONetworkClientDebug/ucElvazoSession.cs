@@ -6,7 +6,7 @@ namespace ELVAZO.NetworkClient.Debug
 {
     /// <summary>
     /// The content of one log tab: the lines of a session log in a list. Lines are collected by
-    /// AppenLine and shown by UpdateDisplay; only the last 10'000 stay in the list.
+    /// AppendLine and shown by UpdateDisplay; only the last 10'000 stay in the list.
     /// </summary>
     class ucElvazoSession : UserControl
     {
@@ -31,7 +31,7 @@ namespace ELVAZO.NetworkClient.Debug
         /// </summary>
         internal int LogEntryCount { get; private set; }
 
-        internal void AppenLine(int ms, string thread, string level, string logger, string message)
+        internal void AppendLine(int ms, string thread, string level, string logger, string message)
         {
             ListViewItem item = new ListViewItem(TimeSpan.FromMilliseconds(ms).ToString(@"hh\:mm\:ss\.fff"));
             item.SubItems.Add(thread);
@@ -42,7 +42,7 @@ namespace ELVAZO.NetworkClient.Debug
             LogEntryCount++;
         }
 
-        internal void AppenLine(string rawLine)
+        internal void AppendLine(string rawLine)
         {
             ListViewItem item = new ListViewItem("");
             item.SubItems.Add("");
