@@ -77,7 +77,7 @@ namespace ELVAZO.NetworkClient.Debug
                     if (session.ReadInfo())
                     {
                         FillItem(activeSessions[i], session);
-                        AppendLog(activeSessions[i].Tag as ElvazoSession);
+                        AppendLog(session);
                         if (!session.StillActive)
                         {
                             activeSessions.Remove(activeSessions[i]);
@@ -442,7 +442,7 @@ namespace ELVAZO.NetworkClient.Debug
                 ucElvazoSession ucSession = tabControl.SelectedTab.Tag as ucElvazoSession;
 
                 // The line-count notice takes precedence over the 1 MB size notice.
-                if (ucSession.LogEntryCount >= 10000)
+                if (ucSession.LogEntryCount >= ucElvazoSession.MaxLines)
                 {
                     status.Text = "Das Log umfasst mehr als 10'000 Zeilen. Es werden nur die letzten 10'000 angezeigt.";
                 }

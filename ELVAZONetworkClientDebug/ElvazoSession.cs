@@ -65,7 +65,6 @@ namespace ELVAZO.NetworkClient.Debug
         {
             if (StillActive)
             {
-                var newFileLength = stream.Length;
                 if (LastFileLength != stream.Length)
                 {
                     LastFileLength = stream.Length;
@@ -116,7 +115,7 @@ namespace ELVAZO.NetworkClient.Debug
             stream.Seek(lastPos, SeekOrigin.Begin);
 
             var lastLines = streamReader.ReadToEnd();
-            int retValue = -1;
+            int lastLineEnd = -1;
 
             if (lastLines.Length >= 2)
             {
@@ -124,15 +123,15 @@ namespace ELVAZO.NetworkClient.Debug
                 // position stays at the start of that line for the next call.
                 if (lastLines.Substring(lastLines.Length - 2) != "\r\n")
                 {
-                    retValue = lastLines.LastIndexOf("\r\n");
+                    lastLineEnd = lastLines.LastIndexOf("\r\n");
 
-                    if (retValue >= 0)
+                    if (lastLineEnd >= 0)
                     {
                         // The offset counts characters read with UTF-7, so it matches the byte
                         // position only while the text is ASCII; +2 skips CRLF.
-                        lastPos += retValue + 2;
+                        lastPos += lastLineEnd + 2;
                     }
-                    else if (retValue < 0)
+                    else if (lastLineEnd < 0)
                     {
                         // No newline at all: nothing complete yet, and the position stays put.
                         return new string[0];
@@ -143,10 +142,9 @@ namespace ELVAZO.NetworkClient.Debug
                     // When the text ends with a newline everything is consumed, and the trailing
                     // CRLF is cut off before splitting.
                     lastPos = stream.Position;
-                    retValue = lastLines.Length - 2;
+                    lastLineEnd = lastLines.Length - 2;
                 }
-                var retArray = lastLines.Substring(0, retValue).Split(new string[] { "\r\n" }, StringSplitOptions.None);
-                return retArray;
+                return lastLines.Substring(0, lastLineEnd).Split(new string[] { "\r\n" }, StringSplitOptions.None);
             }
             else
                 return lastLines.Length == 0 ? new string[0] : new string[] { lastLines };
@@ -164,8 +162,7 @@ namespace ELVAZO.NetworkClient.Debug
             if (stream.Length > endString.Length)
             {
                 stream.Seek(stream.Length - endString.Length, SeekOrigin.Begin);
-                var endRead = streamReader.ReadToEnd();
-                normallyEnded = endRead == endString;
+                normallyEnded = streamReader.ReadToEnd() == endString;
             }
         }
 
@@ -261,8 +258,7 @@ namespace ELVAZO.NetworkClient.Debug
                 unit++;
                 fileLength /= 1024;
             }
-            var toReturn = String.Format("{0:0.##} {1}", fileLength, units[unit]);
-            return toReturn;
+            return String.Format("{0:0.##} {1}", fileLength, units[unit]);
         }
 
         internal string FileSizeReadable

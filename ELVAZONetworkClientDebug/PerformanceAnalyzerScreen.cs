@@ -54,7 +54,7 @@ namespace ELVAZO.NetworkClient.Debug {
                                TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.ScreenBuildingTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
                                Environment.NewLine +
                                (screen.TimestampEnd - screen.TimestampStart - TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0))).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine +
-                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine;;
+                               TimeSpan.FromMilliseconds(screen.Entries.Sum(y => y.EntryType == PerformanceEntryType.UserInputTime ? y.Time.TotalMilliseconds : 0)).TotalSeconds.ToString("0.000", CultureInfo.InvariantCulture) + " Sekunden" + Environment.NewLine;
         }
 
         protected override void Dispose(bool disposing)

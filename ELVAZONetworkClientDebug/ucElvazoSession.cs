@@ -10,7 +10,7 @@ namespace ELVAZO.NetworkClient.Debug
     /// </summary>
     class ucElvazoSession : UserControl
     {
-        private const int MaxLines = 10000;
+        internal const int MaxLines = 10000;
         private ListView listView;
         private ColumnHeader chTime;
         private ColumnHeader chThread;
