@@ -160,23 +160,23 @@ namespace ELVAZO.NetworkClient
 		private static void ShowUpdateProgressBar(object updateVersion)
 		{
 			Application.EnableVisualStyles();
-			var testForm = new Form();
+			var progressForm = new Form();
 			var pb = new WindowsFormsView.Progressbar.ucProgressbar();
 			pb.Title = "ELVAZO Network Client .NET";
 			pb.Message = string.Format("Das Update {0} wird geladen...", updateVersion);
 			pb.Size = new System.Drawing.Size(540, 133);
 			pb.Value = 0;
 			pb.Maximum = 0;
-			testForm.BackColor = System.Drawing.Color.Black;
-			testForm.ClientSize = new System.Drawing.Size(542, 135);
-			testForm.Controls.Add(pb);
-			testForm.FormBorderStyle = FormBorderStyle.None;
-			testForm.Icon = new System.Drawing.Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(Program).Namespace + ".ELVAZO1.ico"));
-			testForm.StartPosition = FormStartPosition.CenterScreen;
-			testForm.Text = "ELVAZO Network Client";
-			testForm.Padding = new Padding(1);
-			testForm.UseWaitCursor = true;
-			Application.Run(testForm);
+			progressForm.BackColor = System.Drawing.Color.Black;
+			progressForm.ClientSize = new System.Drawing.Size(542, 135);
+			progressForm.Controls.Add(pb);
+			progressForm.FormBorderStyle = FormBorderStyle.None;
+			progressForm.Icon = new System.Drawing.Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(Program).Namespace + ".ELVAZO1.ico"));
+			progressForm.StartPosition = FormStartPosition.CenterScreen;
+			progressForm.Text = "ELVAZO Network Client";
+			progressForm.Padding = new Padding(1);
+			progressForm.UseWaitCursor = true;
+			Application.Run(progressForm);
 		}
 
 		/// <summary>
