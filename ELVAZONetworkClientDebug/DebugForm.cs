@@ -77,7 +77,7 @@ namespace ELVAZO.NetworkClient.Debug
                     if (session.ReadInfo())
                     {
                         FillItem(activeSessions[i], session);
-                        AppendLog(activeSessions[i].Tag as ElvazoSession);
+                        AppendLog(session);
                         if (!session.StillActive)
                         {
                             activeSessions.Remove(activeSessions[i]);
@@ -167,8 +167,8 @@ namespace ELVAZO.NetworkClient.Debug
                     {
                         // Each file is read into a new ElvazoSession, so the analysis does not
                         // share a read position with the instance the list and tabs use.
-                        ElvazoSession j = new ElvazoSession(session.File);
-                        PerformanceSession asession = CalculatePerformanceData(j);
+                        ElvazoSession freshSession = new ElvazoSession(session.File);
+                        PerformanceSession asession = CalculatePerformanceData(freshSession);
                         if (asession != null)
                         {
                             psessions.Add(asession);
@@ -396,12 +396,12 @@ namespace ELVAZO.NetworkClient.Debug
                             int ms;
                             if (preData.Length > 4 && int.TryParse(preData[0], out ms))
                             {
-                                ucSession.AppenLine(ms, preData[1], preData[2], preData[3]
+                                ucSession.AppendLine(ms, preData[1], preData[2], preData[3]
                                     , line.Substring(pos + 3).Replace("\t", "    "));
                             }
-                            else { ucSession.AppenLine(line); }
+                            else { ucSession.AppendLine(line); }
                         }
-                        else { ucSession.AppenLine(line); }
+                        else { ucSession.AppendLine(line); }
                     }
                     ucSession.UpdateDisplay();
                     UpdateStatusbar();
@@ -442,7 +442,7 @@ namespace ELVAZO.NetworkClient.Debug
                 ucElvazoSession ucSession = tabControl.SelectedTab.Tag as ucElvazoSession;
 
                 // The line-count notice takes precedence over the 1 MB size notice.
-                if (ucSession.LogEntryCount >= 10000)
+                if (ucSession.LogEntryCount >= ucElvazoSession.MaxLines)
                 {
                     status.Text = "Das Log umfasst mehr als 10'000 Zeilen. Es werden nur die letzten 10'000 angezeigt.";
                 }
