@@ -24,7 +24,7 @@ namespace ELVAZO.NetworkClient.Resources
         private const string REG_OFFICE_C2R_PRODUCTID = @"SOFTWARE\Microsoft\Office\ClickToRun\Configuration\ProductReleaseIDs";
         private const string REG_OFFICE_C2R_APPPATH = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\OUTLOOK.EXE";
         private const string REG_OFFICE_C2R_Installed = @"Software\Microsoft\Office\16.0\Common\Licensing\LastKnownC2RProductReleaseId";
-        private const string test = @"SOFTWARE\Microsoft\Office\ClickToRun\Scenario\INSTALL";
+        private const string REG_OFFICE_C2R_SCENARIO_INSTALL = @"SOFTWARE\Microsoft\Office\ClickToRun\Scenario\INSTALL";
         private const string REG_OFFICE_C2R_CONFIGURATION = @"SOFTWARE\Microsoft\Office\ClickToRun\Configuration";
 
 
@@ -54,13 +54,13 @@ namespace ELVAZO.NetworkClient.Resources
                             if (subKey != null)
                             {
                                 string displayVersion = "";
-                                string officeVersion = "";
-                                using (RegistryKey quickBackupKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, GetRegistryView()))
+                                string officePath = "";
+                                using (RegistryKey currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, GetRegistryView()))
                                 {
                                     OfficeVersionInformation versionInfo;
-                                    if (quickBackupKey != null)
+                                    if (currentUserKey != null)
                                     {
-                                        RegistryKey licensingKey = quickBackupKey.OpenSubKey(REG_OFFICE_C2RBase);
+                                        RegistryKey licensingKey = currentUserKey.OpenSubKey(REG_OFFICE_C2RBase);
                                         // OpenSubKey returns null when the licensing key is
                                         // absent, and GetSubKeyNames then throws
                                         // NullReferenceException. This is caught below, leaving
@@ -81,7 +81,7 @@ namespace ELVAZO.NetworkClient.Resources
 
                                                     using (RegistryKey installKey = HKLMKey.OpenSubKey(REG_OFFICE_C2R_APPPATH))
                                                     {
-                                                        officeVersion = installKey.GetValue("Path") as string;
+                                                        officePath = installKey.GetValue("Path") as string;
                                                     }
                                                 }
                                             }
@@ -96,18 +96,18 @@ namespace ELVAZO.NetworkClient.Resources
 
                                                 using (RegistryKey suiteInstallKey = baseKey.OpenSubKey(REG_OFFICE_C2R_APPPATH))
                                                 {
-                                                    officeVersion = suiteInstallKey.GetValue("Path") as string;
+                                                    officePath = suiteInstallKey.GetValue("Path") as string;
                                                 }
                                             }
                                         }
                                     }
 
                                     versionInfo = null;
-                                    // quickBackupKey is used here outside the null check above,
+                                    // currentUserKey is used here outside the null check above,
                                     // and both OpenSubKey results are dereferenced directly, so a
                                     // missing key throws. The outer catch then logs it and returns
                                     // whatever is cached.
-                                    RegistryKey regOfficeKey = quickBackupKey.OpenSubKey(REG_OFFICE_C2R_Installed);
+                                    RegistryKey regOfficeKey = currentUserKey.OpenSubKey(REG_OFFICE_C2R_Installed);
                                     string[] regOfficeSubKeys = regOfficeKey.GetSubKeyNames();
                                     string[] regNames = regOfficeKey.GetValueNames();
 
@@ -121,7 +121,7 @@ namespace ELVAZO.NetworkClient.Resources
                                         // Each value overwrites VersionString, so the version of
                                         // the suite is the data of the last value name enumerated.
                                         versionInfo.VersionString = regOfficeKey.GetValue(name).ToString();
-                                        c2rVersionInfo.Path = officeVersion;
+                                        c2rVersionInfo.Path = officePath;
                                         c2rVersionInfo.ProgramName = name;
                                         versionInfo.InstalledApplications.Add(c2rVersionInfo);
                                     }
@@ -298,8 +298,7 @@ namespace ELVAZO.NetworkClient.Resources
                                 // The default value of CurVer names the registered versioned
                                 // ProgID. The first match returns it; if CurVer is missing, the
                                 // scan carries on and may return null.
-                                var val = currentVersion.GetValue("").ToString();
-                                return val;
+                                return currentVersion.GetValue("").ToString();
                             }
                         }
                     }
@@ -328,14 +327,14 @@ namespace ELVAZO.NetworkClient.Resources
                     if (subKey != null)
                     {
                         string displayVersion = "";
-                        string officeVersion = "";
-                        using (RegistryKey quickBackupKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, GetRegistryView()))
+                        string officePath = "";
+                        using (RegistryKey currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, GetRegistryView()))
                         {
-                            if (quickBackupKey != null)
+                            if (currentUserKey != null)
                             {
                                 // A missing licensing key under HKCU counts as one without
                                 // subkeys.
-                                RegistryKey regOfficeKey = quickBackupKey.OpenSubKey(REG_OFFICE_C2RBase);
+                                RegistryKey regOfficeKey = currentUserKey.OpenSubKey(REG_OFFICE_C2RBase);
                                 string[] regOfficeSubKeys = regOfficeKey?.GetSubKeyNames() ?? new string[0];
 
                                 if (regOfficeSubKeys.Count() == 0)
@@ -350,7 +349,7 @@ namespace ELVAZO.NetworkClient.Resources
 
                                             using (RegistryKey installKey = HKLMKey.OpenSubKey(REG_OFFICE_C2R_APPPATH))
                                             {
-                                                officeVersion = installKey.GetValue("Path") as string;
+                                                officePath = installKey.GetValue("Path") as string;
                                             }
                                         }
                                     }
@@ -365,7 +364,7 @@ namespace ELVAZO.NetworkClient.Resources
 
                                         using (RegistryKey suiteInstallKey = rKey.OpenSubKey(REG_OFFICE_C2R_APPPATH))
                                         {
-                                            officeVersion = suiteInstallKey.GetValue("Path") as string;
+                                            officePath = suiteInstallKey.GetValue("Path") as string;
                                         }
                                     }
                                 }
@@ -437,17 +436,17 @@ namespace ELVAZO.NetworkClient.Resources
 
         public static OfficeApplicationVersionInformation GetCurrentOfficeApplicationVersionInformation(OfficeApplicationType applicationType)
         {
-            var finalOffice = GetOfficeClassVersion(applicationType);
+            var classVersion = GetOfficeClassVersion(applicationType);
             // IndexOf > 0 requires a dot after at least one leading character, so a CurVer value
             // without a dot, or one starting with a dot, returns null.
-            if (!string.IsNullOrEmpty(finalOffice) && finalOffice.IndexOf('.') > 0)
+            if (!string.IsNullOrEmpty(classVersion) && classVersion.IndexOf('.') > 0)
             {
                 decimal version;
                 // The number after the last '.', so "Outlook.Application.16" gives 16.
-                var fastOfficeVersion = finalOffice.Substring(finalOffice.LastIndexOf('.') + 1);
-                if (decimal.TryParse(fastOfficeVersion, out version))
+                var versionNumber = classVersion.Substring(classVersion.LastIndexOf('.') + 1);
+                if (decimal.TryParse(versionNumber, out version))
                 {
-                    fastOfficeVersion = version.ToString("0.0");
+                    versionNumber = version.ToString("0.0");
 
                     var officeApps = GetOfficeVersionInformation();
 
@@ -475,8 +474,7 @@ namespace ELVAZO.NetworkClient.Resources
             {
                 // Both sides use the decimal Version properties. An entry whose VersionString is
                 // null or non-numeric throws while this comparison runs.
-                OfficeVersionInformation suiteAppInfo = officeApps.FirstOrDefault(x => x.Version == officeSuite.Version);
-                return suiteAppInfo;
+                return officeApps.FirstOrDefault(x => x.Version == officeSuite.Version);
             }
             return null;
         }
