@@ -495,7 +495,7 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                                             // ReadMaskPresentationConfig parses: columns, rows,
                                             // width, height, content width, content height, X, Y,
                                             // window mode.
-                                            var o = new string[] {
+                                            var windowEntries = new string[] {
                                                 maskPresentationConfig.NumberOfColumns.ToString(),
                                                 maskPresentationConfig.NumberOfRows.ToString(),
                                                 Convert.ToInt32(PixelsToTwipsX(maskPresentationConfig.WindowSize.Width - deltaOldWindowSize.Width), System.Globalization.NumberFormatInfo.InvariantInfo).ToString(),
@@ -506,7 +506,7 @@ namespace ELVAZO.NetworkClient.Resources.LegacyResources
                                                 Convert.ToInt32(PixelsToTwipsY(maskPresentationConfig.WindowPosition.Y), System.Globalization.NumberFormatInfo.InvariantInfo).ToString(),
                                                 maskPresentationConfig.Fenstermodus.ToString()
                                             };
-                                            regKeyWindows.SetValue(name, string.Join("\t", o), RegistryValueKind.String);
+                                            regKeyWindows.SetValue(name, string.Join("\t", windowEntries), RegistryValueKind.String);
                                         }
                                     }
                                 }
