@@ -52,8 +52,7 @@ namespace ELVAZO.NetworkClient.Resources
             bool isMenu = sessionData.Screens.Any(x => x is ScreenStructureMenu);
             SessionInfo sessionInfo = sessionData.GenerateSessionInfo();
             sessionInfo.Hidden = isMenu;
-            Process currentProcess = Process.GetCurrentProcess();
-            sessionInfo.ProcessId = currentProcess.Id;
+            sessionInfo.ProcessId = Process.GetCurrentProcess().Id;
             Client.RegisterInstance(sessionInfo);
         }
 
@@ -63,17 +62,17 @@ namespace ELVAZO.NetworkClient.Resources
             {
 
                 // in Zukunft wird eine besondere Command Line benutzt
-                SessionData auData = new SessionData();
+                SessionData sessionData = new SessionData();
                 string pgmExtension = commandLine.ToLowerInvariant().IndexOf(".elvazopgm") > 0 ? ".elvazopgm" : ".diaspgm";
 
                 if (commandLine.IndexOf(".elvazo400") > 0)
                 {
                     int pos = commandLine.IndexOf(".elvazo400") + 10;
-                    string x = commandLine.Substring(0, pos).Trim().Replace("\"", "");
-                    logger.DebugFormat(".elvazo400 Datei gefunden: {0}", x);
-                    string[] erfmit_elvazo400 = File.ReadAllLines(x);
-                    logger.DebugFormat(".elvazo400 Program: {0}", erfmit_elvazo400[0]);
-                    commandLine = erfmit_elvazo400[0] + commandLine.Substring(pos);
+                    string fileName = commandLine.Substring(0, pos).Trim().Replace("\"", "");
+                    logger.DebugFormat(".elvazo400 Datei gefunden: {0}", fileName);
+                    string[] fileLines = File.ReadAllLines(fileName);
+                    logger.DebugFormat(".elvazo400 Program: {0}", fileLines[0]);
+                    commandLine = fileLines[0] + commandLine.Substring(pos);
                 }
                 else if (commandLine.ToLowerInvariant().IndexOf(pgmExtension) > 0)
                 {
@@ -82,37 +81,37 @@ namespace ELVAZO.NetworkClient.Resources
                     {
                         pos = pos + 1;
                     }
-                    string x = commandLine.Substring(0, commandLine.ToLowerInvariant().IndexOf(pgmExtension) + pgmExtension.Length).Trim().Replace("\"", "");
-                    logger.DebugFormat(".elvazoPgm Datei gefunden: {0}", x);
-                    string[] erfmit_elvazo400 = File.ReadAllLines(x);
-                    logger.DebugFormat(".elvazoPgm Program: {0}", erfmit_elvazo400[0]);
-                    commandLine = erfmit_elvazo400[0] + commandLine.Substring(pos);
+                    string fileName = commandLine.Substring(0, commandLine.ToLowerInvariant().IndexOf(pgmExtension) + pgmExtension.Length).Trim().Replace("\"", "");
+                    logger.DebugFormat(".elvazoPgm Datei gefunden: {0}", fileName);
+                    string[] fileLines = File.ReadAllLines(fileName);
+                    logger.DebugFormat(".elvazoPgm Program: {0}", fileLines[0]);
+                    commandLine = fileLines[0] + commandLine.Substring(pos);
                 }
                 else if (commandLine.IndexOf(".ncm") > 0)
                 {
-                    string x = commandLine.Substring(0, commandLine.IndexOf(".ncm") + 4).Trim().Replace("\"", "");
-                    MaskFile xFile = MaskFileProvider.ReadNcm(x);
-                    if (xFile == null)
+                    string fileName = commandLine.Substring(0, commandLine.IndexOf(".ncm") + 4).Trim().Replace("\"", "");
+                    MaskFile maskFile = MaskFileProvider.ReadNcm(fileName);
+                    if (maskFile == null)
                     {
-                        throw new Exception(string.Format("Die angegebene Bildschirmmaskendatei kann nicht eingelesen werden. {0}", x));
+                        throw new Exception(string.Format("Die angegebene Bildschirmmaskendatei kann nicht eingelesen werden. {0}", fileName));
                     }
-                    auData.LoginNcm = xFile;
-                    commandLine = xFile.ProgramName + "-300";
+                    sessionData.LoginNcm = maskFile;
+                    commandLine = maskFile.ProgramName + "-300";
                 }
 
                 if (commandLine.IndexOf("/LOGIN", StringComparison.InvariantCultureIgnoreCase) > 0)
                 {
-                    auData.LoginAlwaysPrompt = true;
+                    sessionData.LoginAlwaysPrompt = true;
                 }
 
                 if (commandLine.IndexOf("/CONFIG=", StringComparison.InvariantCultureIgnoreCase) > -1)
                 {
                     int posConfig = commandLine.IndexOf("/CONFIG=", StringComparison.InvariantCultureIgnoreCase);
-                    auData.LoginConfig = commandLine.Substring(posConfig + 8);
-                    int posSpace = auData.LoginConfig.IndexOf(' ');
+                    sessionData.LoginConfig = commandLine.Substring(posConfig + 8);
+                    int posSpace = sessionData.LoginConfig.IndexOf(' ');
                     if (posSpace > -1)
                     {
-                        auData.LoginConfig = auData.LoginConfig.Substring(0, posSpace);
+                        sessionData.LoginConfig = sessionData.LoginConfig.Substring(0, posSpace);
                     }
                 }
 
@@ -126,10 +125,10 @@ namespace ELVAZO.NetworkClient.Resources
                     if (pos3 == -1) { pos3 = commandLine.Length + 1; }
                     if (pos > 0 && pos1 > pos && pos2 > pos1)
                     {
-                        auData.LoginUserId = commandLine.Substring(pos + 3, pos1 - pos - 3);
-                        auData.LoginPassword = commandLine.Substring(pos1 + 1, pos2 - pos1 - 1);
+                        sessionData.LoginUserId = commandLine.Substring(pos + 3, pos1 - pos - 3);
+                        sessionData.LoginPassword = commandLine.Substring(pos1 + 1, pos2 - pos1 - 1);
                         var configId = commandLine.Substring(pos2 + 1, pos3 - pos2 - 2);
-                        auData.ConfigClient = VB6Environement.ReadConfiguration(configId);
+                        sessionData.ConfigClient = VB6Environement.ReadConfiguration(configId);
                     }
                 }
 
@@ -141,13 +140,13 @@ namespace ELVAZO.NetworkClient.Resources
                     SessionInfo sessionInfo = Client.GetInstanceByPid(pid);
                     if (sessionInfo != null)
                     {
-                        auData.ConfigClient = sessionInfo.ConfigClient;
-                        auData.LoginUserId = sessionInfo.LoginUserId;
-                        auData.LoginPassword = sessionInfo.LoginPassword;
-                        auData.SessionToken = sessionInfo.SessionToken;
-                        auData.LoginSingleSignOn = sessionInfo.LoginSingleSignOn;
-                        auData.ServerFeatures = (ServerFeature)sessionInfo.ServerFeatures;
-                        auData.LoginFirstSignon = false;
+                        sessionData.ConfigClient = sessionInfo.ConfigClient;
+                        sessionData.LoginUserId = sessionInfo.LoginUserId;
+                        sessionData.LoginPassword = sessionInfo.LoginPassword;
+                        sessionData.SessionToken = sessionInfo.SessionToken;
+                        sessionData.LoginSingleSignOn = sessionInfo.LoginSingleSignOn;
+                        sessionData.ServerFeatures = (ServerFeature)sessionInfo.ServerFeatures;
+                        sessionData.LoginFirstSignon = false;
                     }
                     else
                     {
@@ -158,14 +157,14 @@ namespace ELVAZO.NetworkClient.Resources
                 // ist der elvazoStarter im Spiel so ist das Programm von Anfang an gesetzt
                 if (commandLine.Length > 10 && commandLine.Substring(10, 1) == "-")
                 {
-                    auData.LoginProgram = commandLine.Substring(0, 10);
+                    sessionData.LoginProgram = commandLine.Substring(0, 10);
 
                     // dieser parameter wird nie benutzt - zu Sicherheit setzen wir es auf eine möglichkeit
                     if (commandLine.Length >= 14)
                     {
-                        auData.LoginFkt = commandLine.Substring(11, 1);
-                        auData.LoginLsf = commandLine.Substring(12, 1);
-                        auData.LoginRes = commandLine.Substring(13, 1);
+                        sessionData.LoginFkt = commandLine.Substring(11, 1);
+                        sessionData.LoginLsf = commandLine.Substring(12, 1);
+                        sessionData.LoginRes = commandLine.Substring(13, 1);
                     }
 
                     // hat er den zusätzlichen index?
@@ -182,8 +181,8 @@ namespace ELVAZO.NetworkClient.Resources
                         {
                             idx = idx.Substring(0, postFix);
                         }
-                        auData.LoginIdx = idx;
-                        logger.DebugFormat("Index gefunden: {0}", auData.LoginIdx);
+                        sessionData.LoginIdx = idx;
+                        logger.DebugFormat("Index gefunden: {0}", sessionData.LoginIdx);
 
                         // hat er den zusätzlichen extended index?
                         if (commandLine.Length > 15)
@@ -199,10 +198,10 @@ namespace ELVAZO.NetworkClient.Resources
                             {
                                 idx = idx.Substring(0, postFix);
                             }
-                            auData.ExtendedIndex = idx;
-                            if (auData.ExtendedIndex != auData.LoginIdx)
+                            sessionData.ExtendedIndex = idx;
+                            if (sessionData.ExtendedIndex != sessionData.LoginIdx)
                             {
-                                logger.DebugFormat("Extended Index gefunden: {0}", auData.ExtendedIndex);
+                                logger.DebugFormat("Extended Index gefunden: {0}", sessionData.ExtendedIndex);
                             }
                         }
                     }
@@ -210,17 +209,17 @@ namespace ELVAZO.NetworkClient.Resources
                 else
                 {
                     logger.Debug("Es wurde kein Programm angegeben, das Menuprogram PGZAGNMENU wird eingesetzt...");
-                    auData.LoginProgram = "PGZAGNMENU";
-                    auData.LoginFkt = "3";
-                    auData.LoginLsf = "0";
-                    auData.LoginRes = "0";
-                    if (string.IsNullOrEmpty(auData.LoginConfig))
+                    sessionData.LoginProgram = "PGZAGNMENU";
+                    sessionData.LoginFkt = "3";
+                    sessionData.LoginLsf = "0";
+                    sessionData.LoginRes = "0";
+                    if (string.IsNullOrEmpty(sessionData.LoginConfig))
                     {
-                        auData.LoginAlwaysPrompt = true;
+                        sessionData.LoginAlwaysPrompt = true;
                     }
 
                 }
-                return auData;
+                return sessionData;
             }
             catch (Exception e)
             {
@@ -581,8 +580,7 @@ namespace ELVAZO.NetworkClient.Resources
             return sourceString
                 .Replace("%HOSTNAME%", sessionData.ConfigClient.ServerAddress)
                 .Replace("%DIASTEMP%", GetSessionTempDir(sessionData) + Path.DirectorySeparatorChar)
-                .Replace("%TEMP%", Path.GetTempPath())
-                .ToString();
+                .Replace("%TEMP%", Path.GetTempPath());
         }
 
         public static void ExecuteCommand(SessionData sessionData, string command)
@@ -896,9 +894,9 @@ namespace ELVAZO.NetworkClient.Resources
             String filepath = Path.Combine(GetSessionTempDir(sessionData), C_FILE_VALIDCHAR);
             using (BinaryWriter writer = new BinaryWriter(new FileStream(filepath, FileMode.Create, FileAccess.Write)))
             {
-                foreach (bool flag in invalidCharSetMask)
+                foreach (bool isValid in invalidCharSetMask)
                 {
-                    writer.Write(flag);
+                    writer.Write(isValid);
                 }
             }
         }
@@ -998,7 +996,7 @@ namespace ELVAZO.NetworkClient.Resources
         public static string CreateShellLinkFromMenufileItemInTemp(SessionData session, MenufileItem item)
         {
             string sessionDescription = session.SessionLibrary + "@" + session.ConfigClient.ServerAddress;
-            string iniPath = GetSessionTempDir(session);
+            string sessionTempDir = GetSessionTempDir(session);
             string shortCutPath = GetAppDir();
 
             string filename = item.Program + "-" + item.ProgramMode + "-" + item.Ubidx + "-";
@@ -1011,19 +1009,19 @@ namespace ELVAZO.NetworkClient.Resources
             // Replace umwandeln.
             descriptionInvalidCharFreeName = new String(descriptionInvalidCharFreeName.Where(x => !Path.GetInvalidFileNameChars().Contains(x)).ToArray());
 
-            string menufileName = Path.Combine(iniPath, descriptionInvalidCharFreeName + " - " + session.SessionLibrary + " auf " + session.ConfigClient.ServerAddress + ".lnk");
+            string shellLinkFile = Path.Combine(sessionTempDir, descriptionInvalidCharFreeName + " - " + session.SessionLibrary + " auf " + session.ConfigClient.ServerAddress + ".lnk");
 
             File.WriteAllText(elvazoPgmFileName, filename + " /CONFIG=" + sessionDescription);
 
             ShellLink shellLink = new ShellLink();
-            shellLink.ShortCutFile = menufileName; //filepath
+            shellLink.ShortCutFile = shellLinkFile; //filepath
             shellLink.Description = item.Beschreibung;
             shellLink.Target = elvazoPgmFileName;
             shellLink.DisplayMode = LinkDisplayMode.edmNormal;
             shellLink.AppUserModelID = "ELVAZO." + session.ConfigClient.ServerAddress + "_" + session.ConfigClient.Library + "_" + session.LoginUserId + "_" + item.Program;
             if (item.Icon != null)
             {
-                var originalIconName = Path.Combine(iniPath, item.Icon.Name);
+                var originalIconName = Path.Combine(sessionTempDir, item.Icon.Name);
                 var tempIconFile = Path.Combine(shortCutPath, item.Icon.Name);
                 if (File.Exists(originalIconName))
                 {
@@ -1034,22 +1032,22 @@ namespace ELVAZO.NetworkClient.Resources
 
             shellLink.Save();
 
-            return menufileName;
+            return shellLinkFile;
         }
 
         public static string CreateSsoShellLink(SessionData session, string description)
         {
             string sessionDescription = session.SessionLibrary + "@" + session.ConfigClient.ServerAddress;
             string elvazoLogonParams = "/CONFIG=" + sessionDescription;
-            string iniPath = GetSessionTempDir(session);
+            string sessionTempDir = GetSessionTempDir(session);
             string shortCutPath = GetAppDir();
 
             string filename = "PGZAGNMENU-300-";
 
-            string menufileName = Path.Combine(shortCutPath, sessionDescription + "_" + filename);
+            string linkBasePath = Path.Combine(shortCutPath, sessionDescription + "_" + filename);
             string elvazoClientPath = Path.Combine(PATH_DIASINSTDIR, "ElvazoClient.exe");
 
-            var shellLinkFile = Path.Combine(iniPath, menufileName + ".lnk");
+            var shellLinkFile = Path.Combine(sessionTempDir, linkBasePath + ".lnk");
 
             ShellLink shellLink = new ShellLink();
             shellLink.ShortCutFile = shellLinkFile;
@@ -1059,7 +1057,7 @@ namespace ELVAZO.NetworkClient.Resources
             shellLink.DisplayMode = LinkDisplayMode.edmNormal;
             shellLink.AppUserModelID = "ELVAZO." + session.ConfigClient.ServerAddress + "_" + session.ConfigClient.Library + "_" + session.LoginUserId;
 
-            var elvazoPgmIconFile = menufileName + ".ico";
+            var elvazoPgmIconFile = linkBasePath + ".ico";
             var lastScreen = session.Screens.Last();
             if (lastScreen?.CustomIcon != null && lastScreen.CustomIcon.Exists)
             {
@@ -1068,7 +1066,7 @@ namespace ELVAZO.NetworkClient.Resources
             }
             else if (session.SessionVersionElvazo < 4.1M)
             {
-                var sourceIcon = Path.Combine(iniPath, "ELVAZO-iS.ico");
+                var sourceIcon = Path.Combine(sessionTempDir, "ELVAZO-iS.ico");
                 if (File.Exists(sourceIcon))
                 {
                     File.Copy(sourceIcon, elvazoPgmIconFile, true);
