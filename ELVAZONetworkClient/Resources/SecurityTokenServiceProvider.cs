@@ -63,8 +63,7 @@ namespace ELVAZO.NetworkClient.Resources
             try
             {
                 IAuthenticationProvider validator = Connect(authenticationServiceUrl,null,null);
-                var result = validator.CheckIntegratedSecurity(CreateClaims(clientConfig));
-                return result;
+                return validator.CheckIntegratedSecurity(CreateClaims(clientConfig));
             }
             catch (Exception ex)
             {

@@ -29,8 +29,7 @@ namespace ELVAZO.NetworkClient.Resources
             {
                 return;
             }
-            int lastWin32Error = Marshal.GetLastWin32Error();
-            throw new Win32Exception(lastWin32Error);
+            throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
         internal static void StartProcess(string file)
