@@ -1019,7 +1019,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
             // Metro draws a flat fill with no outline and no rounding.
             if (this.useMetro)
             {
-                // Rechteck fÃ¼llen
+                // Rechteck füllen
                 gfx.FillRectangle(FillBrush, Bounds);
             }
             else
@@ -1034,7 +1034,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                     gfxPath.AddArc(Bounds.X, Bounds.Y + Bounds.Height - CornerRadius, CornerRadius, CornerRadius, 90, 90);
                     gfxPath.CloseAllFigures();
 
-                    // Rechteck fÃ¼llen
+                    // Rechteck füllen
                     gfx.FillPath(FillBrush, gfxPath);
 
                     // Rechteck den Rand zeichnen
@@ -1090,11 +1090,11 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
         }
 
         /// <summary>
-        /// Armed by a press or drag onto a browse button; bbt holds the direction the release will
-        /// report.
+        /// Armed by a press or drag onto a browse button; pendingButtonType holds the direction the
+        /// release will report.
         /// </summary>
         private bool OnMouseUpSendClick = false;
-        private BrowseButtonType bbt = BrowseButtonType.BrowseDown;
+        private BrowseButtonType pendingButtonType = BrowseButtonType.BrowseDown;
 
         /// <summary>
         /// OnPaint event handler.
@@ -1386,8 +1386,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                 {
                     #region showContainerBlock
                     int rowtop, rowleft;
-                    int w5 = 0;
-                    int w6 = 0;
+                    int timerOffset = 0;
+                    int timerWidth = 0;
 
                     Icon img;
 
@@ -1395,7 +1395,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                     string sTimer = "";
 
                     string sFirst = "";
-                    int w3, w3rows;
+                    int rowsWidth, minRowsWidth;
 
                     int lineheight1 = TextRenderer.MeasureText("1", Font).Height;
                     int lineheight2 = TextRenderer.MeasureText("1" + Environment.NewLine + "2", Font).Height;
@@ -1405,13 +1405,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                     // German label, singular only for exactly 1.
                     sflRows = string.Format(rowCount == 1 ? "{0} Datensatz" : "{0} Datensätze", rowCount);
 
-                    w3 = TextRenderer.MeasureText(sflRows, Font).Width;
+                    rowsWidth = TextRenderer.MeasureText(sflRows, Font).Width;
                     // At least the width of "999 Datensätze" is reserved, so the block does not
                     // shift while the count changes within three digits.
-                    w3rows = TextRenderer.MeasureText("999 Datensätze", Font).Width;
-                    if (w3 < w3rows) w3 = w3rows;
+                    minRowsWidth = TextRenderer.MeasureText("999 Datensätze", Font).Width;
+                    if (rowsWidth < minRowsWidth) rowsWidth = minRowsWidth;
 
-                    w5 = w3 + 10;
+                    timerOffset = rowsWidth + 10;
                     #endregion
 
                     if (this.showContainerTimer)
@@ -1421,20 +1421,20 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                         // check whenever the timer is shown.
                         sTimer = string.Format("{0}s", this.containerTimer);
 
-                        w6 = TextRenderer.MeasureText(sTimer, Font).Width;
+                        timerWidth = TextRenderer.MeasureText(sTimer, Font).Width;
                         // Timer column width: text + 2 + refresh icon + 10, and at least the width
                         // for "999s".
-                        w6 += 2 + this.IconRefresh.Width + 10;
+                        timerWidth += 2 + this.IconRefresh.Width + 10;
 
-                        int w3time = TextRenderer.MeasureText("999s", Font).Width + 2 + this.IconRefresh.Width + 10;
-                        if (w6 < w3time) w6 = w3time;
+                        int minTimerWidth = TextRenderer.MeasureText("999s", Font).Width + 2 + this.IconRefresh.Width + 10;
+                        if (timerWidth < minTimerWidth) timerWidth = minTimerWidth;
                         #endregion
                     }
 
                     // The block width is the largest of count plus timer, the Anfang/Ende label,
                     // and the default action measured in bold. Because the action is always
                     // measured bold, toggling DefaultActionIsBold never changes the width.
-                    int blockwidth = w3 + w6;
+                    int blockwidth = rowsWidth + timerWidth;
                     // Any other info type leaves row 2 empty.
                     switch (this.stbCiType)
                     {
@@ -1522,9 +1522,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                         // sTimer
                         img = this.containerTimerLocked ? IconRefreshStopped : IconRefresh;
 
-                        // The timer text starts after the w5 offset, the icon and a 2 px gap.
+                        // The timer text starts after timerOffset, the icon and a 2 px gap.
                         // IconRefresh's width is used even while the stopped icon is shown.
-                        rect = new Rectangle(new Point(rowleft + w5 + IconRefresh.Width + 2, rowtop), new Size(blockwidth, lineheight1));
+                        rect = new Rectangle(new Point(rowleft + timerOffset + IconRefresh.Width + 2, rowtop), new Size(blockwidth, lineheight1));
                         TextRenderer.DrawText(g, sTimer, Font, rect, fgColor, TextFormatFlags.NoPrefix);
                         if (this.timerState == 1)
                         {
@@ -1533,10 +1533,10 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                         }
                         // The icon is drawn with the pressed shift. The stored timerRectangle
                         // leaves the shift out, so pressing does not move the hit area.
-                        g.DrawIcon(img, new Rectangle(rowleft + w5 + dx, rowtop + (lineheight1 / 2 - img.Height / 2) + dy, img.Width, img.Height));
+                        g.DrawIcon(img, new Rectangle(rowleft + timerOffset + dx, rowtop + (lineheight1 / 2 - img.Height / 2) + dy, img.Width, img.Height));
 
                         // Update Timer Rectangle
-                        this.timerRectangle = new Rectangle(rowleft + w5, rowtop + (lineheight1 / 2 - img.Height / 2), img.Width, img.Height);
+                        this.timerRectangle = new Rectangle(rowleft + timerOffset, rowtop + (lineheight1 / 2 - img.Height / 2), img.Width, img.Height);
                         #endregion
                     }
                     rowtop += lineheight2 - lineheight1;
@@ -1698,7 +1698,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                 if (DoHoverSelectButton(e.X, e.Y, 1))
                 {
                     OnMouseUpSendClick = true;
-                    bbt = this.selected == 0 ? BrowseButtonType.BrowseDown : BrowseButtonType.BrowseUp;
+                    pendingButtonType = this.selected == 0 ? BrowseButtonType.BrowseDown : BrowseButtonType.BrowseUp;
                 }
             }
             else
@@ -1728,7 +1728,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                 if (button = DoHoverSelectButton(e.X, e.Y, 1))
                 {
                     OnMouseUpSendClick = true;
-                    bbt = this.selected == 0 ? BrowseButtonType.BrowseDown : BrowseButtonType.BrowseUp;
+                    pendingButtonType = this.selected == 0 ? BrowseButtonType.BrowseDown : BrowseButtonType.BrowseUp;
                 }
             }
             else
@@ -1803,7 +1803,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                 // press armed it.
                 if (!smallStatusbar && !this.hideContainerButtons)
                 {
-                    OnBrowseButtonClicked(new BrowseButtonClickedEventArgs(bbt));
+                    OnBrowseButtonClicked(new BrowseButtonClickedEventArgs(pendingButtonType));
                 }
             }
             else
@@ -1904,7 +1904,6 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
         private bool DoHoverSelectProgramIcon(int x, int y, int state)
         {
             int newState = 0;
-            bool DoHoverSelectTimerIcon = false;
 
             // Hover (2) is treated like release (0), so only a pressed left button (1) shifts the
             // icon. Hover has no look of its own.
@@ -1932,7 +1931,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                 Invalidate();
             }
 
-            return DoHoverSelectTimerIcon;
+            return false;
         }
 
         /// <summary>
@@ -1945,7 +1944,6 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
         private bool DoHoverSelectTimerIcon(int x, int y, int state)
         {
             int newState = 0;
-            bool DoHoverSelectTimerIcon = false;
 
             if (state == 2) state = 0;
 
@@ -1972,7 +1970,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
                 Invalidate();
             }
 
-            return DoHoverSelectTimerIcon;
+            return false;
         }
 
         /// <summary>
@@ -1984,9 +1982,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
         /// <returns>operation completed</returns>
         private bool DoHoverSelectButton(int x, int y, int state)
         {
-            // r and s become highlighted and selected: -1 means none, 0 back, 1 next. State 1
+            // For highlighted and selected, -1 means none, 0 back, 1 next. State 1
             // (left button down) selects, any other state highlights.
-            int r = -1, s = -1;
+            int newHighlighted = -1, newSelected = -1;
             bool buttonclicked = false;
             if (this.hideContainerButtons)
                 return false;
@@ -2005,13 +2003,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
 
                     if (state == 1)
                     {
-                        r = -1;
-                        s = 0;
+                        newHighlighted = -1;
+                        newSelected = 0;
                     }
                     else
                     {
-                        r = 0;
-                        s = -1;
+                        newHighlighted = 0;
+                        newSelected = -1;
                     }
                 }
                 else
@@ -2021,23 +2019,23 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
 
                         if (state == 1)
                         {
-                            r = -1;
-                            s = 1;
+                            newHighlighted = -1;
+                            newSelected = 1;
                         }
                         else
                         {
-                            r = 1;
-                            s = -1;
+                            newHighlighted = 1;
+                            newSelected = -1;
                         }
                     }
             }
 
 
             // Repaint only on change, because this runs on every mouse move.
-            if ((r != this.highlighted) || (s != this.selected))
+            if ((newHighlighted != this.highlighted) || (newSelected != this.selected))
             {
-                this.highlighted = r;
-                this.selected = s;
+                this.highlighted = newHighlighted;
+                this.selected = newSelected;
                 this.Invalidate();
             }
             return buttonclicked;
@@ -2054,8 +2052,6 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Statusbar
             // non-empty size.
             if (this.Width != 0 && this.Height != 0)
             {
-                Rectangle BrushRect = new Rectangle(0, 0, this.Width, this.Height);
-
                 // These solid brushes replace the gradient brushes the constructor built for
                 // highlighted and selected buttons.
                 brushButtonHighlight = new SolidBrush(SystemColors.GradientActiveCaption);
