@@ -172,7 +172,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 // bitmap on every assignment.
                 if (WordWrapDisabledIcon != null && WordWrapEnabledIcon != null)
                 {
-                    tsiWordWrap.Image = (value == true) ? (Image)WordWrapEnabledIcon.ToBitmap() : (Image)WordWrapDisabledIcon.ToBitmap();
+                    tsiWordWrap.Image = (value == true) ? WordWrapEnabledIcon.ToBitmap() : WordWrapDisabledIcon.ToBitmap();
                 }
                 tsiWordWrap.ToolTipText = value == true ? "Zeilenumbruch deaktivieren" : "Zeilenumbruch aktivieren";
             }
@@ -222,7 +222,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 // This shows the enabled image whatever the current state, so assign both icons
                 // before WordWrap to get the image that matches.
                 wordWrapEnabledIcon = value;
-                tsiWordWrap.Image = (Image)WordWrapEnabledIcon.ToBitmap();
+                tsiWordWrap.Image = WordWrapEnabledIcon.ToBitmap();
             }
         }
 
@@ -236,7 +236,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 // Shows the disabled image even while word wrap is on, until WordWrap is assigned
                 // again.
                 wordWrapDisabledIcon = value;
-                tsiWordWrap.Image = (Image)wordWrapDisabledIcon.ToBitmap();
+                tsiWordWrap.Image = wordWrapDisabledIcon.ToBitmap();
             }
         }
 
@@ -248,7 +248,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 if (value == null)
                     return;
                 templateOpenIcon = value;
-                tsiTemplateOpen.Image = (Image)templateOpenIcon.ToBitmap();
+                tsiTemplateOpen.Image = templateOpenIcon.ToBitmap();
             }
         }
 
@@ -260,7 +260,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 if (value == null)
                     return;
                 templateSaveIcon = value;
-                tsiTemplateSave.Image = (Image)templateSaveIcon.ToBitmap();
+                tsiTemplateSave.Image = templateSaveIcon.ToBitmap();
             }
         }
 
@@ -272,7 +272,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 if (value == null)
                     return;
                 insertClipboardIcon = value;
-                tsiInsertClipboard.Image = (Image)insertClipboardIcon.ToBitmap();
+                tsiInsertClipboard.Image = insertClipboardIcon.ToBitmap();
             }
         }
 
@@ -284,7 +284,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 if (value == null)
                     return;
                 helplineShiftLeftIcon = value;
-                tsiHelplineLeft.Image = (Image)helplineShiftLeftIcon.ToBitmap();
+                tsiHelplineLeft.Image = helplineShiftLeftIcon.ToBitmap();
             }
         }
 
@@ -296,7 +296,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 if (value == null)
                     return;
                 helplineShiftRightIcon = value;
-                tsiHelplineRight.Image = (Image)helplineShiftRightIcon.ToBitmap();
+                tsiHelplineRight.Image = helplineShiftRightIcon.ToBitmap();
             }
         }
 
@@ -308,7 +308,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
                 if (value == null)
                     return;
                 helplineShowIcon = value;
-                tsiHelpline.Image = (Image)helplineShowIcon.ToBitmap();
+                tsiHelpline.Image = helplineShowIcon.ToBitmap();
             }
         }
 

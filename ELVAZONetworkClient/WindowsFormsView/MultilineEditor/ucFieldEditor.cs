@@ -137,19 +137,17 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
 
         /// <summary>
         /// Converts a client width for chars characters into an outer width, using a temporary
-        /// TextBox to add the border. widthOfOneChar holds the width of all chars characters, not
-        /// of one. The vertical scroll bar width is added on top.
+        /// TextBox to add the border. The vertical scroll bar width is added on top.
         /// </summary>
         private int CalculateTextboxWidth(int chars)
         {
             int scrollBarWidth = SystemInformation.VerticalScrollBarWidth;
             int widthInPixel = this.GetPositionOfCharIndex(chars);
-            int widthOfOneChar = widthInPixel;
             int textboxWidth = 0;
 
             using (var tb = new TextBox())
             {
-                tb.ClientSize = new Size(widthOfOneChar, 10);
+                tb.ClientSize = new Size(widthInPixel, 10);
                 textboxWidth = tb.Width;
             }
 
@@ -166,9 +164,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
             for (int i = 0; i < position; i++)
                 testString += ".";
             
-            int result = TextRenderer.MeasureText(testString, this.Font).Width;
-
-            return result;
+            return TextRenderer.MeasureText(testString, this.Font).Width;
         }
 
         /// <summary>
@@ -294,7 +290,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
 
         /// <summary>
         /// Hard-wraps only when word wrap is off. Positions are 1-based, as the VisualBasic Strings
-        /// functions expect, and intIndexOfConstraint is the start of the current line. For every
+        /// functions expect, and intLineStart is the start of the current line. For every
         /// line longer than numberOfChars, a CRLF is inserted after column numberOfChars. Example
         /// with numberOfChars 5: "abcdefg" becomes "abcde\r\nfg".
         /// </summary>
@@ -306,37 +302,37 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
             else
             {
                 Int32 intBreakPos = 0;
-                Int32 intIndexOfConstraint = 1;
+                Int32 intLineStart = 1;
                 Int32 selectionStart = this.tbTextbox.SelectionStart;
                 bool doExit = false;
                 do
                 {
-                    intBreakPos = Strings.InStr(intIndexOfConstraint, this.tbTextbox.Text, "\r", Microsoft.VisualBasic.CompareMethod.Binary);
+                    intBreakPos = Strings.InStr(intLineStart, this.tbTextbox.Text, "\r", Microsoft.VisualBasic.CompareMethod.Binary);
                     if (intBreakPos == 0)
                     {
                         // end condition
                         intBreakPos = Strings.Len(this.tbTextbox.Text) + 1;
                         // The loop ends only once no further "\r" exists and the remaining tail
                         // fits in numberOfChars. An empty text ends on the first pass.
-                        if (!((this.tbTextbox.Text.Length - intIndexOfConstraint + 1) > this.numberOfChars))
+                        if (!((this.tbTextbox.Text.Length - intLineStart + 1) > this.numberOfChars))
                         {
                             doExit = true;
                         }
                     }
 
-                    if ((intBreakPos - intIndexOfConstraint) > this.numberOfChars)
+                    if ((intBreakPos - intLineStart) > this.numberOfChars)
                     {
                         // Applies to a line exactly one character too long, where the CRLF
                         // directly follows column numberOfChars+1. The overflowing character is
                         // placed in front of the following line's text and the old CRLF is
                         // removed. Example with 5: "abcdef\r\nxy" becomes "abcde\r\nfxy".
-                        if (Strings.Mid(this.tbTextbox.Text, intIndexOfConstraint + this.numberOfChars + 1, 2) == Constants.vbCrLf)
+                        if (Strings.Mid(this.tbTextbox.Text, intLineStart + this.numberOfChars + 1, 2) == Constants.vbCrLf)
                         {
-                            this.tbTextbox.Text = Strings.Left(this.tbTextbox.Text, intIndexOfConstraint + this.numberOfChars - 1) + Constants.vbCrLf + Strings.Mid(this.tbTextbox.Text, intIndexOfConstraint + this.numberOfChars, 1) + Strings.Mid(this.tbTextbox.Text, intBreakPos + Constants.vbCrLf.Length);
+                            this.tbTextbox.Text = Strings.Left(this.tbTextbox.Text, intLineStart + this.numberOfChars - 1) + Constants.vbCrLf + Strings.Mid(this.tbTextbox.Text, intLineStart + this.numberOfChars, 1) + Strings.Mid(this.tbTextbox.Text, intBreakPos + Constants.vbCrLf.Length);
                         }
                         else
                         {
-                            this.tbTextbox.Text = Strings.Left(this.tbTextbox.Text, intIndexOfConstraint + this.numberOfChars - 1) + Constants.vbCrLf + Strings.Mid(this.tbTextbox.Text, intIndexOfConstraint + this.numberOfChars);
+                            this.tbTextbox.Text = Strings.Left(this.tbTextbox.Text, intLineStart + this.numberOfChars - 1) + Constants.vbCrLf + Strings.Mid(this.tbTextbox.Text, intLineStart + this.numberOfChars);
                         }
 
 
@@ -351,11 +347,11 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.MultilineEditor
 
                         // The next line starts after the numberOfChars kept characters plus the
                         // inserted CRLF.
-                        intIndexOfConstraint = intIndexOfConstraint + this.numberOfChars + Constants.vbCrLf.Length;
+                        intLineStart = intLineStart + this.numberOfChars + Constants.vbCrLf.Length;
                     }
                     else
                     {
-                        intIndexOfConstraint = intBreakPos + Constants.vbCrLf.Length;
+                        intLineStart = intBreakPos + Constants.vbCrLf.Length;
                     }
                 } while (!doExit);
             }
