@@ -401,9 +401,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 bool alternatingRows = false;
                 // alle sichtbare Records durchlaufen
 
-                foreach (var records in info.FlattenRecords)
+                foreach (var record in info.FlattenRecords)
                 {
-                    RecordInfo recordInfo = info.RecordInfos[records];
+                    RecordInfo recordInfo = info.RecordInfos[record];
 
                     if (recordInfo.IsVisible)
                     {
@@ -412,13 +412,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                         bool c1 = (y >= (0 - recordInfo.CurrentHeight));
 
                         // sub bounce
-                        bool c2 = (y >= (0 - records.SubRecords.Sum(s => info.RecordInfos[s].IsVisible ? info.RecordInfos[s].CurrentHeight : 0)));
+                        bool c2 = (y >= (0 - record.SubRecords.Sum(s => info.RecordInfos[s].IsVisible ? info.RecordInfos[s].CurrentHeight : 0)));
 
                         // wenn beide zutreffen, dann ist der Record tatsächlich sichtbar
                         if (c1 || c2)
                         {
                             Color textColor = SystemColors.ControlText;
-                            Color bgColorNotSelected = SystemColors.MenuHighlight;
+                            Color bgColorSelected = SystemColors.MenuHighlight;
                             int recordTableHeight = recordInfo.CurrentHeight - info.CellPadding.Top - info.CellPadding.Bottom;
 
                             x = info.ClipRectangle.Left + info.Offset.X;
@@ -437,14 +437,14 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                             if (recordInfo.Selected)
                             {
                                 textColor = SystemColors.HighlightText;
-                                bgColorNotSelected = SystemColors.MenuHighlight;
+                                bgColorSelected = SystemColors.MenuHighlight;
                                 if (!focus)
                                 {
                                     textColor = SystemColors.ControlText;
-                                    bgColorNotSelected = SystemColors.InactiveCaption;
+                                    bgColorSelected = SystemColors.InactiveCaption;
                                 }
 
-                                using (var recordBrush = new SolidBrush(bgColorNotSelected))
+                                using (var recordBrush = new SolidBrush(bgColorSelected))
                                 {
                                     // The selection spans all visible columns but not the expander
                                     // area.
@@ -459,19 +459,19 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                 int hX = x + info.ExpandingAreaWidth / 2 - 1;
                                 // hX and hY are one pixel left of and above the centre, so the
                                 // dotted lines meet the glyph.
-                                int hFb2 = recordInfo.CurrentHeight / 2;
-                                int hY = y + hFb2 - 1;
+                                int halfRowHeight = recordInfo.CurrentHeight / 2;
+                                int hY = y + halfRowHeight - 1;
 
                                 // Linie zum Child
-                                if (!recordInfo.IsSubRecord && records.SubRecords.Count > 0)
+                                if (!recordInfo.IsSubRecord && record.SubRecords.Count > 0)
                                 {
                                     // Linie in der Mitte unter Knöchen ziehen
                                     Point expanderPoint = new Point(x + (info.ExpandingAreaWidth - expanderButtonSize.Width) / 2, y + (recordInfo.CurrentHeight - expanderButtonSize.Height) / 2);
                                     if (recordInfo.Expanded)
                                     {
                                         // die Höhe der ersten beiden Knöpfe, abzüglich die Höhe des zweiten Knopfes (verdoppelung)
-                                        int penHeight = hFb2 + records.SubRecords.Sum(s => info.RecordInfos[s].CurrentHeight);
-                                        penHeight -= info.RecordInfos[records.SubRecords.Last()].CurrentHeight / 2;
+                                        int penHeight = halfRowHeight + record.SubRecords.Sum(s => info.RecordInfos[s].CurrentHeight);
+                                        penHeight -= info.RecordInfos[record.SubRecords.Last()].CurrentHeight / 2;
                                         g.DrawLine(penDotted, hX, hY, hX, hY + penHeight);
 
                                         // Mit Windows visueller Pfeil zeichnen? Der darunterliegende hintergrund ist Schwarz!!
@@ -516,9 +516,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                     // reordered columns still find their own data. IndexOf returns
                                     // -1 for an unknown column, which would pass this check and
                                     // throw on the index that follows.
-                                    if (records.Cells.Count > nRealCellIndex)
+                                    if (record.Cells.Count > nRealCellIndex)
                                     {
-                                        var cell = records.Cells[nRealCellIndex];
+                                        var cell = record.Cells[nRealCellIndex];
                                         int cell_width = columnInfo.CurrentWidth - info.CellPadding.Left - info.CellPadding.Right;
                                         // alternative Colors
                                         if (alternatingRows && (!recordInfo.Selected) && (column.AlternativeColor == null))
@@ -652,7 +652,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                             }
 
                                             // Sinnlose Zeilen unsichtbar zeichnen!
-                                            if (!records.Selectable)
+                                            if (!record.Selectable)
                                             {
                                                 // textColor is assigned per row, so once a
                                                 // non-selectable row sets gray, the remaining cells
@@ -664,13 +664,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                             // Zeichne zeilenweise
                                             if (cell_width > 0)
                                             {
-                                                using (SolidBrush backShaded = new SolidBrush(textColor))
+                                                using (SolidBrush textBrush = new SolidBrush(textColor))
                                                 {
                                                     // The text is trimmed so leading or trailing blanks
                                                     // in the data do not shift alignment. NoWrap with
                                                     // EllipsisCharacter keeps it on one line and cuts it
                                                     // with "...". This throws if cell.Text is null.
-                                                    g.DrawString((cell.Text).Trim(), f, backShaded, new RectangleF(x + info.CellPadding.Left, y + info.CellPadding.Top, cell_width, recordTableHeight), sf);
+                                                    g.DrawString((cell.Text).Trim(), f, textBrush, new RectangleF(x + info.CellPadding.Left, y + info.CellPadding.Top, cell_width, recordTableHeight), sf);
                                                 }
                                             }
                                         }
@@ -908,14 +908,14 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
         {
             // Only one level of sub-records is flattened. Deeper sub-records do not appear in this
             // list.
-            List<ScreenRecord> l = new List<ScreenRecord>();
+            List<ScreenRecord> records = new List<ScreenRecord>();
             foreach (ScreenRecord record in info.OrderedRecords)
             {
-                l.Add(record);
-                l.AddRange(record.SubRecords);
+                records.Add(record);
+                records.AddRange(record.SubRecords);
             }
 
-            return l;
+            return records;
         }
     }
 }
