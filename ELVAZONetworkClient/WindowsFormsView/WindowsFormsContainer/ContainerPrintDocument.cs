@@ -147,12 +147,12 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             if (PageCountX == 1 && PageCountY == 1)
             {
                 // preliminary size calc needed because AutoSizeColumns mode is being used
-                SizeF displayblackCharSize = infoDefaults.BlackCharSize;
+                SizeF displayBlankCharSize = infoDefaults.BlankCharSize;
                 // This runs on the first page only (both counters are 1), so later pages reuse the
                 // widths and heights measured here on the printer graphics.
                 ContainerRenderer.CalcDefaultSizes(e.Graphics, infoDefaults);
 
-                // if in container prints mode, calculate new colum widths to match the blackCharSize used in print
+                // if in container prints mode, calculate new colum widths to match the blank char size used in print
                 if (!infoDefaults.AutoSizeColumns)
                 {
                     infoDefaults.ColumnInfos.ToList().ForEach(a =>
@@ -161,8 +161,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                         // characters constant. For example, 70 px of text area at 7 px per char is
                         // 10 chars; at 5 px per printed char that becomes 50 px, plus padding.
                         int charareaWidthToScale = a.Value.CurrentWidth - (infoDefaults.CellPadding.Left + infoDefaults.CellPadding.Right);
-                        float nrCharsWide = charareaWidthToScale / displayblackCharSize.Width;
-                        int newCharareaWidth = (int)(nrCharsWide * infoDefaults.BlackCharSize.Width);
+                        float nrCharsWide = charareaWidthToScale / displayBlankCharSize.Width;
+                        int newCharareaWidth = (int)(nrCharsWide * infoDefaults.BlankCharSize.Width);
                         a.Value.CurrentWidth = infoDefaults.CellPadding.Left + newCharareaWidth + infoDefaults.CellPadding.Right;
                     });
                 }

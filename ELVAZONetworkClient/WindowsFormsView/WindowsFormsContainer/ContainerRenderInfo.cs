@@ -36,7 +36,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
         /// <summary>
         /// Size of a space in Font.
         /// </summary>
-        public SizeF BlackCharSize { get; set; }
+        public SizeF BlankCharSize { get; set; }
 
         public int HeaderHeight { get; set; }
 

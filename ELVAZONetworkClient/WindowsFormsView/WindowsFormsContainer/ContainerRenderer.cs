@@ -36,9 +36,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             info.FontBold = new Font(info.Font, FontStyle.Bold);
             // The size of a single space is the base unit: its width scales column.Width character
             // counts, and its height sets header and expander sizes.
-            info.BlackCharSize = g.MeasureString(" ", info.Font);
+            info.BlankCharSize = g.MeasureString(" ", info.Font);
             // Example: padding 3 and 3 with a text height of 15.2 gives 3 + 16 + 3 = 22.
-            info.HeaderHeight = info.HeaderPadding.Top + (int)Math.Ceiling(info.BlackCharSize.Height) + info.HeaderPadding.Bottom;
+            info.HeaderHeight = info.HeaderPadding.Top + (int)Math.Ceiling(info.BlankCharSize.Height) + info.HeaderPadding.Bottom;
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 if (includeDefaultSize)
                 {
                     // column.Width is a character count. Example: 10 chars × 7 px gives 70 px.
-                    maxWidth = column.Width * info.BlackCharSize.Width;
+                    maxWidth = column.Width * info.BlankCharSize.Width;
                 }
 
                 // Breite des Textes rechnen
@@ -176,7 +176,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             // The expander area is as wide as a text line plus padding, so the +/- glyph fits.
             // Without sub-records it keeps its earlier value.
             if (screenContainer.HasSubRecords)
-                info.ExpandingAreaWidth = info.CellPadding.Left + (int)Math.Ceiling(info.BlackCharSize.Height) + info.CellPadding.Right;
+                info.ExpandingAreaWidth = info.CellPadding.Left + (int)Math.Ceiling(info.BlankCharSize.Height) + info.CellPadding.Right;
 
             for (int iVisibleRecords = 0; iVisibleRecords < info.RecordInfos.Count; iVisibleRecords++)
             {

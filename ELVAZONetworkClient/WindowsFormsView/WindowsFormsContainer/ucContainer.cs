@@ -153,7 +153,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             if (info.FlattenRecords.Count == 0)
             {
                 // no records yet (CTS comes before them): rows of one text line
-                int rowHeight = info.CellPadding.Top + (int)Math.Ceiling(info.BlackCharSize.Height) + info.CellPadding.Bottom;
+                int rowHeight = info.CellPadding.Top + (int)Math.Ceiling(info.BlankCharSize.Height) + info.CellPadding.Bottom;
                 return Math.Max(1, (this.ClientSize.Height - info.HeaderHeight) / rowHeight);
             }
             return ContainerRenderer.CalcRowsFitToRectangle(info, 0);
