@@ -54,8 +54,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView
                 var fields = toggle.TargetElement is ScreenField ? new[] { (ScreenField)toggle.TargetElement } : toggle.TargetElement.Elements.WhereScreenElement(x => x is ScreenField).Cast<ScreenField>().ToArray();
                 var targets = fields.Where(x => fieldControls.ContainsKey(x)).Select(x => fieldControls[x]).ToList();
                 targets.AddRange(content.Controls.OfType<GroupBox>().Where(x => toggle.TargetElement is ScreenFrame && x.Name == toggle.TargetElement.Name));
-                var rule = toggle;
-                EventHandler apply = (sender, e) => targets.ForEach(x => x.Visible = rule.CheckValue(source.Text));
+                EventHandler apply = (sender, e) => targets.ForEach(x => x.Visible = toggle.CheckValue(source.Text));
                 source.TextChanged += apply;
                 apply(source, EventArgs.Empty);
             }

@@ -202,7 +202,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 int allColumnsWidth = ContainerRenderer.CalcTotalWidthOfVisibleColumns(infoDefaults);
                 // For example, a 1600 px table on an 800 px margin width gives zoom 0.5, which
                 // halves every column.
-                float zoomx = ((float)e.MarginBounds.Width) / ((float)allColumnsWidth);
+                float zoomx = (float)e.MarginBounds.Width / allColumnsWidth;
                 zoom = Math.Min(zoom, zoomx);
             }
 
@@ -211,7 +211,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 // The header is added because it is drawn on each page and must fit alongside all
                 // rows.
                 int allRowsHeight = info.HeaderHeight + ContainerRenderer.CalcTotalHeightOfVisibleRows(infoDefaults);
-                float zoomy = ((float)e.MarginBounds.Height) / ((float)allRowsHeight);
+                float zoomy = (float)e.MarginBounds.Height / allRowsHeight;
                 zoom = Math.Min(zoom, zoomy);
             }
 

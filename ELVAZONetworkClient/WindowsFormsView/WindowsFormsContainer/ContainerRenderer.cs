@@ -288,15 +288,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
 
             if (recordInfo.IsVisible)
             {
-                int recordX = info.ExpandingAreaWidth;
                 // Summe aller visible SubRecords holen DEFEKT -> Nur sichtbare Records per Definition vorher filtern, sonst kumulierte Höhe falsch!
                 int recordY = FlattenOrderedScreenRecords(info).Where(x => info.RecordInfos[x].IsVisible).TakeWhile(x => x != record).Sum(x => info.RecordInfos[x].CurrentHeight);
                 // The width sums all columns, including invisible ones. The total drawn in
                 // DrawContainer skips invisible columns, so the two can differ.
                 int recordWidth = info.ColumnInfos.Sum(x => x.Value.CurrentWidth);
 
-                // The X position is the expander width, without any scroll offset; recordX is not
-                // used.
+                // The X position is the expander width, without any scroll offset.
                 return new Rectangle(info.ExpandingAreaWidth, recordY, recordWidth, recordInfo.CurrentHeight);
             }
             else
@@ -590,8 +588,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                                         if (projectImage != null)
                                                         {
 
-                                                            float widthRatio = Math.Min((float)(cell_width) / (float)(projectImage.Width), 1);
-                                                            float heightRatio = Math.Min((float)(recordTableHeight) / (float)(projectImage.Height), 1);
+                                                            float widthRatio = Math.Min((float)cell_width / projectImage.Width, 1);
+                                                            float heightRatio = Math.Min((float)recordTableHeight / projectImage.Height, 1);
                                                             float ratio = Math.Min(widthRatio, heightRatio);
                                                             int newWidth = (int)(projectImage.Width * ratio);
                                                             int newHeight = (int)(projectImage.Height * ratio);

@@ -395,8 +395,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 }
                 else
                 {
-                    var chosen = popup;
-                    item.Click += (sender, e) => ChoosePopup(chosen);
+                    item.Click += (sender, e) => ChoosePopup(popup);
                 }
                 items.Add(item);
             }
