@@ -36,9 +36,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             info.FontBold = new Font(info.Font, FontStyle.Bold);
             // The size of a single space is the base unit: its width scales column.Width character
             // counts, and its height sets header and expander sizes.
-            info.BlackCharSize = g.MeasureString(" ", info.Font);
+            info.BlankCharSize = g.MeasureString(" ", info.Font);
             // Example: padding 3 and 3 with a text height of 15.2 gives 3 + 16 + 3 = 22.
-            info.HeaderHeight = info.HeaderPadding.Top + (int)Math.Ceiling(info.BlackCharSize.Height) + info.HeaderPadding.Bottom;
+            info.HeaderHeight = info.HeaderPadding.Top + (int)Math.Ceiling(info.BlankCharSize.Height) + info.HeaderPadding.Bottom;
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 if (includeDefaultSize)
                 {
                     // column.Width is a character count. Example: 10 chars × 7 px gives 70 px.
-                    maxWidth = column.Width * info.BlackCharSize.Width;
+                    maxWidth = column.Width * info.BlankCharSize.Width;
                 }
 
                 // Breite des Textes rechnen
@@ -176,7 +176,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
             // The expander area is as wide as a text line plus padding, so the +/- glyph fits.
             // Without sub-records it keeps its earlier value.
             if (screenContainer.HasSubRecords)
-                info.ExpandingAreaWidth = info.CellPadding.Left + (int)Math.Ceiling(info.BlackCharSize.Height) + info.CellPadding.Right;
+                info.ExpandingAreaWidth = info.CellPadding.Left + (int)Math.Ceiling(info.BlankCharSize.Height) + info.CellPadding.Right;
 
             for (int iVisibleRecords = 0; iVisibleRecords < info.RecordInfos.Count; iVisibleRecords++)
             {
@@ -288,15 +288,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
 
             if (recordInfo.IsVisible)
             {
-                int recordX = info.ExpandingAreaWidth;
                 // Summe aller visible SubRecords holen DEFEKT -> Nur sichtbare Records per Definition vorher filtern, sonst kumulierte Höhe falsch!
                 int recordY = FlattenOrderedScreenRecords(info).Where(x => info.RecordInfos[x].IsVisible).TakeWhile(x => x != record).Sum(x => info.RecordInfos[x].CurrentHeight);
                 // The width sums all columns, including invisible ones. The total drawn in
                 // DrawContainer skips invisible columns, so the two can differ.
                 int recordWidth = info.ColumnInfos.Sum(x => x.Value.CurrentWidth);
 
-                // The X position is the expander width, without any scroll offset; recordX is not
-                // used.
+                // The X position is the expander width, without any scroll offset.
                 return new Rectangle(info.ExpandingAreaWidth, recordY, recordWidth, recordInfo.CurrentHeight);
             }
             else
@@ -401,9 +399,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                 bool alternatingRows = false;
                 // alle sichtbare Records durchlaufen
 
-                foreach (var records in info.FlattenRecords)
+                foreach (var record in info.FlattenRecords)
                 {
-                    RecordInfo recordInfo = info.RecordInfos[records];
+                    RecordInfo recordInfo = info.RecordInfos[record];
 
                     if (recordInfo.IsVisible)
                     {
@@ -412,13 +410,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                         bool c1 = (y >= (0 - recordInfo.CurrentHeight));
 
                         // sub bounce
-                        bool c2 = (y >= (0 - records.SubRecords.Sum(s => info.RecordInfos[s].IsVisible ? info.RecordInfos[s].CurrentHeight : 0)));
+                        bool c2 = (y >= (0 - record.SubRecords.Sum(s => info.RecordInfos[s].IsVisible ? info.RecordInfos[s].CurrentHeight : 0)));
 
                         // wenn beide zutreffen, dann ist der Record tatsächlich sichtbar
                         if (c1 || c2)
                         {
                             Color textColor = SystemColors.ControlText;
-                            Color bgColorNotSelected = SystemColors.MenuHighlight;
+                            Color bgColorSelected = SystemColors.MenuHighlight;
                             int recordTableHeight = recordInfo.CurrentHeight - info.CellPadding.Top - info.CellPadding.Bottom;
 
                             x = info.ClipRectangle.Left + info.Offset.X;
@@ -437,14 +435,14 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                             if (recordInfo.Selected)
                             {
                                 textColor = SystemColors.HighlightText;
-                                bgColorNotSelected = SystemColors.MenuHighlight;
+                                bgColorSelected = SystemColors.MenuHighlight;
                                 if (!focus)
                                 {
                                     textColor = SystemColors.ControlText;
-                                    bgColorNotSelected = SystemColors.InactiveCaption;
+                                    bgColorSelected = SystemColors.InactiveCaption;
                                 }
 
-                                using (var recordBrush = new SolidBrush(bgColorNotSelected))
+                                using (var recordBrush = new SolidBrush(bgColorSelected))
                                 {
                                     // The selection spans all visible columns but not the expander
                                     // area.
@@ -459,19 +457,19 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                 int hX = x + info.ExpandingAreaWidth / 2 - 1;
                                 // hX and hY are one pixel left of and above the centre, so the
                                 // dotted lines meet the glyph.
-                                int hFb2 = recordInfo.CurrentHeight / 2;
-                                int hY = y + hFb2 - 1;
+                                int halfRowHeight = recordInfo.CurrentHeight / 2;
+                                int hY = y + halfRowHeight - 1;
 
                                 // Linie zum Child
-                                if (!recordInfo.IsSubRecord && records.SubRecords.Count > 0)
+                                if (!recordInfo.IsSubRecord && record.SubRecords.Count > 0)
                                 {
                                     // Linie in der Mitte unter Knöchen ziehen
                                     Point expanderPoint = new Point(x + (info.ExpandingAreaWidth - expanderButtonSize.Width) / 2, y + (recordInfo.CurrentHeight - expanderButtonSize.Height) / 2);
                                     if (recordInfo.Expanded)
                                     {
                                         // die Höhe der ersten beiden Knöpfe, abzüglich die Höhe des zweiten Knopfes (verdoppelung)
-                                        int penHeight = hFb2 + records.SubRecords.Sum(s => info.RecordInfos[s].CurrentHeight);
-                                        penHeight -= info.RecordInfos[records.SubRecords.Last()].CurrentHeight / 2;
+                                        int penHeight = halfRowHeight + record.SubRecords.Sum(s => info.RecordInfos[s].CurrentHeight);
+                                        penHeight -= info.RecordInfos[record.SubRecords.Last()].CurrentHeight / 2;
                                         g.DrawLine(penDotted, hX, hY, hX, hY + penHeight);
 
                                         // Mit Windows visueller Pfeil zeichnen? Der darunterliegende hintergrund ist Schwarz!!
@@ -516,9 +514,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                     // reordered columns still find their own data. IndexOf returns
                                     // -1 for an unknown column, which would pass this check and
                                     // throw on the index that follows.
-                                    if (records.Cells.Count > nRealCellIndex)
+                                    if (record.Cells.Count > nRealCellIndex)
                                     {
-                                        var cell = records.Cells[nRealCellIndex];
+                                        var cell = record.Cells[nRealCellIndex];
                                         int cell_width = columnInfo.CurrentWidth - info.CellPadding.Left - info.CellPadding.Right;
                                         // alternative Colors
                                         if (alternatingRows && (!recordInfo.Selected) && (column.AlternativeColor == null))
@@ -590,8 +588,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                                         if (projectImage != null)
                                                         {
 
-                                                            float widthRatio = Math.Min((float)(cell_width) / (float)(projectImage.Width), 1);
-                                                            float heightRatio = Math.Min((float)(recordTableHeight) / (float)(projectImage.Height), 1);
+                                                            float widthRatio = Math.Min((float)cell_width / projectImage.Width, 1);
+                                                            float heightRatio = Math.Min((float)recordTableHeight / projectImage.Height, 1);
                                                             float ratio = Math.Min(widthRatio, heightRatio);
                                                             int newWidth = (int)(projectImage.Width * ratio);
                                                             int newHeight = (int)(projectImage.Height * ratio);
@@ -652,7 +650,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                             }
 
                                             // Sinnlose Zeilen unsichtbar zeichnen!
-                                            if (!records.Selectable)
+                                            if (!record.Selectable)
                                             {
                                                 // textColor is assigned per row, so once a
                                                 // non-selectable row sets gray, the remaining cells
@@ -664,13 +662,13 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
                                             // Zeichne zeilenweise
                                             if (cell_width > 0)
                                             {
-                                                using (SolidBrush backShaded = new SolidBrush(textColor))
+                                                using (SolidBrush textBrush = new SolidBrush(textColor))
                                                 {
                                                     // The text is trimmed so leading or trailing blanks
                                                     // in the data do not shift alignment. NoWrap with
                                                     // EllipsisCharacter keeps it on one line and cuts it
                                                     // with "...". This throws if cell.Text is null.
-                                                    g.DrawString((cell.Text).Trim(), f, backShaded, new RectangleF(x + info.CellPadding.Left, y + info.CellPadding.Top, cell_width, recordTableHeight), sf);
+                                                    g.DrawString((cell.Text).Trim(), f, textBrush, new RectangleF(x + info.CellPadding.Left, y + info.CellPadding.Top, cell_width, recordTableHeight), sf);
                                                 }
                                             }
                                         }
@@ -908,14 +906,14 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.WindowsFormsContainer
         {
             // Only one level of sub-records is flattened. Deeper sub-records do not appear in this
             // list.
-            List<ScreenRecord> l = new List<ScreenRecord>();
+            List<ScreenRecord> records = new List<ScreenRecord>();
             foreach (ScreenRecord record in info.OrderedRecords)
             {
-                l.Add(record);
-                l.AddRange(record.SubRecords);
+                records.Add(record);
+                records.AddRange(record.SubRecords);
             }
 
-            return l;
+            return records;
         }
     }
 }
