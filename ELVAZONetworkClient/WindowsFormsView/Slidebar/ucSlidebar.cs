@@ -454,7 +454,7 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
             {
                 // The strip begins right of the main button plus four main-button gaps, so it has
                 // to be recomputed when item 0 changes width.
-                sliderStartPos = roundedBorder + items[0].ItemWidth + 4 * this.mainButtonIndentX;
+                sliderStartPos = roundedBorder + items[0].ItemWidth + bt01WFact * this.mainButtonIndentX;
             }
         }
 
@@ -692,9 +692,9 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
 
                 if (useIdentificationColor)
                 {
-                    float r = (float)identificationColor.R;
-                    float g = (float)identificationColor.G;
-                    float b = (float)identificationColor.B;
+                    float r = identificationColor.R;
+                    float g = identificationColor.G;
+                    float b = identificationColor.B;
 
                     // The marker colour, scaled to 75 percent per channel, fills the button
                     // panels, while the colour itself fills the frame around them.
@@ -770,8 +770,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
                 }
 
                 // Covers the strip buttons that have scrolled left into the main button's area.
-                g.FillRectangle(brushFrame, new Rectangle(0, roundedBorder + buttonIndentY, items[0].ItemWidth + 4 * buttonIndentX + 1, h));
-                g.FillRectangle(brushBackground, new Rectangle(roundedBorder + 1, roundedBorder + buttonIndentY, items[0].ItemWidth + 4 * mainButtonIndentX, h));
+                g.FillRectangle(brushFrame, new Rectangle(0, roundedBorder + buttonIndentY, items[0].ItemWidth + bt01WFact * buttonIndentX + 1, h));
+                g.FillRectangle(brushBackground, new Rectangle(roundedBorder + 1, roundedBorder + buttonIndentY, items[0].ItemWidth + bt01WFact * mainButtonIndentX, h));
 
                 x = roundedBorder + buttonIndentY;
                 DrawButton(g, 0, x, y, items[0].ItemWidth, h);
@@ -835,9 +835,8 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
             {
                 // Whatever height is left after borders, margins, text line, 2 pixel gap and 10 of
                 // padding goes to the icon; e.g. height 79 with text 15 and indents 5 gives 32.
-                int iconSize = Height - 2 * roundedBorder - 2 * buttonIndentY - items[0].TextHeight - 2 - 10;
                 // control height - 2 * sliderIndent - 2 * rectIndent - textHeight - iconIndent - dummy
-                this.IconSize = iconSize;
+                this.IconSize = Height - 2 * roundedBorder - 2 * buttonIndentY - items[0].TextHeight - 2 - 10;
             }
 
             // Also the first point where pens and brushes exist once the control has a size.
@@ -925,15 +924,15 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Slidebar
                                 if (traction == 0)
                                 {
                                     // neu.2012-01-31 - Hover wackelt wenn die Sliderbar rubber-paging liefert.
-                                    var tmpX = roundedBorder + buttonIndentY;
+                                    var buttonLeft = roundedBorder + buttonIndentY;
                                     if (selected > 0)
                                     {
                                         // Left edge of the pressed strip button: strip start plus
                                         // offset plus the widths and gaps of the buttons before
                                         // it.
-                                        tmpX = sliderStartPos + (int)xOffset + items.Skip(1).Take(selected - 1).Sum(x => x.ItemWidth + buttonIndentX);
+                                        buttonLeft = sliderStartPos + (int)xOffset + items.Skip(1).Take(selected - 1).Sum(x => x.ItemWidth + buttonIndentX);
                                     }
-                                    if (new Rectangle(tmpX, 0, items[selected].ItemWidth, Height).Contains(PointToClient(MousePosition)))
+                                    if (new Rectangle(buttonLeft, 0, items[selected].ItemWidth, Height).Contains(PointToClient(MousePosition)))
                                     {
                                         OnItemClick(new ItemClickedEventArgs(items[selected]));
                                     }
