@@ -13,7 +13,7 @@ namespace ELVAZO.NetworkClient.FileMaker {
 		private static readonly IElvazoClientLog logger = ElvazoClientLogger.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 		public static void ConvertFile(string sourceFile, ITargetFile targetFile) {
-			var tab = Convert.ToChar("\t");
+			var tab = '\t';
 
 			using (var reader = new StreamReader(
 					sourceFile, 

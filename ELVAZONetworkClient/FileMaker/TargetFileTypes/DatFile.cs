@@ -66,22 +66,22 @@ namespace ELVAZO.NetworkClient.FileMaker.TargetFileTypes
 				}
 			}
 
-			string format = builder.ToString();
+			string record = builder.ToString();
 
 			if (rightTrim)
 			{
 				// This also removes the padding of trailing blank columns, so records can be
 				// shorter than the total width.
-				format = format.TrimEnd();
+				record = record.TrimEnd();
 			}
 
 			if (writeNewLine)
 			{
-				_writer.WriteLine(format);
+				_writer.WriteLine(record);
 			}
 			else
 			{
-				_writer.Write(format);
+				_writer.Write(record);
 			}
 		}
 
