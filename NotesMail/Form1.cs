@@ -158,7 +158,7 @@ namespace ELVAZO.NetworkClient.NotesMail
         private void tbPasswort_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
             // Enter (char 13) in the password field submits the login just like the OK button.
-            if(e.KeyChar == (char)13)
+            if(e.KeyChar == (char)Keys.Enter)
             {
                 btOK_Click(sender, e);
             }

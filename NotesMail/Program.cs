@@ -20,10 +20,10 @@ namespace ELVAZO.NetworkClient.NotesMail
             String              sendTo = "";
             String              fileName = "";
             object              session = null;
-            Object              databaseNames = null;
-            object              viewNames = null;
+            Object              mailDatabase = null;
+            object              lookupView = null;
             object              document = null;
-            Object              memo = null;
+            Object              personDocument = null;
             Object              embedded = null;
             object              result = null;
             Array               serverNames = null;
@@ -64,7 +64,7 @@ namespace ELVAZO.NetworkClient.NotesMail
             fileName = tempDir + "\\" + path.Substring(path.LastIndexOfAny(new char[] { '/', '\\' }) + 1);
             webClient = new WebClient();
 
-            Form1 fObj = new Form1();
+            Form1 loginForm = new Form1();
             // Probes the URL until it opens. On 401 the login is asked for and the request is
             // retried with those credentials. Cancel or any other error leaves the loop, and
             // DownloadFile below reports the failure.
@@ -80,10 +80,10 @@ namespace ELVAZO.NetworkClient.NotesMail
                     // message.
                     if(exc.Message.Contains("(401)"))
                     {
-                        if (fObj.ShowDialog() == DialogResult.OK)
+                        if (loginForm.ShowDialog() == DialogResult.OK)
                         {
                             // The credentials stay on webClient and are reused by DownloadFile.
-                            webClient.Credentials = new NetworkCredential(fObj.tbBenutzer.Text, fObj.tbPasswort.Text);
+                            webClient.Credentials = new NetworkCredential(loginForm.tbBenutzer.Text, loginForm.tbPasswort.Text);
                             continue;
                         }
                         else
@@ -122,37 +122,37 @@ namespace ELVAZO.NetworkClient.NotesMail
                                             BindingFlags.Public | BindingFlags.Instance, null, session, null);
 
                 // Nach Public Adressbuch suchen
-                Array nbs = (Array)SessionType.InvokeMember("AddressBooks", BindingFlags.GetProperty |
+                Array addressBooks = (Array)SessionType.InvokeMember("AddressBooks", BindingFlags.GetProperty |
                                             BindingFlags.Public | BindingFlags.Instance, null, session, null);
 
                 // Mail server and mail file are read only from public address books that are not
-                // already open. Every match overwrites serverNames, fileNames and databaseNames,
+                // already open. Every match overwrites serverNames, fileNames and mailDatabase,
                 // so the last one wins.
-                foreach (object nb in nbs)
+                foreach (object addressBook in addressBooks)
                 {
                     result = SessionType.InvokeMember("IsPublicAddressBook", BindingFlags.GetProperty |
-                                            BindingFlags.Public | BindingFlags.Instance, null, nb, null);
+                                            BindingFlags.Public | BindingFlags.Instance, null, addressBook, null);
                     if ((bool)result == true)
                     {
                         result = SessionType.InvokeMember("IsOpen", BindingFlags.GetProperty |
-                                            BindingFlags.Public | BindingFlags.Instance, null, nb, null);
+                                            BindingFlags.Public | BindingFlags.Instance, null, addressBook, null);
                         if ((bool)result == false)
                         {
                             // Adressbuch öffnen
                             result = SessionType.InvokeMember("Open", BindingFlags.InvokeMethod |
-                                            BindingFlags.Public | BindingFlags.Instance, null, nb, null);
+                                            BindingFlags.Public | BindingFlags.Instance, null, addressBook, null);
                             oArg = new object[1];
                             oArg[0] = "$NamesFieldLookup";
-                            viewNames = SessionType.InvokeMember("GetView", BindingFlags.InvokeMethod |
-                                            BindingFlags.Public | BindingFlags.Instance, null, nb, oArg);
+                            lookupView = SessionType.InvokeMember("GetView", BindingFlags.InvokeMethod |
+                                            BindingFlags.Public | BindingFlags.Instance, null, addressBook, oArg);
                             oArg = new object[2];
                             oArg[0] = userName;
                             oArg[1] = true;
                             // The view is looked up by the user's common name, and the second
                             // argument true requests an exact key match.
-                            memo = SessionType.InvokeMember("GetDocumentByKey", BindingFlags.InvokeMethod |
-                                            BindingFlags.Public | BindingFlags.Instance, null, viewNames, oArg);
-                            if (memo == null)
+                            personDocument = SessionType.InvokeMember("GetDocumentByKey", BindingFlags.InvokeMethod |
+                                            BindingFlags.Public | BindingFlags.Instance, null, lookupView, oArg);
+                            if (personDocument == null)
                             {
                                 MessageBox.Show(null, "Der Benutzer " + userName + " konnte im Lotus Notes Adressbuch nicht gefunden werden",
                                      "Lotus Notes", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -164,18 +164,18 @@ namespace ELVAZO.NetworkClient.NotesMail
                             // GetItemValue returns an array, and only its first element is used
                             // below.
                             serverNames = (Array)SessionType.InvokeMember("GetItemValue", BindingFlags.InvokeMethod |
-                                            BindingFlags.Public | BindingFlags.Instance, null, memo, oArg);
+                                            BindingFlags.Public | BindingFlags.Instance, null, personDocument, oArg);
 
                             oArg[0] = "MailFile";
                             fileNames = (Array)SessionType.InvokeMember("GetItemValue", BindingFlags.InvokeMethod |
-                                            BindingFlags.Public | BindingFlags.Instance, null, memo, oArg);
+                                            BindingFlags.Public | BindingFlags.Instance, null, personDocument, oArg);
 
                             oArg = new object[3];
                             oArg[0] = serverNames.GetValue(0).ToString();
                             oArg[1] = fileNames.GetValue(0).ToString();
                             // false: the mail database is not created if it does not exist.
                             oArg[2] = false;
-                            databaseNames = SessionType.InvokeMember("GetDatabase", BindingFlags.InvokeMethod |
+                            mailDatabase = SessionType.InvokeMember("GetDatabase", BindingFlags.InvokeMethod |
                                             BindingFlags.Public | BindingFlags.Instance, null, session, oArg);
                         }
                     }
@@ -184,16 +184,16 @@ namespace ELVAZO.NetworkClient.NotesMail
 
                 // Mailbox öffnen
                 result = SessionType.InvokeMember("IsOpen", BindingFlags.GetProperty |
-                                            BindingFlags.Public | BindingFlags.Instance, null, databaseNames, null);
+                                            BindingFlags.Public | BindingFlags.Instance, null, mailDatabase, null);
                 if ((bool)result == false)
                 {
                     result = SessionType.InvokeMember("Open", BindingFlags.InvokeMethod |
-                            BindingFlags.Public | BindingFlags.Instance, null, databaseNames, null);
+                            BindingFlags.Public | BindingFlags.Instance, null, mailDatabase, null);
                 }
 
                 // Mail Dokument erstellen
                 document = SessionType.InvokeMember("CreateDocument", BindingFlags.InvokeMethod |
-                                            BindingFlags.Public | BindingFlags.Instance, null, databaseNames, null);
+                                            BindingFlags.Public | BindingFlags.Instance, null, mailDatabase, null);
 
                 oArg = new object[2];
                 oArg[0] = "Form";
@@ -265,7 +265,6 @@ namespace ELVAZO.NetworkClient.NotesMail
                     // The registry path is joined directly with "notes.exe", so it needs a
                     // trailing separator, e.g. "C:\Notes\" gives "C:\Notes\notes.exe".
                     NotesPath = NotesPath + "notes.exe";
-                    Process p = new Process();
                     Process.Start(NotesPath,url);
                 }
             }

@@ -19,8 +19,7 @@ namespace ELVAZO.NetworkClient.NotesMail
 
             try
             {
-                RegistryKey theLocalMachine = Registry.LocalMachine;
-                rk = theLocalMachine.OpenSubKey("SOFTWARE\\Lotus\\Notes");
+                rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Lotus\\Notes");
                 if (rk != null)
                 {
                     path = rk.GetValue("path").ToString();
