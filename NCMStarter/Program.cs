@@ -22,7 +22,7 @@ namespace ELVAZO.NetworkClient.NCMStarter
         {
             var ncm = new MaskFile();
 
-            var programPath = "";
+            var pathField = "";
             var dateiname = "";
 
             if (args.Length > 0)
@@ -39,7 +39,7 @@ namespace ELVAZO.NetworkClient.NCMStarter
                     else if (args[i].Length > 6 && args[i].Substring(0, 6).ToUpper() == "/MASK=")
                         ncm.MaskName = args[i].Substring(6).Trim();
                     else if (args[i].Length > 6 && args[i].Substring(0, 6).ToUpper() == "/PATH=")
-                        programPath = args[i].Substring(6).Trim();
+                        pathField = args[i].Substring(6).Trim();
                     else if (args[i].Length > 6 && args[i].Substring(0, 6).ToUpper() == "/DATE=")
                     {
                         // If the file is missing, the field is skipped without notice. The date is
@@ -72,10 +72,10 @@ namespace ELVAZO.NetworkClient.NCMStarter
             }
 
             // All four values are required; otherwise only the syntax help is shown.
-            if (programPath != "" && dateiname != "" && ncm.ProgramName != "" && ncm.MaskName != "")
+            if (pathField != "" && dateiname != "" && ncm.ProgramName != "" && ncm.MaskName != "")
             {
                 // The file name is stored under the field name given with /PATH.
-                ncm.FieldData.Add(programPath, dateiname);
+                ncm.FieldData.Add(pathField, dateiname);
 
                 // The name is fixed, so each run overwrites the previous temporary file.
                 var tempFile = Path.Combine(Path.GetTempPath(), "TempNCM.ncm");
@@ -115,11 +115,11 @@ namespace ELVAZO.NetworkClient.NCMStarter
             var shell = (Shell32.Shell) Microsoft.VisualBasic.Interaction.CreateObject("Shell.Application");
 
             // Needed Metedata 
-            Shell32.Folder Folr = shell.NameSpace(Path.GetDirectoryName(Path.GetFullPath(@file)));
+            Shell32.Folder folder = shell.NameSpace(Path.GetDirectoryName(Path.GetFullPath(@file)));
             // ParseName takes only the bare file name, relative to the folder from NameSpace.
-            Shell32.FolderItem FileElement = Folr.ParseName(Path.GetFileName(@file));
+            Shell32.FolderItem fileItem = folder.ParseName(Path.GetFileName(@file));
             // The enum value is passed as the column index.
-            if (FileElement != null) return Folr.GetDetailsOf(FileElement, (int) metaType);
+            if (fileItem != null) return folder.GetDetailsOf(fileItem, (int) metaType);
 
             return "";
         }
