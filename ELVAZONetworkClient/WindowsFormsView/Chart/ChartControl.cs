@@ -98,19 +98,19 @@ namespace ELVAZO.NetworkClient.WindowsFormsView.Chart
 				case ChartType.Pie:
 					chChart.ChartAreas[0].Area3DStyle.Enable3D = true;
 					chChart.ChartAreas[0].Area3DStyle.LightStyle = System.Windows.Forms.DataVisualization.Charting.LightStyle.Realistic;
-					var serie2 = new System.Windows.Forms.DataVisualization.Charting.Series("");
-					serie2.ChartType = System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Pie;
+					var pieSerie = new System.Windows.Forms.DataVisualization.Charting.Series("");
+					pieSerie.ChartType = System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Pie;
 					// One point is added per item in order, so point index n matches item index n.
 					for (n = 0; n < chartItems.Count; n++)
 					{
-						serie2.Points.AddXY(0, chartItems[n].Value);
-						serie2.Points[n].LegendText = chartItems[n].Text;
+						pieSerie.Points.AddXY(0, chartItems[n].Value);
+						pieSerie.Points[n].LegendText = chartItems[n].Text;
 						// The "n" format uses the current culture with group separators and two
 						// decimals.
-						serie2.Points[n].Label = string.Format("{0:n}", chartItems[n].Value);
-						serie2.Points[n].Tag = chartItems[n];
+						pieSerie.Points[n].Label = string.Format("{0:n}", chartItems[n].Value);
+						pieSerie.Points[n].Tag = chartItems[n];
 					}
-					chChart.Series.Add(serie2);
+					chChart.Series.Add(pieSerie);
 					break;
 			}
 		}
